@@ -1,0 +1,1 @@
+namespace GalvoTro.Accounting.Model.DTOs.Intelligence;public sealed record BudgetEntryInput{public required int Month{get;init;}public required string Head{get;init;}public required decimal Amount{get;init;}};

@@ -1,0 +1,15 @@
+using GalvoTro.Accounting.Model.DTOs.Delivery;
+
+namespace GalvoTro.Accounting.Mobile.BusinessApp.Services
+{
+    /// <summary>
+    /// Document kinds a delivery relates to.
+    /// </summary>
+    public enum DocKind
+    {
+        Order,
+        Invoice,
+        CreditNote,
+        DebitNote
+    }
+}
