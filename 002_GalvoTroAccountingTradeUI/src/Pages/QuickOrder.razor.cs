@@ -2,7 +2,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Web;
 using GalvoTro.Accounting.Model.DTOs.Trade;
-using GalvoTro.Accounting.Shared;
+using GalvoTro.Accounting.Model.Printing;
 using System.Globalization;
 
 namespace GalvoTro.Accounting.Trade.UI.Pages;
