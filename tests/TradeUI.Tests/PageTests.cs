@@ -138,7 +138,7 @@ public class PageTests : TradeTest
     }
 
     [Fact]
-    public void Units_saves_a_pack_for_the_picked_product()
+    public async Task Units_saves_a_pack_for_the_picked_product()
     {
         var packs = new List<PosPackDto>();
         Api.On("GET", "api/Pos/packs", _ => packs)
@@ -156,7 +156,7 @@ public class PageTests : TradeTest
         cut.Find("input[maxlength='50']").Change("Bag");
         cut.Find("input[step='0.001']").Change("25");
         cut.Find("input[step='0.01']").Change("1200");
-        Button(cut, "Save pack").Click();
+        await Button(cut, "Save pack").ClickAsync(new());
 
         cut.WaitForAssertion(() => Assert.Contains("Bag", cut.Find("tbody").TextContent), Wait);
         var request = Api.Body<SavePosPackRequest>("POST", "api/Pos/packs");
@@ -204,7 +204,7 @@ public class PageTests : TradeTest
     }
 
     [Fact]
-    public void Labels_prints_the_first_code_the_encoder_takes()
+    public async Task Labels_prints_the_first_code_the_encoder_takes()
     {
         Api.On("GET", "api/CommercialMasters/products?search=Sa", Rows(new { id = 3, productName = "Salt", productCode = "S1" }))
            .On("GET", "api/CommercialMasters/products/3", new { barcode = "नमक", sku = "SALT-1KG", productCode = "S1" });
@@ -212,7 +212,7 @@ public class PageTests : TradeTest
 
         Pick(cut, "Sa");
         cut.WaitForAssertion(() => Assert.Single(cut.FindAll(".tr-label svg")), Wait);
-        cut.Find("input[max='500']").Change("3");
+        await cut.Find("input[max='500']").ChangeAsync(new() { Value = "3" });
 
         Assert.Equal(3, cut.FindAll(".tr-label svg").Count);
         Assert.Contains("SALT-1KG", cut.Find(".tr-label").TextContent);
@@ -239,7 +239,7 @@ public class PageTests : TradeTest
     }
 
     [Fact]
-    public void FieldOrder_takes_an_order_at_the_customers_rate()
+    public async Task FieldOrder_takes_an_order_at_the_customers_rate()
     {
         Api.On("GET", "api/trade/field-orders", new List<FieldOrderResult>())
            .On("GET", "api/Customer?search=Ko", Rows(new { id = 8, legalName = "Kohli", customerCode = "K8" }))
@@ -253,7 +253,7 @@ public class PageTests : TradeTest
         cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll(".tr-lookup").Count), Wait);
         Pick(cut, "Te", lookup: 1);
         cut.WaitForAssertion(() => Assert.Contains("Your customer's rate 210.00", cut.Markup), Wait);
-        Button(cut, "Save").Click();
+        await Button(cut, "Save").ClickAsync(new());
 
         var order = Api.Body<FieldOrderRequest>("POST", "api/trade/field-orders");
         Assert.Equal((8, 2, 1m), (order.CustomerId, order.Lines.Single().ProductId, order.Lines.Single().Quantity));
