@@ -1,5 +1,6 @@
 using GalvoTro.Accounting.Mobile.BusinessApp.Models;
 using GalvoTro.Accounting.Model.DTOs.Banking;
+using UpdateBankAccountRequest = GalvoTro.Accounting.Model.DTOs.Accounting.UpdateBankAccountRequest;
 using Microsoft.AspNetCore.Components.Forms;
 using System.Net.Http.Headers;
 

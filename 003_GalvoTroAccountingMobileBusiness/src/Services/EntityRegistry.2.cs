@@ -2,6 +2,8 @@ using System.Text.Json;
 using System.Text.Json.Nodes;
 using GalvoTro.Accounting.Model.DTOs.Accounting;
 using GalvoTro.Accounting.Model.DTOs.Banking;
+using BankAccountResponse = GalvoTro.Accounting.Model.DTOs.Banking.BankAccountResponse;
+using CreateBankAccountRequest = GalvoTro.Accounting.Model.DTOs.Banking.CreateBankAccountRequest;
 using GalvoTro.Accounting.Model.DTOs.Commercial;
 using GalvoTro.Accounting.Model.DTOs.Customer;
 using GalvoTro.Accounting.Model.DTOs.Vendor;

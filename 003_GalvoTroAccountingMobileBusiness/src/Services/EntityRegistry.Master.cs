@@ -6,6 +6,7 @@ using System.Text.Json.Serialization;
 using GalvoTro.Accounting.Mobile.BusinessApp.Models;
 using GalvoTro.Accounting.Model.DTOs.Accounting;
 using GalvoTro.Accounting.Model.DTOs.Banking;
+using CreateBankAccountRequest = GalvoTro.Accounting.Model.DTOs.Banking.CreateBankAccountRequest;
 using GalvoTro.Accounting.Model.DTOs.Commercial;
 using GalvoTro.Accounting.Model.DTOs.Customer;
 using GalvoTro.Accounting.Model.DTOs.Inventory;

@@ -2,6 +2,10 @@ using GalvoTro.Accounting.Mobile.BusinessApp.Models;
 using GalvoTro.Accounting.Model.DTOs.Accounting;
 using GalvoTro.Accounting.Model.DTOs.Banking;
 using GalvoTro.Accounting.Model.DTOs.Voucher;
+using BankAccountResponse = GalvoTro.Accounting.Model.DTOs.Banking.BankAccountResponse;
+using CreateBankAccountRequest = GalvoTro.Accounting.Model.DTOs.Banking.CreateBankAccountRequest;
+using CreatePostingRuleRequest = GalvoTro.Accounting.Model.DTOs.PostingRule.CreatePostingRuleRequest;
+using PostingRuleResponse = GalvoTro.Accounting.Model.DTOs.PostingRule.PostingRuleResponse;
 
 namespace GalvoTro.Accounting.Mobile.BusinessApp.Services
 {

@@ -1,6 +1,7 @@
 using System.Net.Http.Json;
 using GalvoTro.Accounting.Mobile.BusinessApp.Models;
 using GalvoTro.Accounting.Model.DTOs.Banking;
+using UpdateBankAccountRequest = GalvoTro.Accounting.Model.DTOs.Accounting.UpdateBankAccountRequest;
 using Microsoft.AspNetCore.Components.Forms;
 
 namespace GalvoTro.Accounting.Mobile.BusinessApp.Services;

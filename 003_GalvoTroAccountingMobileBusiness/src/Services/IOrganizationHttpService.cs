@@ -1,4 +1,5 @@
 using GalvoTro.Accounting.Mobile.BusinessApp.Models;
+using GalvoTro.Accounting.Model.DTOs.Finance;
 using GalvoTro.Accounting.Model.DTOs.Organization;
 using Microsoft.AspNetCore.Components.Forms;
 

@@ -4,6 +4,7 @@ using System.Net.Http.Headers;
 using System.Threading;
 using System.Threading.Tasks;
 using GalvoTro.Accounting.Mobile.BusinessApp.Models;
+using GalvoTro.Accounting.Model.DTOs.Finance;
 using GalvoTro.Accounting.Model.DTOs.Organization;
 using Microsoft.AspNetCore.Components.Forms;
 
