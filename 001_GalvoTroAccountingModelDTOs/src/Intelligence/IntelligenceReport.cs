@@ -1,4 +1,3 @@
-using GalvoTro.Accounting.Model.DTOs.Reporting;
 
 namespace GalvoTro.Accounting.Model.DTOs.Intelligence;
 

@@ -1,4 +1,3 @@
-using GalvoTro.Accounting.Model.Domain.Inventory;
 
 namespace GalvoTro.Accounting.Model.DTOs.Inventory;
 

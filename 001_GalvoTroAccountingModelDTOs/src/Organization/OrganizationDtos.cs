@@ -1,6 +1,3 @@
-using GalvoTro.Accounting.Model.Constants;
-using GalvoTro.Accounting.Model.Entities.Accounting;
-using GalvoTro.Accounting.Model.Entities.Organization;
 
 namespace GalvoTro.Accounting.Model.DTOs.Organization;
 

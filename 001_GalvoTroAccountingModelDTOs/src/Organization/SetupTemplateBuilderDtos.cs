@@ -7,9 +7,9 @@ public sealed record SaveSetupTemplateRequest
     public string TemplateName    { get; init; } = string.Empty;
     public string? Description    { get; init; }
     /// <summary>
-    /// Omitting Layer yields SetupTemplateLayers.Industry, not an empty string.
+    /// Omitting Layer yields TemplateLayers.Industry, not an empty string.
     /// </summary>
-    public string Layer           { get; init; } = SetupTemplateLayers.Industry;
+    public string Layer           { get; init; } = TemplateLayers.Industry;
     public string? EntityType     { get; init; }
     public string? IndustryCode   { get; init; }
     public string? MsmeCategory   { get; init; }

@@ -25,10 +25,13 @@ public sealed record PosBillResponse
     public string? CompanyAddress { get; init; }
     public string? CompanyPhone { get; init; }
     public string? CompanyGstin { get; init; }
+    public string? CompanyState { get; init; }
 
     public int CustomerId { get; init; }
     public string? CustomerName { get; init; } = "";
     public string? CustomerPhone { get; init; }
+    public string? CustomerGstin { get; init; }
+    public string? CustomerAddress { get; init; }
     public bool IsWalkIn { get; init; }
     /// <summary>
     /// Defaults to an empty array, so an unset list reads as empty rather than null. Record

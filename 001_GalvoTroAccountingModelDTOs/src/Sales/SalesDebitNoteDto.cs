@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using GalvoTro.Accounting.Model.Entities.Import;
-using GalvoTro.Accounting.Model.ModelsDto.Sales;
-using GalvoTro.Accounting.Model.ModelsDto.Sales.SalesDebitNote;
 
 namespace GalvoTro.Accounting.Model.DTOs.Sales
 {
