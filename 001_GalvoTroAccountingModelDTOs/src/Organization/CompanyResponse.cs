@@ -29,6 +29,8 @@ public sealed record CompanyResponse
     public string? IndustryCode { get; init; }
     public bool IsActive { get; init; }
     public bool IsProvisioned { get; init; }
+    /// <summary>Pending until the setup wizard is finished, then Completed.</summary>
+    public string SetupStatus { get; init; } = "Pending";
     public byte[] RowVersion { get; init; } = [];
 }
 

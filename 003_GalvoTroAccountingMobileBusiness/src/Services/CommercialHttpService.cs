@@ -1,4 +1,6 @@
 using GalvoTro.Accounting.Model.DTOs.Commercial;
+using CreateStockLocationRequest = GalvoTro.Accounting.Model.DTOs.DocumentStock.CreateStockLocationRequest;
+using StockLocationResponse = GalvoTro.Accounting.Model.DTOs.DocumentStock.StockLocationResponse;
 
 namespace GalvoTro.Accounting.Mobile.BusinessApp.Services;
 

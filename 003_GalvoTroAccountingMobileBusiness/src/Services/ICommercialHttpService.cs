@@ -2,6 +2,8 @@ using System.Net.Http.Json;
 using Microsoft.AspNetCore.Components.Forms;
 using GalvoTro.Accounting.Mobile.BusinessApp.Models;
 using GalvoTro.Accounting.Model.DTOs.Commercial;
+using CreateStockLocationRequest = GalvoTro.Accounting.Model.DTOs.DocumentStock.CreateStockLocationRequest;
+using StockLocationResponse = GalvoTro.Accounting.Model.DTOs.DocumentStock.StockLocationResponse;
 using GalvoTro.Accounting.Model.DTOs.Store;
 
 namespace GalvoTro.Accounting.Mobile.BusinessApp.Services;
