@@ -2,17 +2,6 @@ using Microsoft.EntityFrameworkCore;
 
 namespace GalvoTro.Accounting.MiniBilling.Core;
 
-/// <summary>Severity of one health signal.</summary>
-public enum HealthState
-{
-    /// <summary>
-    /// Keep values ascending by severity, because Worst takes the numeric maximum.
-    /// </summary>
-    Good = 0,
-    Attention = 1,
-    Problem = 2,
-}
-
 /// <summary>One signal: a name, a severity, a human detail line, an optional link and an optional
 /// action.</summary>
 public sealed record HealthItem(string Name, HealthState State, string Detail, string? Link = null, string? Action = null);
