@@ -77,7 +77,7 @@ public sealed class HealthService
         // Disk space does not depend on the database or set-up, so it is always checked.
         await one("Disk space", CheckDiskSpaceAsync);
         // The subscription is checked only once a licence state exists.
-        if (_licence.Status.State != LicenceState.None)
+        if (_licence.Status.State != LicenceState.NotActivated)
             await one("Subscription", CheckSubscriptionAsync);
 
         _log.Trim(keepDays: 14);

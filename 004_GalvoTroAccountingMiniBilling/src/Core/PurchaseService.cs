@@ -25,9 +25,9 @@ public sealed class PurchaseService
         BillCalculator.Calculate(draft.Lines.Select(l =>
             new BillLineInput(l.Quantity, l.Rate, l.TaxPercent, 0m, 0m)).ToList(),
             0m, 0m,
-            inclusive: true,
-            amountsIncludeTax: draft.RatesIncludeTax,
-            taxOnLine: true,
+            intraState: true,
+            pricesIncludeTax: draft.RatesIncludeTax,
+            chargesTax: true,
             roundOff: settings.RoundOff);
 
     /// <summary>

@@ -15,6 +15,7 @@ public class UpiSetup : ComponentBase
 {
     [Inject] private UpiService Upi { get; set; } = null!;
     [Inject] private PinService Pins { get; set; } = null!;
+    [Inject] private SettingsService Settings { get; set; } = null!;
 
     [Inject] private UiState Ui { get; set; } = null!;
 
@@ -22,11 +23,13 @@ public class UpiSetup : ComponentBase
     private bool _hasPin;
     private string _pin = "";
     private string? _preview;
+    private string? _shop;
 
     protected override async Task OnInitializedAsync()
     {
         _upi = await Upi.GetAsync();
         _hasPin = await Pins.IsSetAsync();
+        _shop = (await Settings.GetCompanyAsync())?.CompanyName;
         // The test QR is built from the loaded details here and rebuilt only after a successful
         // Save, so typed edits do not change it until they are saved.
         MakePreview();
@@ -35,7 +38,7 @@ public class UpiSetup : ComponentBase
     /// <summary>Writes a test QR for ₹1 with the typed UPI details.</summary>
     private void MakePreview() => _preview = UpiService.QrFor(
         new UpiSettings { UpiId = _upi.UpiId, PayeeName = _upi.PayeeName },
-        1m)?.ImageSource;
+        1m, _shop)?.ImageSource;
 
     /// <summary>Receives the QR picture the shopkeeper chose.</summary>
     private async Task Upload(InputFileChangeEventArgs e)

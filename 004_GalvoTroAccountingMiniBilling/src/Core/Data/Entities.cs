@@ -34,6 +34,7 @@ public sealed class Product
     public decimal? CostPrice { get; set; }
     public decimal OpeningStock { get; set; }
     public bool StockTracked { get; set; } = true;
+    public bool IsActive { get; set; } = true;
     public bool IsDeleted { get; set; }
     public DateTime? DeletedOn { get; set; }
     public DateTime CreatedOn { get; set; } = DateTime.UtcNow;
