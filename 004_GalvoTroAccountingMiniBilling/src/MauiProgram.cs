@@ -13,7 +13,7 @@ public static class MauiProgram
 
         // The data folder and its log are set up first, so faults from
         // everything after this point are written down.
-        var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "GalvoTro", "MiniBilling");
+        var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "GalvoTro", "MiniBilling");
         var log = new FileLog(folder);
         CatchEverything(log);
 

@@ -18,8 +18,6 @@ public sealed class Shop : IDisposable
     {
         lock (Gate)
         {
-            // GetFolderPath gives "" for a folder that does not exist yet.
-            Directory.CreateDirectory(Root);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Root);
             Services = MauiProgram.CreateMauiApp().Services;
         }

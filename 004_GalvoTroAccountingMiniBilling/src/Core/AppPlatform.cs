@@ -20,7 +20,7 @@ public sealed class AppPlatform : IPlatformProbe
         IsWindows ? Mobile.BusinessApp.Services.RawPrinter.List() : [];
 
     public string DefaultPdfFolder =>
-        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "Mini Billing");
+        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create), "Mini Billing");
 
     /// <summary>Shows a file: selected in Explorer on Windows, handed to the share window elsewhere.</summary>
     public static async Task RevealAsync(string path)
