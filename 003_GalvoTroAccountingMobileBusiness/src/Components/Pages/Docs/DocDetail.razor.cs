@@ -522,7 +522,7 @@ public class DocDetail : ComponentBase
         await _share.OpenAsync(
             () => pdf(Id),
             fileName: $"{_def.Title.Replace(' ', '_')}_{number}.pdf",
-            subject: $"{_def.Title} {number}",
+            title: $"{_def.Title} {number}",
             message,
             party: J.Int(d, _def.PartyField) is { } pid and > 0 ? () => ContactAsync(_def.IsSales, pid) : null);
     }

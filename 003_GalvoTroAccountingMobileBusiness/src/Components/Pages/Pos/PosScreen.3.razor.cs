@@ -18,9 +18,6 @@ using Microsoft.Maui.Controls;
 
 namespace GalvoTro.Accounting.Mobile.BusinessApp.Components.Pages.Pos;
 
-// Uses the dedicated full-screen POS layout instead of the shared shell.
-[Route("/pos")]
-[Layout(typeof(PosLayout))]
 public partial class PosScreen : ComponentBase, IAsyncDisposable
 {
     // ----------------------------------------------------------------------------------------------------------- ACTIONS
@@ -212,7 +209,7 @@ public partial class PosScreen : ComponentBase, IAsyncDisposable
             case Overlay.Cash:
                 if (key == "Enter")
                 {
-                    if (_ov == Overlay.Due) await SaveDueAsync();
+                    if (_ov == Overlay.Due) await ReceiveDueAsync();
                     else await SaveCashAsync();
                 }
                 else if (key == "Escape") { _payError = null; _ov = Overlay.None; _pendingFocus = "pos-scan"; }

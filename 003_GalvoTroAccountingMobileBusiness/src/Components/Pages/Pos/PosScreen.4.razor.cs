@@ -3,6 +3,7 @@ using System.Text.Json.Serialization;
 using GalvoTro.Accounting.Mobile.BusinessApp.Models;
 using GalvoTro.Accounting.Mobile.BusinessApp.Services;
 using GalvoTro.Accounting.Model.DTOs.Pos;
+using GalvoTro.Accounting.Model.Pos;
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
 
@@ -131,4 +132,14 @@ public partial class PosScreen : ComponentBase
     private Task Press(string key) => OnKey(key, false, false, false, "");
     private Task PressCtrl(string key) => OnKey(key, true, false, false, "");
     private Task PressShift(string key) => OnKey(key, false, false, true, "");
+
+    // A click on a list row highlights it, then acts as Enter does in that list.
+    private Task ResumeHeldAsync() => Press("Enter");
+    private Task ReprintFromListAsync() => Press("Enter");
+    private Task TakeQty() => Press("Enter");
+    private Task TakeChosen() => Press("Enter");
+
+    /// <summary>Sends the finished bill as text to the number typed (or the customer's).</summary>
+    private Task SendWhatsAppAsync() => _done is null ? Task.CompletedTask
+        : OpenWhatsAppAsync(string.IsNullOrWhiteSpace(_waPhone) ? null : _waPhone.Trim(), PosShare.Text(_done));
 }

@@ -30,8 +30,8 @@ public partial class PosScreen : ComponentBase, IAsyncDisposable
         }
         ));
         __builder.CloseComponent();
-        // Blank shows only a placeholder card, with no inputs or buttons.
-        if (_view == View.Blank)
+        // Loading shows only a placeholder card, with no inputs or buttons.
+        if (_view == View.Loading)
         {
             __builder.AddMarkupContent(3, "<div class=\"pos-center\"><div class=\"pos-card\"><h1>Opening POS…</h1></div></div>");
         }
@@ -1075,7 +1075,7 @@ public partial class PosScreen : ComponentBase, IAsyncDisposable
                     {
                         __builder.OpenElement(598, "button");
                         __builder.AddAttribute(599, "class", "pos-mode " + (_payMode == mode ? "on" : ""));
-                        __builder.AddAttribute(600, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => SetMode(mode)));
+                        __builder.AddAttribute(600, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => PickMode(mode)));
                         __builder.OpenElement(601, "kbd");
                         __builder.AddContent(602, key);
                         __builder.CloseElement();

@@ -458,7 +458,7 @@ public partial class PosScreen : ComponentBase, IAsyncDisposable
                 break;
 
             case "F2": NewBillAsk(); break;
-            case "F3": await HoldOrResumeAsync(); break;
+            case "F3": await HoldOrRecallAsync(); break;
             case "F4": OpenCustomer(); break;
             case "F5": OpenSettings(); break;
             case "F6": OpenDiscount(); break;
