@@ -10,6 +10,9 @@ namespace GalvoTro.Accounting.Mobile.BusinessApp.Services
         Order,
         Invoice,
         CreditNote,
-        DebitNote
+        DebitNote,
+        Quotation,
+        DeliveryNote,
+        ReceivingNote
     }
 }
