@@ -1,6 +1,10 @@
 using GalvoTro.Accounting.Mobile.BusinessApp.Models;
 using GalvoTro.Accounting.Model.DTOs.Accounting;
 using GalvoTro.Accounting.Model.DTOs.Banking;
+using BankAccountResponse = GalvoTro.Accounting.Model.DTOs.Banking.BankAccountResponse;
+using CreateBankAccountRequest = GalvoTro.Accounting.Model.DTOs.Banking.CreateBankAccountRequest;
+using CreatePostingRuleRequest = GalvoTro.Accounting.Model.DTOs.PostingRule.CreatePostingRuleRequest;
+using PostingRuleResponse = GalvoTro.Accounting.Model.DTOs.PostingRule.PostingRuleResponse;
 using GalvoTro.Accounting.Model.DTOs.Voucher;
 
 namespace GalvoTro.Accounting.Mobile.BusinessApp.Services;

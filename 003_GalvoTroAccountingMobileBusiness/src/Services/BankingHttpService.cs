@@ -165,7 +165,7 @@ public sealed class BankingHttpService : IBankingHttpService
     /// <summary>
     /// The response payload is a bare int.
     /// </summary>
-    public Task<ApiResult<int?>> AutoMatchStatementImportAsync(int importId, CancellationToken ct)
+    public Task<ApiResult<int>> AutoMatchStatementImportAsync(int importId, CancellationToken ct)
         => _api.PostAsync<int>($"{Base}/statement-imports/{importId}/auto-match", null, ct);
 
     /// <summary>

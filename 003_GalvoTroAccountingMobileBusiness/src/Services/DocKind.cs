@@ -1,4 +1,3 @@
-using GalvoTro.Accounting.Model.DTOs.Delivery;
 
 namespace GalvoTro.Accounting.Mobile.BusinessApp.Services
 {

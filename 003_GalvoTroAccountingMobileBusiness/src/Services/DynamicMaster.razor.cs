@@ -2,7 +2,6 @@ using GalvoTro.Accounting.Mobile.BusinessApp.Models;
 using GalvoTro.Accounting.Mobile.BusinessApp.Services;
 using GalvoTro.Accounting.Model.DTOs.Accounting;
 using GalvoTro.Accounting.Model.DTOs.Banking;
-using GalvoTro.Accounting.Model.FormEngine;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.Maui.ApplicationModel;

@@ -29,8 +29,8 @@ public sealed partial class EntityRegistry
         IAccountingMastersHttpService masters, ICommercialHttpService commercial,
         IBankingHttpService banking, IExtraMastersService extra, IBrandHttpService brands,
         IProductAttributeHttpService attributes, IProductMediaHttpService media,
-        GalvoTro.Accounting.Trade.UI.Services.IProductHttpService productSvc,
-        GalvoTro.Accounting.Trade.UI.Services.IStoreCollectionHttpService collections,
+        IProductHttpService productSvc,
+        IStoreCollectionHttpService collections,
         IInventoryHttpService inventory, IOrganizationHttpService org, AuthService auth)
     {
         // The map compares keys ordinally and ignores case, so "bank-account" and "Bank-Account"

@@ -1,5 +1,4 @@
 using System.Runtime.CompilerServices;
-using GalvoTro.Accounting.Model.Entitlements;
 
 namespace GalvoTro.Accounting.Mobile.BusinessApp.Services
 {
