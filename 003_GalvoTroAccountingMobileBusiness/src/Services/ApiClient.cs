@@ -196,7 +196,7 @@ namespace GalvoTro.Accounting.Mobile.BusinessApp.Services
             // First 401: try one refresh and one re-fire. A second 401, or a
             // failed refresh, ends the session.
             response.Dispose();
-            if (await _auth.RefreshAsync() == RefreshOutcome.Ok)
+            if (await _auth.RefreshAsync() == AuthService.RefreshOutcome.Refreshed)
             {
                 response = await TimedAsync(Authorize(build()), ct);
                 if (response.StatusCode != HttpStatusCode.Unauthorized) return response;

@@ -9,6 +9,8 @@ public enum StartupRoute
     Login,
     /// <summary>Go to the company selection page.</summary>
     SelectCompany,
+    /// <summary>The same page under the name the auth service gives it.</summary>
+    CompanyPicker = SelectCompany,
     /// <summary>Go to the dashboard.</summary>
     Dashboard,
 }

@@ -430,7 +430,7 @@ public class Company : ComponentBase
     {
         // InitializeAsync runs only when there is no session yet. If it reports LoginRequired, the
         // user goes to login and the companies are never loaded.
-        if (Auth.Session is null && await Auth.InitializeAsync() == PreparedSession.LoginRequired)
+        if (Auth.Session is null && await Auth.InitializeAsync() == StartupRoute.Login)
         {
             // replace: true keeps this page out of history, so Back does not return to it.
             Nav.NavigateTo("/login", replace: true); return;

@@ -143,7 +143,7 @@ public class UpdateGate : ComponentBase, IDisposable
     {
         // Checked once after the first render without user-facing errors. The result arrives
         // through Changed.
-        if (firstRender) await Updates.CheckAsync(silent: true);
+        if (firstRender) await Updates.CheckAsync();
     }
 
     /// <summary>

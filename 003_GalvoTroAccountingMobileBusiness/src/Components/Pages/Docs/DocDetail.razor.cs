@@ -404,7 +404,7 @@ public class DocDetail : ComponentBase
         // dialog destructive.
         if (a.ConfirmText is not null
             && !await Dialogs.ConfirmAsync(a.Label, a.ConfirmText, a.Label,
-                destructive: a.Style == "danger"))
+                danger: a.Style == "danger"))
             return;
 
         // Buttons bind disabled to this flag. Blazor renders at the first await of the handler, so

@@ -146,7 +146,7 @@ public partial class PosScreen : ComponentBase, IAsyncDisposable
         }
     }
 
-    private static string M(decimal v) => Fmt.Money(v, signed: true);
+    private static string M(decimal v) => Fmt.Money(v, symbol: true);
 
     // ======================================================================= lifecycle
 

@@ -620,7 +620,7 @@ public class SetupWizard : ComponentBase
 	{
 		// InitializeAsync is tried only when no session exists. Any result other than Anonymous
 		// continues to the company checks.
-		if (Auth.Session is null && await Auth.InitializeAsync() == AuthInitResult.Anonymous)
+		if (Auth.Session is null && await Auth.InitializeAsync() == StartupRoute.Login)
 		{
 			Nav.NavigateTo("/login", replace: true);
 			return;
