@@ -34,7 +34,7 @@ public class InfiniteScroll : ComponentBase
             builder.OpenElement(4, "button");
             builder.AddAttribute(5, "type", "button");
             builder.AddAttribute(6, "class", "btn btn-ghost");
-            builder.AddAttribute(7, "onfocus", EventCallback.Factory.Create<FocusEventArgs>(this, Reached));
+            builder.AddAttribute(7, "onfocus", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.FocusEventArgs>(this, Reached));
             builder.AddAttribute(8, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, More));
             builder.AddContent(9, "Load more");
             builder.CloseElement();

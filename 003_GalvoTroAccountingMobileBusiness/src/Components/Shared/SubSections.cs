@@ -325,6 +325,71 @@ namespace GalvoTro.Accounting.Mobile.BusinessApp.Components.Shared
         }
 
         /// <summary>
+        /// The add/edit sheet: the section's fields, a file picker for sections that upload, the
+        /// error, then the record's actions, Delete and Save as the section allows them.
+        /// </summary>
+        private void EditorContent(RenderTreeBuilder b)
+        {
+            if (_current == null || _model == null) return;
+            b.OpenComponent<DynamicForm>(0);
+            b.AddComponentParameter(1, "Fields", _current.Fields);
+            b.AddComponentParameter(2, "Model", _model);
+            b.AddComponentParameter(3, "IsEdit", _editId != null);
+            b.AddComponentParameter(4, "Record", _record);
+            b.AddComponentParameter(5, "Invalid", _invalid);
+            b.CloseComponent();
+            if (_current.UploadKind != null)
+            {
+                b.OpenComponent<InputFile>(6);
+                b.AddComponentParameter(7, "class", "input mt");
+                b.AddComponentParameter(8, "accept", _current.UploadKind == "image" ? "image/*" : null);
+                b.AddComponentParameter(9, "disabled", _uploading);
+                b.AddComponentParameter(10, "OnChange", EventCallback.Factory.Create<InputFileChangeEventArgs>(this, OnFileAsync));
+                b.CloseComponent();
+            }
+            if (_error != null)
+            {
+                b.OpenElement(11, "div");
+                b.AddAttribute(12, "class", "banner err mt");
+                b.AddContent(13, _error);
+                b.CloseElement();
+            }
+            b.OpenElement(14, "div");
+            b.AddAttribute(15, "class", "sticky-actions");
+            if (_editId != null)
+            {
+                foreach (var a in _current.ItemActions)
+                {
+                    b.OpenElement(16, "button");
+                    b.AddAttribute(17, "class", "btn");
+                    b.AddAttribute(18, "disabled", _saving);
+                    b.AddAttribute(19, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => RunActionAsync(a)));
+                    b.AddContent(20, a.Label);
+                    b.CloseElement();
+                }
+                if (_current.Delete != null)
+                {
+                    b.OpenElement(21, "button");
+                    b.AddAttribute(22, "class", "btn danger");
+                    b.AddAttribute(23, "disabled", _saving);
+                    b.AddAttribute(24, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, DeleteAsync));
+                    b.AddContent(25, "Delete");
+                    b.CloseElement();
+                }
+            }
+            if (_editId == null ? _current.Create != null : _current.Update != null)
+            {
+                b.OpenElement(26, "button");
+                b.AddAttribute(27, "class", "btn btn-primary");
+                b.AddAttribute(28, "disabled", _saving || _uploading);
+                b.AddAttribute(29, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, SaveAsync));
+                b.AddContent(30, _saving ? "Saving…" : "Save");
+                b.CloseElement();
+            }
+            b.CloseElement();
+        }
+
+        /// <summary>
         /// Actions run on the stored record by id. Unsaved edits in the sheet are not sent and are
         /// dropped when it closes.
         /// </summary>

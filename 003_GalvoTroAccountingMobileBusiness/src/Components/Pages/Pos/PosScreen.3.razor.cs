@@ -8,7 +8,6 @@ using System.Globalization;
 using GalvoTro.Accounting.Mobile.BusinessApp.Components.Layout;
 using GalvoTro.Accounting.Mobile.BusinessApp.Models;
 using GalvoTro.Accounting.Mobile.BusinessApp.Services;
-using GalvoTro.Accounting.Model.DTOs.Admin;
 using GalvoTro.Accounting.Model.DTOs.Pos;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;

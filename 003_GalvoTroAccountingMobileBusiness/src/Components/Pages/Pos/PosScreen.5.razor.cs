@@ -2,7 +2,6 @@ using System.Text.RegularExpressions;
 using GalvoTro.Accounting.Mobile.BusinessApp.Models;
 using GalvoTro.Accounting.Mobile.BusinessApp.Services;
 using GalvoTro.Accounting.Model.DTOs.Pos;
-using GalvoTro.Accounting.Model.Enums;
 using GalvoTro.Accounting.Model.Pos;
 
 namespace GalvoTro.Accounting.Mobile.BusinessApp.Components.Pages.Pos;

@@ -570,8 +570,8 @@ public partial class PosScreen : ComponentBase, IAsyncDisposable
         {
             // When there is no sale option, PickProduct may open the options overlay, and it
             // clears the armed quantity itself.
-            if (exact.Value.Sale is null) PickProduct(exact.Value.Product, pendingQty ?? _pendingQty ?? 1m);
-            else { AddProduct(exact.Value.Product, pendingQty ?? _pendingQty ?? 1m, exact.Value.Sale); _pendingQty = null; ClearInput(); }
+            if (exact.Value.Option is null) PickProduct(exact.Value.Product, pendingQty ?? _pendingQty ?? 1m);
+            else { AddProduct(exact.Value.Product, pendingQty ?? _pendingQty ?? 1m, exact.Value.Option); _pendingQty = null; ClearInput(); }
             return;
         }
 
@@ -606,12 +606,12 @@ public partial class PosScreen : ComponentBase, IAsyncDisposable
             var sale = PosScan.Exact(found, text);
             // A server exact match wins; failing that, a single result is taken as the item, and
             // two or more results count as not found, so the cashier never gets a guessed pick.
-            var inBack = sale is not null ? sale : found.Count == 1 ? (found[0], null) : (ValueTuple<PosProductDto, PosSaleOption?>?)null;
+            var inBack = sale is not null ? sale : found.Count == 1 ? (found[0], null) : ((PosProductDto Product, PosSaleOption? Option)?)null;
 
             if (inBack is { } exactMatchServer)
             {
-                if (exactMatchServer.Sale is null) PickProduct(exactMatchServer.Product, amount);
-                else AddProduct(exactMatchServer.Product, amount, exactMatchServer.Sale);
+                if (exactMatchServer.Option is null) PickProduct(exactMatchServer.Product, amount);
+                else AddProduct(exactMatchServer.Product, amount, exactMatchServer.Option);
             }
             else
             {
