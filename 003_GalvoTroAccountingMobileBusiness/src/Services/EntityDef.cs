@@ -61,7 +61,7 @@ public sealed class EntityDef
     public Func<int, Task<ApiResult<JsonElement>>>? Delete { get; init; }
 
     /// <summary>Child collections shown both on create and on the detail screen.</summary>
-    public List<SubDef> Sections { get; init; } = new();
+    public List<SubDef> Sections { get; set; } = new();
 
     /// <summary>Custom buttons on the detail screen.</summary>
     public List<EntityAction> Actions { get; init; } = new();

@@ -13,6 +13,9 @@ public sealed partial class EntityRegistry
     /// </summary>
     public EntityDef? Find(string key) => _defs.TryGetValue(key, out var d) ? d : null;
 
+    /// <summary>The refusal of an entity this app only reads.</summary>
+    static ApiResult<JsonElement> Ro(string message) => ApiResult<JsonElement>.Fail(message);
+
     /// <summary>
     /// Copies no payload, so the untyped result keeps only the success flag, message and errors.
     /// </summary>

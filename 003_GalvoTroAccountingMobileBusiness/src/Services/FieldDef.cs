@@ -32,4 +32,20 @@ public sealed record FieldDef(
     bool LockOnEdit = false,
     object? Default = null,
     string? DisplayProp = null,
-    string? Placeholder = null);
+    string? Placeholder = null)
+{
+    /// <summary>
+    /// The same field under the parameter names the other registry parts write: group or section
+    /// for <see cref="Section"/>, isCode or lockOnEdit for <see cref="LockOnEdit"/>, value for
+    /// <see cref="Default"/>, pick or display for <see cref="DisplayProp"/>. Positional calls
+    /// keep the primary constructor.
+    /// </summary>
+    [System.Runtime.CompilerServices.OverloadResolutionPriority(-1)]
+    public FieldDef(string name, string label, FieldType type = FieldType.Text, bool required = false,
+        string[]? options = null, LookupKind? lookup = null, string? group = null, string? section = null,
+        string? hint = null, bool isCode = false, bool lockOnEdit = false, object? value = null,
+        string? pick = null, string? display = null, string? placeholder = null)
+        : this(name, label, type, required, options, lookup, section ?? group, hint, isCode || lockOnEdit, value, display ?? pick, placeholder)
+    {
+    }
+}

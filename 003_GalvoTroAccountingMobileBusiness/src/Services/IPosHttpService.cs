@@ -24,7 +24,7 @@ public interface IPosHttpService
     /// <summary>
     /// Unlike the other paged lists, page and pageSize have no defaults and must always be passed.
     /// </summary>
-    Task<PagedResult<PosProductDto>> GetCatalogPageAsync(int page, int pageSize, CancellationToken ct = default);
+    Task<PagedResult<PosProductDto>> GetCatalogPageAsync(int page, int pageSize = 500, CancellationToken ct = default);
     Task<ApiResult<PosCustomerDto>> GetWalkInAsync(CancellationToken ct = default);
     Task<ApiResult<List<PosCustomerDto>>> LookupCustomersAsync(string query, CancellationToken ct = default);
     Task<ApiResult<List<PosLookupItem>>> GetTaxOptionsAsync(CancellationToken ct = default);
@@ -34,7 +34,7 @@ public interface IPosHttpService
     /// <summary>
     /// categoryId may be null, and take defaults to 40 tiles.
     /// </summary>
-    Task<ApiResult<PosTilesResponse>> GetTilesAsync(int? categoryId, int take = 40, CancellationToken ct = default);
+    Task<ApiResult<PosTilesResponse>> GetTilesAsync(int? categoryId = null, int take = 40, CancellationToken ct = default);
     /// <summary>
     /// One call both sets and clears a favourite, depending on the flag.
     /// </summary>
