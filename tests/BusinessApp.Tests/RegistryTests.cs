@@ -76,6 +76,12 @@ public class RegistryTests
         var draft = await invoice.FromOrder!(9);
         Assert.Equal(3, draft.Data.GetProperty("customerId").GetInt32());
 
+        // An edit sends back the loaded record: its date-time date stays the same day.
+        Api.On("PUT /api/sales/invoices/12", 200, Api.Ok(new { id = 12 }));
+        var saved = await invoice.Update(12, new JsonObject { ["documentDate"] = "2025-04-01T00:00:00", ["customerId"] = 3, ["documentNo"] = "INV-0012" });
+        Assert.True(saved.Success);
+        Assert.Contains("\"documentDate\":\"2025-04-01\"", Api.Calls.Last().Body);
+
         string[] Offered(DocDef d, object doc) => d.Actions.Where(a => a.Visible(El(doc))).Select(a => a.Label).ToArray();
         Assert.Equal(["Post to accounting", "Cancel"], Offered(invoice, new { postingStatus = "Draft" }));
         Assert.Equal(["Receive payment", "Cancel"], Offered(invoice, new { postingStatus = "Posted", balanceAmount = 10 }));

@@ -16,13 +16,29 @@ namespace GalvoTro.Accounting.Mobile.BusinessApp.Services;
 public static class J
 {
     /// <summary>
-    /// camelCase out, any case in, numbers also read from strings and enums as names, as the
-    /// server and the forms write them.
+    /// camelCase out, any case in, numbers also read from strings, enums as names and dates
+    /// from date-times, as the server and the forms write them.
     /// </summary>
     static readonly JsonSerializerOptions Options = new(JsonSerializerDefaults.Web)
     {
-        Converters = { new JsonStringEnumConverter() },
+        Converters = { new JsonStringEnumConverter(), new DayConverter() },
     };
+
+    /// <summary>
+    /// A date field edited from a loaded record still holds the server's date-time
+    /// ("2025-04-01T00:00:00"); its calendar date is the value.
+    /// </summary>
+    sealed class DayConverter : JsonConverter<DateOnly>
+    {
+        public override DateOnly Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options) =>
+            reader.GetString() is { Length: >= 10 } s
+            && DateOnly.TryParseExact(s[..10], "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateOnly d)
+                ? d
+                : throw new JsonException("Not a date.");
+
+        public override void Write(Utf8JsonWriter writer, DateOnly value, JsonSerializerOptions options) =>
+            writer.WriteStringValue(value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
+    }
 
     /// <summary>
     /// Finds a property by its exact name, then ignoring case. False when the element is no
