@@ -1,4 +1,3 @@
-using GalvoTro.Accounting.Model.DTOs.Delivery;
 
 namespace GalvoTro.Accounting.Mobile.BusinessApp.Services
 {
@@ -10,6 +9,9 @@ namespace GalvoTro.Accounting.Mobile.BusinessApp.Services
         Order,
         Invoice,
         CreditNote,
-        DebitNote
+        DebitNote,
+        Quotation,
+        DeliveryNote,
+        ReceivingNote
     }
 }

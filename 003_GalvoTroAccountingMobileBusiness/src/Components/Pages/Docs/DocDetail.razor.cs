@@ -404,7 +404,7 @@ public class DocDetail : ComponentBase
         // dialog destructive.
         if (a.ConfirmText is not null
             && !await Dialogs.ConfirmAsync(a.Label, a.ConfirmText, a.Label,
-                destructive: a.Style == "danger"))
+                danger: a.Style == "danger"))
             return;
 
         // Buttons bind disabled to this flag. Blazor renders at the first await of the handler, so
@@ -522,7 +522,7 @@ public class DocDetail : ComponentBase
         await _share.OpenAsync(
             () => pdf(Id),
             fileName: $"{_def.Title.Replace(' ', '_')}_{number}.pdf",
-            subject: $"{_def.Title} {number}",
+            title: $"{_def.Title} {number}",
             message,
             party: J.Int(d, _def.PartyField) is { } pid and > 0 ? () => ContactAsync(_def.IsSales, pid) : null);
     }
@@ -564,7 +564,7 @@ public class DocDetail : ComponentBase
         if (_def is null) return;
         // Deletion always asks first, with a destructive dialog.
         if (!await Dialogs.ConfirmAsync($"Delete {_def.Title}?",
-                "This can't be undone.", "Delete", destructive: true))
+                "This can't be undone.", "Delete", danger: true))
             return;
 
         _busy = true;
