@@ -33,7 +33,7 @@ public static class BrowserHost
         var settings = new ConfigurationBuilder().AddEnvironmentVariables().AddCommandLine(args).Build();
         string name = Assembly.GetEntryAssembly()?.GetName().Name ?? "MauiHost";
         string data = settings["HOST_DATA"]
-            ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), name);
+            ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), name);
         CoreWebView2.Chromium = settings["HOST_CHROMIUM"] ?? CoreWebView2.Chromium;
         HostEssentials.Install(data, settings["HOST_PLATFORM"] ?? "WinUI", m => Console.WriteLine($"host: {m}"));
 
