@@ -27,6 +27,9 @@ public sealed class ApiResult<T> : IApiEnvelope
     /// </summary>
     public static ApiResult<T> Fail(string message, List<string>? errors = null) =>
         new() { Success = false, Message = message, Errors = errors ?? [] };
+
+    /// <summary>The text to show for this failure; see <see cref="Services.J.Error{T}"/>.</summary>
+    public string Error(string fallback) => Services.J.Error(this, fallback);
 }
 
 /// <summary>Paginated list payload — mirrors Web.UI's PagedResult&lt;T&gt;.</summary>

@@ -9,7 +9,7 @@ public interface ICompanySetupHttpService
     /// <summary>
     /// Pass null for financialYearId when no specific financial year applies.
     /// </summary>
-    Task<ApiResult<CompanySetupStatus>> GetStatusAsync(int? financialYearId, CancellationToken ct = default);
+    Task<ApiResult<CompanySetupStatus>> GetStatusAsync(int? financialYearId = null, CancellationToken ct = default);
     Task<ApiResult<ImportResult>> ImportAsync(string entity, ImportRequest request, CancellationToken ct = default);
     Task<ApiResult<PackageResult>> ImportPackageAsync(PackageRequest request, CancellationToken ct = default);
     /// <summary>

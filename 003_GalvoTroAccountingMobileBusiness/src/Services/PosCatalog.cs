@@ -271,7 +271,7 @@ public sealed class PosCatalog
         => _exact.TryGetValue(code.Trim(), out var p) ? p : null;
 
     /// <summary>An exact hit whether it is the product's own code or a case's.</summary>
-    public (PosProductDto Product, PosSaleOption? Option)? Match(string code)
+    public (PosProductDto Product, PosSaleOption? Sale)? Match(string code)
     {
         var key = code.Trim();
 

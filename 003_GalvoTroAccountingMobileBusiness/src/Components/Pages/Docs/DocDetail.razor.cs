@@ -564,7 +564,7 @@ public class DocDetail : ComponentBase
         if (_def is null) return;
         // Deletion always asks first, with a destructive dialog.
         if (!await Dialogs.ConfirmAsync($"Delete {_def.Title}?",
-                "This can't be undone.", "Delete", destructive: true))
+                "This can't be undone.", "Delete", danger: true))
             return;
 
         _busy = true;
