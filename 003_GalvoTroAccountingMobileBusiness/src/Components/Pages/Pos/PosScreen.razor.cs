@@ -570,8 +570,8 @@ public partial class PosScreen : ComponentBase, IAsyncDisposable
         {
             // When there is no sale option, PickProduct may open the options overlay, and it
             // clears the armed quantity itself.
-            if (exact.Value.Option is null) PickProduct(exact.Value.Product, pendingQty ?? _pendingQty ?? 1m);
-            else { AddProduct(exact.Value.Product, pendingQty ?? _pendingQty ?? 1m, exact.Value.Option); _pendingQty = null; ClearInput(); }
+            if (exact.Value.Sale is null) PickProduct(exact.Value.Product, pendingQty ?? _pendingQty ?? 1m);
+            else { AddProduct(exact.Value.Product, pendingQty ?? _pendingQty ?? 1m, exact.Value.Sale); _pendingQty = null; ClearInput(); }
             return;
         }
 
