@@ -1,0 +1,49 @@
+using GalvoTro.Accounting.Mobile.BusinessApp.Components.Pages.Docs;
+using Bunit;
+
+namespace BusinessApp.Tests.Components;
+
+public class DocFormPageTests : PageTest
+{
+    [Fact]
+    public async Task Sales_invoice_form_adds_a_picked_product_line_and_totals_it()
+    {
+        await SignInAsync();
+        Api.On("GET /api/Customer", 200, Api.Paged([new { id = 40, customerCode = "C1", legalName = "Asha Traders" }]));
+        Api.On("GET /api/CommercialMasters/warehouses", 200, Api.Paged([new { id = 2, warehouseName = "Main store", warehouseCode = "W1" }]));
+        Api.On("GET /api/CommercialMasters/products", 200, Api.Paged([new { id = 3, productName = "Bolt", productCode = "B1" }]));
+        Api.On("GET /api/CommercialMasters/products/3", 200, Api.Ok(new { id = 3, productName = "Bolt", productCode = "B1" }));
+
+        var cut = Render<DocForm>(p => p.Add(x => x.Key, "sales-invoice"));
+        Pick(cut, 0, "Asha Traders");
+        Pick(cut, 1, "Main store");
+        cut.FindAll("button").Single(b => b.TextContent.Contains("Next: Items")).Click();
+        cut.WaitForAssertion(() => Assert.Contains("+ Add item", cut.Markup), Wait);
+        cut.FindAll("button").First(b => b.TextContent.Contains("+ Add item")).Click();
+        Pick(cut, -1, "Bolt");
+        cut.WaitForAssertion(() => Assert.Contains(Api.Calls, c => c.Path == "/api/CommercialMasters/products/3"), Wait);
+        var fields = cut.FindAll(".sheet .grid-2 input");
+        fields[0].Change("2");
+        cut.FindAll(".sheet .grid-2 input")[1].Change("50");
+        cut.FindAll(".sheet .grid-2 input")[3].Change("18");
+        cut.FindAll(".sheet button").Single(b => b.TextContent.Contains("Add to document")).Click();
+        cut.WaitForAssertion(() => Assert.Empty(cut.FindAll(".sheet")), Wait);
+        cut.FindAll("button").Single(b => b.TextContent.Contains("Next: Review")).Click();
+
+        string Total(string label) => cut.FindAll(".doc-total").Single(t => t.TextContent.Contains(label)).TextContent;
+        Assert.Contains("100.00", Total("Taxable value"));
+        Assert.Contains("9.00", Total("CGST"));
+        Assert.Contains("118.00", Total("Grand total"));
+        cut.FindAll("button").Single(b => b.TextContent.Trim() == "Save").Click();
+        cut.WaitForAssertion(() => Assert.Contains(Api.Calls, c => c.Method == "POST" && c.Path == "/api/sales/invoices"
+            && c.Body.Contains("\"grandTotal\":118") && c.Body.Contains("\"customerId\":40")), Wait);
+    }
+
+    /// <summary>Opens the n-th lookup (from the end when negative) and picks the row naming the text.</summary>
+    static void Pick(IRenderedComponent<DocForm> cut, int n, string text)
+    {
+        var all = cut.WaitForElements(".lookup", Wait);
+        all[n < 0 ? all.Count + n : n].Click();
+        cut.WaitForAssertion(() => cut.FindAll(".sheet .list-item").First(i => i.TextContent.Contains(text)).Click(), Wait);
+    }
+}
