@@ -330,6 +330,116 @@ app.MapPost("test/billing/{state:regex(^(paid|unpaid)$)}", (string state) =>
     return Ok(new { paid });
 });
 
+// Cash and bank accounts in one list, as the server derives it from both masters (fund transfers
+// pick from it), with any added directly.
+app.MapGet("api/banking/cash-bank-accounts", (HttpRequest req) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    JsonObject Row(JsonObject a, string name, string type, string link) => new()
+    {
+        ["id"] = a["id"]?.DeepClone(), ["accountName"] = a[name]?.DeepClone(), ["accountType"] = type,
+        [link] = a["id"]?.DeepClone(), ["isActive"] = a["isActive"]?.DeepClone(),
+    };
+    lock (gate)
+        return Listing(Docs($"{who.Company}:api/banking/bank-accounts").Select(a => Row(a, "bankName", "BANK", "bankAccountId"))
+            .Concat(Docs($"{who.Company}:api/banking/cash-accounts").Select(a => Row(a, "cashAccountName", "CASH", "cashAccountId")))
+            .Concat(Docs($"{who.Company}:api/banking/cash-bank-accounts")).ToList(), req.Query, true);
+});
+
+// Global search: the stored masters and documents whose fields hold the text, a few of each kind.
+app.MapGet("api/search", (HttpRequest req) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    var term = $"{req.Query["q"]}".Trim();
+    var per = int.TryParse(req.Query["perType"], out var n) ? n : 8;
+    (string Type, string Path, string Route)[] kinds =
+    [
+        ("customer", "api/customer", "/m/customer"), ("vendor", "api/vendor", "/m/vendor"),
+        ("product", "api/commercialmasters/products", "/m/product"),
+        ("sales-invoice", "api/sales/invoices", "/doc/sales-invoice"), ("sales-order", "api/sales/orders", "/doc/sales-order"),
+        ("purchase-invoice", "api/purchase/invoices", "/doc/purchase-invoice"),
+        ("purchase-order", "api/purchase/orders", "/doc/purchase-order"), ("payment", "api/payments", "/payments"),
+    ];
+    string? Text(JsonObject d, params string[] names) =>
+        names.Select(x => d[x] is JsonValue v ? v.ToString() : null).FirstOrDefault(x => !string.IsNullOrEmpty(x));
+    lock (gate)
+        return Ok(new
+        {
+            query = term,
+            hits = term == "" ? [] : kinds.SelectMany(k => Docs($"{who.Company}:{k.Path}")
+                .Where(d => d.Any(kv => kv.Value is JsonValue v && v.ToString().Contains(term, StringComparison.OrdinalIgnoreCase)))
+                .Take(per).Select(d => new
+                {
+                    type = k.Type, id = (int)d["id"]!,
+                    title = Text(d, "tradeName", "legalName", "productName", "documentNo") ?? $"#{d["id"]}",
+                    subtitle = Text(d, "customerCode", "vendorCode", "productCode", "customerName", "vendorName", "partyName"),
+                    route = $"{k.Route}/{d["id"]}",
+                })).ToList(),
+        });
+});
+
+// Company-setup imports of masters: each row becomes (or, by code or name, updates) a record of
+// the master's list; DryRun previews without saving. Other kinds keep their rows as documents.
+app.MapPost("api/company-setup/{entity:regex(^(account-groups|ledgers|customers|vendors|items|opening-balances|sales-bills|purchase-bills)$)}", async (HttpRequest req, string entity) =>
+{
+    var body = await Body(req) as JsonObject ?? new JsonObject();
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    (string Path, string Name, string Code, Dictionary<string, string> Names) target = entity.ToLowerInvariant() switch
+    {
+        "customers" => ("api/customer", "legalName", "customerCode", new() { ["Code"] = "customerCode", ["PartyType"] = "customerType" }),
+        "vendors" => ("api/vendor", "legalName", "vendorCode", new() { ["Code"] = "vendorCode", ["PartyType"] = "vendorType" }),
+        "account-groups" => ("api/accounting/account-groups", "groupName", "groupCode", new() { ["Nature"] = "natureOfGroup", ["ParentGroup"] = "parentGroupName" }),
+        "ledgers" => ("api/accounting/ledgers", "accountName", "accountCode", new() { ["LedgerName"] = "accountName", ["LedgerCode"] = "accountCode", ["Group"] = "accountGroupName", ["IsBank"] = "isBankAccount", ["IsCash"] = "isCashAccount" }),
+        "items" => ("api/commercialmasters/products", "productName", "productCode", new() { ["Category"] = "categoryName", ["Uom"] = "uomName", ["Quantity"] = "openingStock", ["Rate"] = "openingRate" }),
+        var other => ($"api/company-setup/{other}", "", "", new()),
+    };
+    string[] numbers = ["CreditLimit", "CreditDays", "SortOrder", "ReorderLevel", "SalesPrice", "CostPrice", "Mrp", "Quantity", "Rate", "Debit", "Credit", "Amount"];
+    string[] flags = ["IsBank", "IsCash", "IsService", "StockTracked"];
+    var dry = Flag(body, "dryRun");
+    var skip = (string?)body["duplicateMode"] == "Skip";
+    var preview = new JsonArray();
+    int created = 0, updated = 0, skipped = 0, rows = 0;
+    lock (gate)
+    {
+        var docs = Docs($"{who.Company}:{target.Path}");
+        foreach (var row in body["rows"] as JsonArray ?? [])
+        {
+            rows++;
+            var rec = new JsonObject();
+            foreach (var (name, value) in row?["values"] as JsonObject ?? [])
+            {
+                var field = target.Names.GetValueOrDefault(name, char.ToLowerInvariant(name[0]) + name[1..]);
+                var text = value?.ToString();
+                rec[field] = text is null ? null
+                    : numbers.Contains(name) && decimal.TryParse(text, out var d) ? d
+                    : flags.Contains(name) ? text.Trim().ToLowerInvariant() is "yes" or "y" or "true" or "1"
+                    : text;
+            }
+            var key = target.Code == "" ? null : (string?)rec[target.Code] ?? (string?)rec[target.Name];
+            var found = key is null ? null : docs.FirstOrDefault(x => key.Equals((string?)x[target.Code], StringComparison.OrdinalIgnoreCase)
+                || key.Equals((string?)x[target.Name], StringComparison.OrdinalIgnoreCase));
+            var action = found is null ? "Create" : skip ? "Skip" : "Update";
+            preview.Add(new JsonObject { ["row"] = row?["rowNumber"]?.DeepClone(), ["action"] = action, ["key"] = key ?? "" });
+            if (action == "Skip") { skipped++; continue; }
+            if (found is null) created++; else updated++;
+            if (dry) continue;
+            if (found is null)
+            {
+                rec["id"] = ++lastId;
+                rec["isActive"] = true;
+                docs.Add(rec);
+            }
+            else
+                foreach (var (name, value) in rec) found[name] = value?.DeepClone();
+        }
+    }
+    return Ok(new
+    {
+        success = true, dryRun = dry, totalRows = rows, created, updated, skipped, preview,
+        summary = $"{created} new, {updated} updated, {skipped} skipped",
+    });
+});
+
 // ---- the generic store ----
 app.Map("{**path}", async (HttpRequest req, string? path) =>
 {
@@ -371,6 +481,7 @@ app.Map("{**path}", async (HttpRequest req, string? path) =>
                 case "POST":
                     var created = body as JsonObject ?? new JsonObject();
                     created["id"] = ++lastId;
+                    created["isActive"] ??= true; // the server's default for a new record
                     Docs(key).Add(created);
                     return boolReplies.Contains(list) ? Ok(true) : idReplies.Contains(list) ? Ok(lastId) : Ok(created, "Created.");
                 default: return Fail(405, "Not allowed here.");
