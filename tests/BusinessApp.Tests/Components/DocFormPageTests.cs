@@ -17,24 +17,23 @@ public class DocFormPageTests : PageTest
         var cut = Render<DocForm>(p => p.Add(x => x.Key, "sales-invoice"));
         Pick(cut, 0, "Asha Traders");
         Pick(cut, 1, "Main store");
-        cut.FindAll("button").Single(b => b.TextContent.Contains("Next: Items")).Click();
-        cut.WaitForAssertion(() => Assert.Contains("+ Add item", cut.Markup), Wait);
-        cut.FindAll("button").First(b => b.TextContent.Contains("+ Add item")).Click();
+        Click(cut, "Next: Items");
+        Click(cut, "+ Add item");
         Pick(cut, -1, "Bolt");
-        cut.WaitForAssertion(() => Assert.Contains(Api.Calls, c => c.Path == "/api/CommercialMasters/products/3"), Wait);
-        var fields = cut.FindAll(".sheet .grid-2 input");
-        fields[0].Change("2");
+        cut.WaitForAssertion(() => Assert.DoesNotContain("Fetching price", cut.Markup), Wait);
+        cut.WaitForElements(".sheet .grid-2 input", Wait)[0].Change("2");
         cut.FindAll(".sheet .grid-2 input")[1].Change("50");
         cut.FindAll(".sheet .grid-2 input")[3].Change("18");
-        cut.FindAll(".sheet button").Single(b => b.TextContent.Contains("Add to document")).Click();
+        Click(cut, "Add to document", ".sheet");
         cut.WaitForAssertion(() => Assert.Empty(cut.FindAll(".sheet")), Wait);
-        cut.FindAll("button").Single(b => b.TextContent.Contains("Next: Review")).Click();
+        Click(cut, "Next: Review");
 
         string Total(string label) => cut.FindAll(".doc-total").Single(t => t.TextContent.Contains(label)).TextContent;
+        cut.WaitForAssertion(() => Assert.Contains("118.00", Total("Grand total")), Wait);
         Assert.Contains("100.00", Total("Taxable value"));
         Assert.Contains("9.00", Total("CGST"));
         Assert.Contains("118.00", Total("Grand total"));
-        cut.FindAll("button").Single(b => b.TextContent.Trim() == "Save").Click();
+        Click(cut, "Save");
         cut.WaitForAssertion(() => Assert.Contains(Api.Calls, c => c.Method == "POST" && c.Path == "/api/sales/invoices"
             && c.Body.Contains("\"grandTotal\":118") && c.Body.Contains("\"customerId\":40")), Wait);
     }

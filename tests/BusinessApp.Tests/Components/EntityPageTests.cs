@@ -17,14 +17,14 @@ public class EntityPageTests : PageTest
 
         var list = Render<EntityList>(p => p.Add(x => x.Key, "customer"));
         list.WaitForAssertion(() => Assert.Contains("Asha Traders", list.Find(".list-item").TextContent), Wait);
-        list.Find(".fab").Click();
+        list.WaitForAssertion(() => list.Find(".fab").Click(), Wait);
         Assert.EndsWith("/m/customer/new", Nav.Uri);
 
         var form = Render<EntityForm>(p => p.Add(x => x.Key, "customer"));
         var inputs = form.WaitForElements("input.input", Wait);
         inputs[0].Change("C2");
         form.FindAll("input.input")[1].Change("Bala Stores");
-        form.FindAll("button").Single(b => b.TextContent.Contains("Save") || b.TextContent.Contains("Create")).Click();
+        Click(form, "Create");
         form.WaitForAssertion(() => Assert.EndsWith("/m/customer/41", Nav.Uri), Wait);
 
         var detail = Render<EntityDetail>(p => p.Add(x => x.Key, "customer").Add(x => x.Id, 41));

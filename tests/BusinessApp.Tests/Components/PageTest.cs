@@ -74,6 +74,10 @@ public abstract class PageTest : BunitContext
         s.AddSingleton<ReportCatalog>();
     }
 
+    /// <summary>Clicks the first button or link reading the text, once the page shows one.</summary>
+    protected static void Click<T>(IRenderedComponent<T> cut, string text, string scope = "") where T : IComponent
+        => cut.WaitForAssertion(() => cut.FindAll($"{scope} button, {scope} a").First(b => b.TextContent.Contains(text)).Click(), Wait);
+
     /// <summary>Signs in through the app's AuthService with a company-scoped administrator token.</summary>
     protected async Task SignInAsync()
     {

@@ -21,12 +21,12 @@ public class PaymentFormPageTests : PageTest
         Nav.NavigateTo("/payments/new?dir=Inward&party=40&amt=150");
         var cut = Render<PaymentForm>();
         cut.WaitForAssertion(() => Assert.Contains("Asha Traders", cut.Markup), Wait);
-        cut.FindAll("button").Single(b => b.TextContent.Contains("Next: Mode")).Click();
-        cut.FindAll("button").Single(b => b.TextContent.Contains("Next: Settle")).Click();
+        Click(cut, "Next: Mode");
+        Click(cut, "Next: Settle");
         cut.WaitForAssertion(() => Assert.Contains("INV-6", cut.Markup), Wait);
         Assert.DoesNotContain("INV-4", cut.Markup);
-        cut.FindAll("button").Single(b => b.TextContent.Contains("Auto-allocate")).Click();
-        cut.FindAll("button").Single(b => b.TextContent.Contains("Save payment")).Click();
+        Click(cut, "Auto-allocate");
+        Click(cut, "Save payment");
 
         cut.WaitForAssertion(() => Assert.EndsWith("/payments/77", Nav.Uri), Wait);
         var body = Api.Calls.Single(c => c.Method == "POST" && c.Path == "/api/payments").Body;

@@ -16,10 +16,11 @@ public class PosPageTests : PageTest
         Api.On("POST /api/Pos/bills", 200, Api.Ok(new { id = 100, billNo = "C1-0001", isWalkIn = true, grandTotal = 118m }));
 
         var cut = Render<PosScreen>();
-        cut.WaitForAssertion(() => Assert.Contains("Walk-in customer", cut.Markup), Wait);
+        // Billing is ready once the new bill has asked the page script to focus the scan box.
+        cut.WaitForAssertion(() => Assert.Contains(JSInterop.Invocations, i => i.Identifier == "dpPos.focus" && Equals(i.Arguments[0], "pos-scan")), Wait);
         await cut.InvokeAsync(() => cut.Instance.OnKey("Enter", false, false, false, "2*B1"));
-        cut.WaitForAssertion(() => Assert.Contains("Bolt", cut.Markup), Wait);
-        Assert.Contains("118.00", cut.Markup);
+        cut.WaitForAssertion(() => Assert.Contains("118.00", cut.Find(".pos-total").TextContent), Wait);
+        Assert.Contains("Bolt", cut.Find(".pos-cart").TextContent);
 
         await cut.InvokeAsync(() => cut.Instance.OnKey("F10", false, false, false, ""));
         await cut.InvokeAsync(() => cut.Instance.OnKey("F10", false, false, false, ""));
