@@ -33,6 +33,8 @@ public class DocFormPageTests : PageTest
         Assert.Contains("100.00", Total("Taxable value"));
         Assert.Contains("9.00", Total("CGST"));
         Assert.Contains("118.00", Total("Grand total"));
+        // The credit banner checks the customer's limit against the document total.
+        cut.WaitForAssertion(() => Assert.Contains(Api.Calls, c => c.Path == "/api/Credit/check" && c.Query.Contains("customerId=40&amount=118")), Wait);
         Click(cut, "Save");
         cut.WaitForAssertion(() => Assert.Contains(Api.Calls, c => c.Method == "POST" && c.Path == "/api/sales/invoices"
             && c.Body.Contains("\"grandTotal\":118") && c.Body.Contains("\"customerId\":40")), Wait);
