@@ -1,15 +1,13 @@
+using GalvoTro.Accounting.Mobile.BusinessApp;
 using GalvoTro.Accounting.Mobile.BusinessApp.Services;
-using GalvoTro.Accounting.Trade.UI;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Logging;
-using Microsoft.Extensions.Logging.Abstractions;
 using Bunit;
 
 namespace BusinessApp.Tests.Components;
 
 /// <summary>
-/// A page rendered with the app's services joined as MauiProgram joins them, talking to the fake
+/// A page rendered with the app's own services (MauiProgram's container), talking to the fake
 /// servers of <see cref="Api"/> on 127.0.0.1, signed in as an administrator of company 7.
 /// </summary>
 public abstract class PageTest : BunitContext
@@ -22,56 +20,7 @@ public abstract class PageTest : BunitContext
     {
         Device.Reset();
         JSInterop.Mode = JSRuntimeMode.Loose;
-        var s = Services;
-        s.AddSingleton<ILoggerFactory>(NullLoggerFactory.Instance);
-        s.AddSingleton(typeof(ILogger<>), typeof(Logger<>));
-        s.AddSingleton<SessionStore>();
-        s.AddSingleton(sp => new AuthService(sp.GetRequiredService<SessionStore>(), new HttpClient()));
-        s.AddSingleton<AccessService>();
-        s.AddSingleton<IApiClient>(sp => new ApiClient(new HttpClient(), sp.GetRequiredService<AuthService>(),
-            sp.GetRequiredService<ILogger<ApiClient>>()));
-        s.AddSingleton<ICustomerHttpService, CustomerHttpService>();
-        s.AddSingleton<IVendorHttpService, VendorHttpService>();
-        s.AddSingleton<IAccountingMastersHttpService, AccountingMastersHttpService>();
-        s.AddSingleton<ICommercialHttpService, CommercialHttpService>();
-        s.AddSingleton<ITaxHttpService, TaxHttpService>();
-        s.AddSingleton<IOrganizationHttpService, OrganizationHttpService>();
-        s.AddSingleton<ISetupWizardHttpService, SetupWizardHttpService>();
-        s.AddSingleton<ISalesHttpService, SalesHttpService>();
-        s.AddSingleton<IQuotationHttpService, QuotationHttpService>();
-        s.AddSingleton<IPurchaseHttpService, PurchaseHttpService>();
-        s.AddSingleton<IPaymentHttpService, PaymentHttpService>();
-        s.AddSingleton<IBankingHttpService, BankingHttpService>();
-        s.AddSingleton<IReportsHttpService, ReportsHttpService>();
-        s.AddSingleton<IIntelligenceHttpService, IntelligenceHttpService>();
-        s.AddSingleton<IBiDataHttpService, BiDataHttpService>();
-        s.AddSingleton<IDashboardChartsHttpService, DashboardChartsHttpService>();
-        s.AddSingleton<IVoucherHttpService, VoucherHttpService>();
-        s.AddSingleton<IProductHttpService, ProductHttpService>();
-        s.AddSingleton<IProductAttributeHttpService, ProductAttributeHttpService>();
-        s.AddSingleton<IProductMediaHttpService, ProductMediaHttpService>();
-        s.AddSingleton<IBrandHttpService, BrandHttpService>();
-        s.AddSingleton<IStoreCollectionHttpService, StoreCollectionHttpService>();
-        s.AddSingleton<IInventoryHttpService, InventoryHttpService>();
-        s.AddSingleton<IExtraMastersService, ExtraMastersService>();
-        s.AddSingleton<ICompanySetupHttpService, CompanySetupHttpService>();
-        s.AddSingleton<IPosHttpService, PosHttpService>();
-        s.AddSingleton<IUpiHttpService, UpiHttpService>();
-        s.AddSingleton<ITradeApi, TradeApi>();
-        s.AddSingleton<PosSettings>();
-        s.AddSingleton<PosCatalog>();
-        s.AddSingleton<PosOfflineQueue>();
-        s.AddSingleton<ReceiptPrintService>();
-        s.AddSingleton<ToastService>();
-        s.AddSingleton<UpdateService>();
-        s.AddSingleton<DialogService>();
-        s.AddSingleton<ShareService>();
-        s.AddSingleton<IDocumentOutput, DocumentOutput>();
-        s.AddSingleton<ShortcutService>();
-        s.AddSingleton<LookupService>();
-        s.AddSingleton<EntityRegistry>();
-        s.AddSingleton<DocRegistry>();
-        s.AddSingleton<ReportCatalog>();
+        Services.AddFallbackServiceProvider(MauiProgram.CreateMauiApp().Services);
     }
 
     /// <summary>Clicks the first button or link reading the text, once the page shows one.</summary>
