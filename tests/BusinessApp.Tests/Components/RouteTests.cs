@@ -1,6 +1,7 @@
 using System.Reflection;
 using System.Text.RegularExpressions;
-using GalvoTro.Accounting.Mobile.BusinessApp.Components.Pages;
+using GalvoTro.Accounting.Mobile.BusinessApp;
+using GalvoTro.Accounting.Mobile.BusinessApp.Components;
 using GalvoTro.Accounting.Trade.UI;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Routing;
@@ -8,7 +9,7 @@ using Bunit;
 
 namespace BusinessApp.Tests.Components;
 
-public class RouteTests : BunitContext
+public class RouteTests : PageTest
 {
     /// <summary>
     /// The router builds its table over this app and the Trade UI (as Routes passes them) without
@@ -17,7 +18,11 @@ public class RouteTests : BunitContext
     [Fact]
     public void Every_route_of_both_assemblies_is_unique_and_reaches_its_page()
     {
-        Assembly app = typeof(Login).Assembly, trade = typeof(ITradeApi).Assembly;
+        // The app's root builds its router over both assemblies and lands on a page.
+        var root = Render<Routes>();
+        Assert.NotNull(root.FindComponent<RouteView>().Instance.RouteData.PageType);
+
+        Assembly app = typeof(MauiProgram).Assembly, trade = typeof(ITradeApi).Assembly;
         var cut = Render<Router>(p => p
             .Add(r => r.AppAssembly, app)
             .Add(r => r.AdditionalAssemblies, new[] { trade })
