@@ -185,7 +185,7 @@ public class ProductManagement : ComponentBase
         _busy = true;
         var r = await Inventory.RefreshStockValuationAsync();
         _busy = false;
-        if (!r.Success) { Toasts.Error(J.Error(r, "Could not refresh.")); return; }
+        if (!r.Success) { Toasts.Error(r.Error("Could not refresh.")); return; }
         Toasts.Success("Stock valuation refreshed");
     }
 }

@@ -163,7 +163,7 @@ public class EntityForm : ComponentBase
         if (IsEdit)
         {
             var res = await _def.Get(Id!.Value);
-            if (!res.Success) { _error = J.Error(res, "Could not load this record."); _loading = false; return; }
+            if (!res.Success) { _error = res.Error("Could not load this record."); _loading = false; return; }
             _record = res.Data;
             // The record is parsed again into a separate JsonObject, so edits never touch _record.
             // A body that is not an object gives an empty model.
@@ -220,7 +220,7 @@ public class EntityForm : ComponentBase
                 ? await _def.Update!(Id!.Value, _model)
                 : await _def.Create!(_model);
 
-            if (!res.Success) { _saveError = J.Error(res, "Could not save."); return; }
+            if (!res.Success) { _saveError = res.Error("Could not save."); return; }
 
             Toasts.Success(IsEdit ? $"{_def.Title} updated" : $"{_def.Title} created");
             // A new record takes its id from the response's "id". An edit keeps the route Id.

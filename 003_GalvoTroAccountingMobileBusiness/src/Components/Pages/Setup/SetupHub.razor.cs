@@ -343,7 +343,7 @@ public class SetupHub : ComponentBase
         // A missing company id becomes 0 and is sent as-is to the status request.
         int companyId = Auth.CompanyId.GetValueOrDefault();
         Task<ApiResult<CompanySetupStatusResponse>> statusTask = Org.GetCompanySetupStatusAsync(companyId);
-        Task<ApiResult<CompanySetupStatus>> countsTask = Setup.GetStatusAsync(null);
+        Task<ApiResult<CompanySetupStatus>> countsTask = Setup.GetStatusAsync();
         // Both requests run at once. Reading .Result afterwards cannot block because WhenAll has
         // already completed both tasks.
         await Task.WhenAll(statusTask, countsTask);
