@@ -440,6 +440,84 @@ app.MapPost("api/company-setup/{entity:regex(^(account-groups|ledgers|customers|
     });
 });
 
+// A product's variants: those saved (on product-variants) with its productId.
+app.MapGet("api/commercialmasters/products/{pid:int}/variants", (HttpRequest req, int pid) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+        return Ok(Docs($"{who.Company}:api/commercialmasters/product-variants").Where(d => (int?)d["productId"] == pid).ToList());
+});
+
+// Tax codes: the GST codes a company's default tax masters hold, saved on the first read, then
+// listed from the store like any other master.
+app.MapGet("api/taxmasters/tax-codes", (HttpRequest req) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        var codes = Docs($"{who.Company}:api/taxmasters/tax-codes");
+        if (codes.Count == 0)
+            foreach (var rate in new[] { 0, 5, 12, 18, 28 })
+                codes.Add(new JsonObject
+                {
+                    ["id"] = ++lastId, ["taxCode"] = $"GST{rate}", ["taxName"] = $"GST {rate}%", ["taxTypeName"] = "GST",
+                    ["isReverseCharge"] = false, ["isActive"] = true,
+                });
+        return Listing(codes, req.Query, true);
+    }
+});
+
+// Attribute values of a product or variant: a PUT sets one attribute's value (one row per
+// attribute, the row's id being the attribute's, so the generic DELETE by attribute id finds it).
+app.MapPut("api/{owner:regex(^(products|product-variants)$)}/{oid:int}/attribute-values", async (HttpRequest req, string owner, int oid) =>
+{
+    var rec = await Body(req) as JsonObject ?? new JsonObject();
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        var values = Docs($"{who.Company}:api/{owner}/{oid}/attribute-values");
+        var attr = Docs($"{who.Company}:api/product-attributes").FirstOrDefault(a => (int?)a["id"] == (int?)rec["attributeId"]);
+        rec["id"] = rec["attributeId"]?.DeepClone();
+        rec["attributeName"] ??= attr?["attributeName"]?.DeepClone();
+        rec["attributeCode"] ??= attr?["attributeCode"]?.DeepClone();
+        values.RemoveAll(v => (int?)v["id"] == (int?)rec["id"]);
+        values.Add(rec);
+        return Ok(rec, "Saved.");
+    }
+});
+
+// A product's one online-store detail row: read (none yet is no error) and upsert.
+app.MapMethods("api/products/{pid:int}/store-detail", ["GET", "PUT"], async (HttpRequest req, int pid) =>
+{
+    var body = await Body(req) as JsonObject;
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        var key = $"{who.Company}:api/products/{pid}/store-detail";
+        if (req.Method == "PUT" && body is not null)
+        {
+            body["productId"] = pid;
+            body["id"] = (singles.GetValueOrDefault(key) as JsonObject)?["id"]?.DeepClone() ?? ++lastId;
+            singles[key] = body;
+        }
+        return Ok(singles.GetValueOrDefault(key));
+    }
+});
+
+// Product document types: the server's own short list, saved on the first read.
+app.MapGet("api/product-document-types", (HttpRequest req) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        var types = Docs($"{who.Company}:api/product-document-types");
+        if (types.Count == 0)
+            foreach (var (code, name) in new[] { ("DATASHEET", "Datasheet"), ("MANUAL", "User manual"), ("WARRANTY", "Warranty card"), ("CERT", "Certificate") })
+                types.Add(new JsonObject { ["id"] = ++lastId, ["code"] = code, ["name"] = name, ["isActive"] = true });
+        return Ok(types);
+    }
+});
+
 // ---- the generic store ----
 app.Map("{**path}", async (HttpRequest req, string? path) =>
 {
