@@ -13,6 +13,11 @@
 // - api/navigation/me answers the "Navigation" menu of appsettings.json.
 // - api/billing/entitlements/me answers unpaid: enforcementMode "Enforce", modules POS and
 //   DOCUMENT_IMPORT not Active.
+// - api/banking/bank-accounts/{id}/unreconciled-transactions lists that account's stored bank
+//   transactions not yet reconciled; POST api/banking/bank-transactions/{id}/reconcile marks one
+//   and records a reconciliation entry, .../unreconcile clears the mark.
+// - downloads/{name} serves the files of the downloads folder: latest.json is the update manifest
+//   (this build's version, so no update is offered).
 // - Test-only paths, which the app never calls: POST /test/billing/paid makes the entitlements
 //   paid (both modules Active), POST /test/billing/unpaid makes them unpaid again;
 //   GET /test/passwords/reset-token?user=NAME gives the last reset token made for that user.
@@ -328,6 +333,44 @@ app.MapPost("test/billing/{state:regex(^(paid|unpaid)$)}", (string state) =>
 {
     paid = state == "paid";
     return Ok(new { paid });
+});
+
+// ---- bank reconciliation: a bank account's unreconciled transactions; reconcile marks one and records the entry ----
+app.MapGet("api/banking/bank-accounts/{id:int}/unreconciled-transactions", (HttpRequest req, int id) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+        return Ok(Docs($"{who.Company}:api/banking/bank-transactions")
+            .Where(t => $"{t["bankAccountId"]}" == $"{id}" && !Flag(t, "isReconciled")).ToList());
+});
+
+app.MapPost("api/banking/bank-transactions/{id:int}/{act:regex(^(reconcile|unreconcile)$)}", async (HttpRequest req, int id, string act) =>
+{
+    var b = await Body(req) as JsonObject ?? new JsonObject();
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        if (Docs($"{who.Company}:api/banking/bank-transactions").FirstOrDefault(t => (int)t["id"]! == id) is not { } txn)
+            return Fail(404, "Not found.");
+        txn["isReconciled"] = act == "reconcile";
+        if (act == "unreconcile") return Ok(null, "Done.");
+        b["id"] = ++lastId;
+        b["bankAccountId"] = txn["bankAccountId"]?.DeepClone();
+        b["bankName"] = txn["bankName"]?.DeepClone();
+        b["bankTransactionId"] = id;
+        b["bookAmount"] = txn["amount"]?.DeepClone();
+        b["reconciliationStatus"] = "Reconciled";
+        b["isActive"] = true;
+        Docs($"{who.Company}:api/banking/reconciliation-entries").Add(b);
+        return Ok(b, "Reconciled.");
+    }
+});
+
+// ---- the update server: the files in downloads/ (latest.json is the manifest the app checks) ----
+app.MapGet("downloads/{name}", (string name) =>
+{
+    var file = Path.Combine(app.Environment.ContentRootPath, "downloads", Path.GetFileName(name));
+    return File.Exists(file) ? Results.File(file, name.EndsWith(".json") ? "application/json" : "application/octet-stream") : Results.NotFound();
 });
 
 // ---- the generic store ----
