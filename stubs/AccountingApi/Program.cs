@@ -16,6 +16,8 @@
 // - api/banking/bank-accounts/{id}/unreconciled-transactions lists that account's stored bank
 //   transactions not yet reconciled; POST api/banking/bank-transactions/{id}/reconcile marks one
 //   and records a reconciliation entry, .../unreconcile clears the mark.
+// - api/quick-order: parties from the customers (or vendors), products from the product master; an
+//   order placed there is filed as a sales (or purchase) order.
 // - downloads/{name} serves the files of the downloads folder: latest.json is the update manifest
 //   (this build's version, so no update is offered).
 // - Test-only paths, which the app never calls: POST /test/billing/paid makes the entitlements
@@ -365,6 +367,64 @@ app.MapPost("api/banking/bank-transactions/{id:int}/{act:regex(^(reconcile|unrec
         return Ok(b, "Reconciled.");
     }
 });
+
+// ---- quick order (the Trade UI's /quick-order): parties are the customers (or vendors), products the
+// product master with its latest price row; an order is filed as a sales (or purchase) order ----
+string QuickParties(string? purchase) => purchase is "true" or "True" ? "api/vendor" : "api/customer";
+JsonObject QuickParty(JsonObject c) => new()
+{
+    ["id"] = (int)c["id"]!, ["name"] = (string?)c["legalName"] ?? (string?)c["tradeName"] ?? "",
+    ["phone"] = c["phone"]?.DeepClone(), ["email"] = c["email"]?.DeepClone(),
+};
+
+app.MapGet("api/quick-order/{list:regex(^(parties|products)$)}", (HttpRequest req, string list) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    var term = $"{req.Query["search"]}".Trim();
+    bool Match(JsonObject o) => term == "" || o.Any(kv => kv.Value is JsonValue v && v.ToString().Contains(term, StringComparison.OrdinalIgnoreCase));
+    lock (gate)
+        return Ok(list == "parties"
+            ? Docs($"{who.Company}:{QuickParties(req.Query["purchase"])}").Where(Match).Select(QuickParty).ToList()
+            : Docs($"{who.Company}:api/commercialmasters/products").Where(Match).Select(p => new JsonObject
+            {
+                ["id"] = (int)p["id"]!, ["name"] = (string?)p["productName"] ?? "", ["code"] = p["productCode"]?.DeepClone(),
+                ["rate"] = Docs($"{who.Company}:api/products/{p["id"]}/prices").LastOrDefault()?["sellingPrice"]?.DeepClone(),
+                ["taxPercent"] = 0, ["stock"] = 0,
+            }).ToList());
+});
+
+app.MapPost("api/quick-order", (HttpRequest req) => QuickPost(req, null));
+app.MapPost("api/quick-order/parties", (HttpRequest req) => QuickPost(req, "parties"));
+async Task<IResult> QuickPost(HttpRequest req, string? what)
+{
+    var b = await Body(req) as JsonObject ?? new JsonObject();
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    var purchase = Flag(b, "purchase");
+    lock (gate)
+    {
+        if (what == "parties")
+        {
+            var party = new JsonObject { ["id"] = ++lastId, ["legalName"] = b["name"]?.DeepClone(), ["phone"] = b["phone"]?.DeepClone(), ["isActive"] = true };
+            Docs($"{who.Company}:{QuickParties(purchase ? "true" : null)}").Add(party);
+            return Ok(QuickParty(party), "Created.");
+        }
+        if (Docs($"{who.Company}:{QuickParties(purchase ? "true" : null)}").FirstOrDefault(c => (int)c["id"]! == (int?)b["partyId"]) is not { } c)
+            return Fail(400, "Choose the party first.");
+        var total = (b["lines"] as JsonArray ?? []).Sum(l => (decimal?)l?["quantity"] * (decimal?)l?["rate"] ?? 0);
+        var key = $"{who.Company}:api/{(purchase ? "purchase" : "sales")}/orders";
+        var order = new JsonObject
+        {
+            ["id"] = ++lastId, ["documentNo"] = $"{(purchase ? "PO" : "SO")}-{Docs(key).Count + 1:D4}", ["documentDate"] = DateTime.Today.ToString("yyyy-MM-dd"),
+            [purchase ? "vendorId" : "customerId"] = (int)c["id"]!, [purchase ? "vendorName" : "customerName"] = QuickParty(c)["name"]!.DeepClone(),
+            ["lines"] = b["lines"]?.DeepClone(), ["subTotal"] = total, ["totalTaxAmount"] = 0, ["grandTotal"] = total, ["companyId"] = who.Company,
+            ["documentStatus"] = "Draft", ["workflowStatus"] = "Draft", ["approvalStatus"] = "Pending", ["isActive"] = true,
+        };
+        foreach (var line in order["lines"] as JsonArray ?? [])
+            line!["productName"] = Docs($"{who.Company}:api/commercialmasters/products").FirstOrDefault(p => (int)p["id"]! == (int?)line["productId"])?["productName"]?.DeepClone();
+        Docs(key).Add(order);
+        return Ok(new JsonObject { ["id"] = lastId, ["documentNo"] = order["documentNo"]!.DeepClone(), ["grandTotal"] = total, ["tax"] = 0, ["party"] = QuickParty(c) }, "Order placed.");
+    }
+}
 
 // ---- the update server: the files in downloads/ (latest.json is the manifest the app checks) ----
 app.MapGet("downloads/{name}", (string name) =>

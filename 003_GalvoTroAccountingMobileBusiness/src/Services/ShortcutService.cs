@@ -116,9 +116,10 @@ public sealed class ShortcutService
         ["alt+m k"] = "/m/category",
         ["alt+m u"] = "/m/uom",
         ["alt+m w"] = "/m/warehouse",
-        ["alt+m f"] = "/m/financial-year",
+        // Financial years and branches are sections of the company's page here.
+        ["alt+m f"] = "/m/company",
         ["alt+m c"] = "/m/company",
-        ["alt+m n"] = "/m/branch",
+        ["alt+m n"] = "/m/company",
 
         // Reports
         ["alt+r n"] = "/reports",
