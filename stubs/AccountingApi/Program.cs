@@ -371,6 +371,7 @@ app.Map("{**path}", async (HttpRequest req, string? path) =>
                 case "POST":
                     var created = body as JsonObject ?? new JsonObject();
                     created["id"] = ++lastId;
+                    NewDocument(created, scope);
                     Docs(key).Add(created);
                     return boolReplies.Contains(list) ? Ok(true) : idReplies.Contains(list) ? Ok(lastId) : Ok(created, "Created.");
                 default: return Fail(405, "Not allowed here.");
@@ -392,11 +393,44 @@ app.Map("{**path}", async (HttpRequest req, string? path) =>
                 if (doc["actions"] is not JsonArray actions) doc["actions"] = actions = new JsonArray();
                 actions.Add(new JsonObject { ["action"] = rest, ["atUtc"] = DateTime.UtcNow, ["request"] = body?.DeepClone() });
                 doc["lastAction"] = rest;
+                DocumentAction(doc, rest, body);
                 return Ok(doc, "Done.");
             default: return Fail(405, "Not allowed here.");
         }
     }
 });
+
+// Documents (orders, invoices, notes, quotations): what the server fills in on create and on a
+// workflow action (post, confirm, cancel, status, mark-converted), so the app reads the party's
+// name, the statuses and the balance.
+void NewDocument(JsonObject d, int company)
+{
+    if (d["documentNo"] is null) return;
+    d["companyId"] ??= company;
+    foreach (var side in new[] { "customer", "vendor" })
+        if ((int?)d[side + "Id"] is int id && Docs($"{company}:api/{side}").FirstOrDefault(x => (int)x["id"]! == id) is { } party)
+        {
+            d[side + "Name"] = (string?)(party["tradeName"] ?? party["legalName"]);
+            d["partyName"] = (string?)(party["tradeName"] ?? party["legalName"]);
+        }
+    d["workflowStatus"] ??= "Draft";
+    d["approvalStatus"] ??= "NotRequired";
+    if (d["grandTotal"] is not null) { d["paidAmount"] ??= 0; d["balanceAmount"] ??= d["grandTotal"]!.DeepClone(); }
+}
+
+void DocumentAction(JsonObject d, string action, JsonNode? body)
+{
+    switch (action)
+    {
+        case "post": d["postingStatus"] = "Posted"; break;
+        case "confirm" or "cancel":
+            d["documentStatus"] = action == "confirm" ? "Confirmed" : "Cancelled";
+            d["workflowStatus"] = action == "confirm" ? "Confirmed" : "Cancelled";
+            break;
+        case "status": d["status"] = body?["status"]?.DeepClone(); break;
+        case "mark-converted": d["status"] = "Converted"; break;
+    }
+}
 
 // A list, filtered by search/q and by any other query name the documents carry; a page (newest
 // first) or the plain array in stored order.
