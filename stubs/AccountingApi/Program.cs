@@ -269,7 +269,7 @@ app.MapMethods("api/organization/companies/{id:int}/{step:regex(^(setup-status|p
     lock (gate)
     {
         if (Docs(Companies).FirstOrDefault(c => (int)c["id"]! == id) is not { } co) return Fail(404, "Company not found.");
-        if (step == "provision") co["isCoreProvisioned"] = true;
+        if (step == "provision") { co["isCoreProvisioned"] = true; CoreSetup(id); }
         return Ok(SetupStatus(co));
     }
 });
@@ -292,7 +292,7 @@ app.MapMethods("api/setup-wizard/{step}", ["GET", "POST", "PUT"], async (HttpReq
                 co["isProfileComplete"] = true;
                 break;
             case "POST method": co["setupMethod"] = b?["method"]?.DeepClone(); break;
-            case "POST apply-core": co["isCoreProvisioned"] = true; break;
+            case "POST apply-core": co["isCoreProvisioned"] = true; CoreSetup(who.Company); break;
             case "POST complete":
                 if (!Flag(co, "isCoreProvisioned")) return Fail(400, "Install the core accounting setup first.");
                 co["setupStatus"] = "Completed";
@@ -371,7 +371,7 @@ app.Map("{**path}", async (HttpRequest req, string? path) =>
                 case "POST":
                     var created = body as JsonObject ?? new JsonObject();
                     created["id"] = ++lastId;
-                    NewDocument(created, scope);
+                    NewDocument(created, scope, key);
                     Docs(key).Add(created);
                     return boolReplies.Contains(list) ? Ok(true) : idReplies.Contains(list) ? Ok(lastId) : Ok(created, "Created.");
                 default: return Fail(405, "Not allowed here.");
@@ -400,12 +400,48 @@ app.Map("{**path}", async (HttpRequest req, string? path) =>
     }
 });
 
+// The core accounting setup of a company: its system voucher types, installed once.
+void CoreSetup(int company)
+{
+    var types = Docs($"{company}:api/vouchers/types");
+    if (types.Count > 0) return;
+    foreach (var name in new[] { "Journal", "Contra", "Receipt", "Payment", "Sales", "Purchase" })
+        types.Add(new JsonObject
+        {
+            ["id"] = ++lastId, ["typeCode"] = name.ToUpperInvariant()[..3], ["typeName"] = name, ["voucherClass"] = name,
+            ["isAutoNumbering"] = true, ["isSystemType"] = true, ["isActive"] = true,
+        });
+}
+
 // Documents (orders, invoices, notes, quotations): what the server fills in on create and on a
 // workflow action (post, confirm, cancel, status, mark-converted), so the app reads the party's
 // name, the statuses and the balance.
-void NewDocument(JsonObject d, int company)
+void NewDocument(JsonObject d, int company, string key)
 {
     if (d["documentNo"] is null) return;
+    // A payment settles the invoices it is allocated to, and lists its allocations.
+    if (d["invoiceAllocations"] is JsonArray allocations)
+    {
+        var allocated = 0m;
+        foreach (var a in allocations.OfType<JsonObject>())
+        {
+            var amount = Amount(a["amount"]);
+            allocated += amount;
+            var side = (string?)a["invoiceType"] == "PurchaseInvoice" ? "purchase" : "sales";
+            if (Docs($"{company}:api/{side}/invoices").FirstOrDefault(x => (int)x["id"]! == (int?)a["invoiceId"]) is { } inv)
+            {
+                inv["paidAmount"] = Amount(inv["paidAmount"]) + amount;
+                inv["balanceAmount"] = Amount(inv["balanceAmount"]) - amount;
+            }
+            Docs($"{key}/{d["id"]}/allocations").Add(new JsonObject
+            {
+                ["id"] = ++lastId, ["allocationType"] = "Invoice", ["allocationAmount"] = amount,
+                ["targetDocumentType"] = a["invoiceType"]?.DeepClone(), ["targetDocumentId"] = a["invoiceId"]?.DeepClone(), ["isActive"] = true,
+            });
+        }
+        d["allocatedAmount"] = allocated;
+        d["unallocatedAmount"] = Amount(d["amount"]) - allocated;
+    }
     d["companyId"] ??= company;
     foreach (var side in new[] { "customer", "vendor" })
         if ((int?)d[side + "Id"] is int id && Docs($"{company}:api/{side}").FirstOrDefault(x => (int)x["id"]! == id) is { } party)
@@ -413,10 +449,15 @@ void NewDocument(JsonObject d, int company)
             d[side + "Name"] = (string?)(party["tradeName"] ?? party["legalName"]);
             d["partyName"] = (string?)(party["tradeName"] ?? party["legalName"]);
         }
+    if ((string?)d["quotationType"] == "Purchase") d["status"] ??= "Received";   // a vendor's quotation comes in received
+    d["documentStatus"] ??= "Draft";
     d["workflowStatus"] ??= "Draft";
     d["approvalStatus"] ??= "NotRequired";
     if (d["grandTotal"] is not null) { d["paidAmount"] ??= 0; d["balanceAmount"] ??= d["grandTotal"]!.DeepClone(); }
 }
+
+static decimal Amount(JsonNode? n) =>
+    decimal.TryParse(n?.ToJsonString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var v) ? v : 0m;
 
 void DocumentAction(JsonObject d, string action, JsonNode? body)
 {

@@ -70,7 +70,7 @@ public partial class PaymentDetail
             Reference = J.First(p, "referenceNo", "chequeNo", "transactionId"),
             Allocations = _allocs.Select(a => new
             {
-                InvoiceNo = J.First(a, "invoiceNo", "documentNo"), Amount = J.Dec(a, "amount")
+                InvoiceNo = J.First(a, "invoiceNo", "documentNo"), Amount = J.Dec(a, "allocationAmount")
             }).ToList()
         };
         var message = inward
