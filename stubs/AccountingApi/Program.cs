@@ -366,6 +366,9 @@ app.Map("{**path}", async (HttpRequest req, string? path) =>
             switch (req.Method)
             {
                 case "GET" when singles.TryGetValue(key, out var single): return Ok(single);
+                // A child list not kept on its own is the array of that name on the document.
+                case "GET" when Docs(key).Count == 0 && (doc?[list[(list.LastIndexOf('/') + 1)..]]) is JsonArray own:
+                    return Listing(own.OfType<JsonObject>().ToList(), q, paging || !plainList.IsMatch(p));
                 case "GET": return Listing(Docs(key), q, paging || !plainList.IsMatch(p));
                 case "PUT": singles[key] = body?.DeepClone(); return Ok(body);
                 case "POST":
@@ -418,6 +421,16 @@ void CoreSetup(int company)
 // name, the statuses and the balance.
 void NewDocument(JsonObject d, int company, string key)
 {
+    // A voucher gets its number, its type's name and its ledgers' names.
+    if ((int?)d["voucherTypeId"] is int typeId)
+    {
+        var type = Docs($"{company}:api/vouchers/types").FirstOrDefault(t => (int)t["id"]! == typeId);
+        d["voucherTypeName"] = (string?)type?["typeName"];
+        d["voucherNo"] ??= $"{(string?)type?["typeCode"] ?? "V"}-{d["id"]}";
+        foreach (var line in (d["lines"] as JsonArray ?? []).OfType<JsonObject>())
+            line["ledgerAccountName"] = (string?)Docs($"{company}:api/accounting/ledgers")
+                .FirstOrDefault(l => (int)l["id"]! == (int?)line["ledgerAccountId"])?["accountName"];
+    }
     if (d["documentNo"] is null) return;
     // A payment settles the invoices it is allocated to, and lists its allocations.
     if (d["invoiceAllocations"] is JsonArray allocations)

@@ -27,7 +27,7 @@ public class VoucherForm : ComponentBase
     [Inject] private IBankingHttpService Banking { get; set; } = default!;
     [Inject] private IVoucherHttpService Vouchers { get; set; } = default!;
     [Parameter] public string Kind { get; set; } = "journal";
-    private DateOnly _date;
+    private DateOnly _date = DateOnly.FromDateTime(DateTime.Today);
     private int _from, _to, _typeId;
     private decimal? _amount;
     private string? _narration, _error;
