@@ -13,6 +13,8 @@
 // - api/navigation/me answers the "Navigation" menu of appsettings.json.
 // - api/billing/entitlements/me answers unpaid: enforcementMode "Enforce", modules POS and
 //   DOCUMENT_IMPORT not Active.
+// - api/Pos/*: the counters of "PosCounters", sessions, catalogue, bills, returns and shift summaries
+//   (see "POS counter" below); held bills are in the generic store.
 // - Test-only paths, which the app never calls: POST /test/billing/paid makes the entitlements
 //   paid (both modules Active), POST /test/billing/unpaid makes them unpaid again;
 //   GET /test/passwords/reset-token?user=NAME gives the last reset token made for that user.
@@ -30,6 +32,8 @@ using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
+using GalvoTro.Accounting.Model.DTOs.Pos;
+using GalvoTro.Accounting.Model.Pos;
 
 var app = WebApplication.CreateBuilder(args).Build();
 var cfg = app.Configuration;
@@ -328,6 +332,293 @@ app.MapPost("test/billing/{state:regex(^(paid|unpaid)$)}", (string state) =>
 {
     paid = state == "paid";
     return Ok(new { paid });
+});
+
+// ---- POS counter ----
+// The counters are "PosCounters" of appsettings.json; sessions and bills are kept per company. The
+// catalogue is the product master (api/CommercialMasters/products with its latest active price row, the GST rate of its
+// tax code); a bill is worked out from the catalogue with the model library's PosCart, as the app
+// does it offline, and is filed as a sales invoice too. A bill sent again with the same
+// ClientRequestId (the offline queue's retry) answers the bill already made.
+var counterCfg = cfg.GetSection("PosCounters").Get<List<PosCounterDto>>() ?? [];
+var sessions = new List<(int Company, PosSessionDto Session)>();
+var bills = new List<(int Company, int SessionId, string? RequestId, PosBillResponse Bill)>();
+
+decimal TaxRate(int company, int? taxCodeId) => taxCodeId is { } t
+    ? Docs($"{company}:api/taxmasters/tax-rates").LastOrDefault(r => (int?)r["taxCodeId"] == t)?["ratePercentage"]?.GetValue<decimal>() ?? 0
+    : 0;
+
+PosProductDto PosItem(int company, JsonObject p)
+{
+    var id = (int)p["id"]!;
+    var price = Docs($"{company}:api/products/{id}/prices").LastOrDefault(r => r["isActive"] is null || Flag(r, "isActive"));
+    return new PosProductDto
+    {
+        Id = id, Code = (string?)p["productCode"] is { Length: > 0 } c ? c : $"P{id}", Name = (string?)p["productName"] ?? "",
+        Barcode = (string?)p["barcode"], Sku = (string?)p["sku"], CategoryId = (int?)p["categoryId"],
+        Rate = price?["sellingPrice"]?.GetValue<decimal>(), Mrp = price?["mrp"]?.GetValue<decimal?>(),
+        MinRate = price?["minSellingPrice"]?.GetValue<decimal?>(), MaxDiscountPct = p["maxDiscountPct"]?.GetValue<decimal?>(),
+        TaxPercent = TaxRate(company, (int?)p["defaultTaxCodeId"]), StockTracked = Flag(p, "stockTracked"),
+    };
+}
+
+List<PosProductDto> Catalogue(int company) =>
+    Docs($"{company}:api/commercialmasters/products").Where(p => p["isActive"] is null || Flag(p, "isActive")).Select(p => PosItem(company, p)).ToList();
+
+PosCustomerDto PosCustomer(JsonObject c) => new() { Id = (int)c["id"]!, Name = (string?)c["legalName"] ?? (string?)c["tradeName"] ?? "", Phone = (string?)c["phone"] };
+var walkIn = new PosCustomerDto { Id = 0, Name = "Walk-in customer", IsWalkIn = true };
+
+PosSessionSummaryDto Summary(int company, PosSessionDto s)
+{
+    var mine = bills.Where(b => b.Company == company && b.SessionId == s.Id).Select(b => b.Bill).ToList();
+    var sold = mine.Where(b => b.Status != "Void").ToList();
+    var pays = sold.SelectMany(b => b.Payments).ToList();
+    var cash = pays.Where(p => p.Mode == "Cash").Sum(p => p.Amount);
+    var returned = mine.Sum(b => b.Status == "Void" ? 0 : b.ReturnedAmount);
+    return new PosSessionSummaryDto
+    {
+        Session = s, BillCount = sold.Count, VoidCount = mine.Count - sold.Count, VoidAmount = mine.Where(b => b.Status == "Void").Sum(b => b.GrandTotal),
+        GrossSales = sold.Sum(b => b.SubTotal), DiscountTotal = sold.Sum(b => b.Discount), TaxableTotal = sold.Sum(b => b.Taxable),
+        TaxTotal = sold.Sum(b => b.TotalTax), NetSales = sold.Sum(b => b.GrandTotal), FirstBillNo = mine.FirstOrDefault()?.BillNo,
+        LastBillNo = mine.LastOrDefault()?.BillNo, OpeningCash = s.OpeningCash, CashSales = cash,
+        ByMode = pays.GroupBy(p => p.Mode).Select(g => new PosPaymentModeTotal { Mode = g.Key, Count = g.Count(), Amount = g.Sum(p => p.Amount) }).ToList(),
+        ReturnCount = mine.Count(b => b.ReturnedAmount > 0 && b.Status != "Void"), ReturnAmount = returned, CashRefunds = returned,
+        ExpectedCash = s.OpeningCash + cash - returned,
+        Entries = pays.Select(p => new PosShiftLine { EntryType = "Sale", Mode = p.Mode, Amount = p.Amount, Description = p.ReferenceNo }).ToList(),
+    };
+}
+
+app.MapGet("api/pos/counters", (HttpRequest req) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+        return Ok(counterCfg.Select(c => c with { HasOpenSession = sessions.Any(s => s.Company == who.Company && s.Session.CounterId == c.Id && s.Session.ClosedOn is null) }));
+});
+
+app.MapGet("api/pos/session/current", (HttpRequest req) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+        return Ok(sessions.LastOrDefault(s => s.Company == who.Company && s.Session.CashierUserId == who.User.Username && s.Session.ClosedOn is null).Session);
+});
+
+app.MapPost("api/pos/session/open", async (HttpRequest req) =>
+{
+    var b = (await Body(req))?.Deserialize<OpenPosSessionRequest>(json);
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        if (counterCfg.FirstOrDefault(c => c.Id == b?.CounterId) is not { } c) return Fail(400, "Choose a counter.");
+        if (sessions.Any(s => s.Company == who.Company && s.Session.CounterId == c.Id && s.Session.ClosedOn is null))
+            return Fail(400, $"{c.CounterName} already has an open session.");
+        var session = new PosSessionDto
+        {
+            Id = ++lastId, CounterId = c.Id, CounterCode = c.CounterCode, CounterName = c.CounterName, PricesIncludeTax = c.PricesIncludeTax,
+            AllowNegativeStock = c.AllowNegativeStock, CanChangeRate = c.AllowRateChange, AllowQuickAdd = c.AllowQuickAdd, BillType = c.BillType,
+            UpiId = cfg["PosUpi:UpiId"], UpiName = cfg["PosUpi:UpiName"], CashierUserId = who.User.Username, CashierName = who.User.FullName,
+            Status = "Open", OpenedOn = DateTime.Now, OpeningCash = b!.OpeningCash,
+        };
+        sessions.Add((who.Company, session));
+        return Ok(session, "Session opened.");
+    }
+});
+
+app.MapMethods("api/pos/session/{id:int}/{step:regex(^(summary|close)$)}", ["GET", "POST"], async (HttpRequest req, int id, string step) =>
+{
+    var b = (await Body(req))?.Deserialize<ClosePosSessionRequest>(json);
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        var i = sessions.FindIndex(s => s.Company == who.Company && s.Session.Id == id);
+        if (i < 0) return Fail(404, "Session not found.");
+        var sum = Summary(who.Company, sessions[i].Session);
+        if (step == "summary") return Ok(sum);
+        if (sessions[i].Session.ClosedOn is not null) return Fail(400, "This session is closed.");
+        var closed = sessions[i].Session with
+        {
+            Status = "Closed", ClosedOn = DateTime.Now, ExpectedCash = sum.ExpectedCash, CountedCash = b?.CountedCash,
+            CashDifference = b?.CountedCash - sum.ExpectedCash, Notes = b?.Notes,
+        };
+        sessions[i] = (who.Company, closed);
+        return Ok(sum with { Session = closed }, "Session closed.");
+    }
+});
+
+app.MapGet("api/pos/products/{view:regex(^(catalog|lookup|tiles|tax-options)$)}", (HttpRequest req, string view) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    var q = req.Query;
+    lock (gate)
+    {
+        var all = Catalogue(who.Company);
+        switch (view)
+        {
+            case "catalog":
+                var size = int.TryParse(q["pageSize"], out var ps) ? Math.Max(1, ps) : 500;
+                var page = int.TryParse(q["page"], out var pg) ? Math.Max(1, pg) : 1;
+                var pages = (all.Count + size - 1) / size;
+                return Ok(new
+                {
+                    data = all.Skip((page - 1) * size).Take(size), currentPage = page, pageSize = size,
+                    totalCount = all.Count, totalPages = pages, hasPrevious = page > 1, hasNext = page < pages,
+                });
+            case "lookup":
+                var term = $"{q["q"]}".Trim();
+                return Ok(all.Where(p => $"{p.Name} {p.Code} {p.Barcode} {p.Sku}".Contains(term, StringComparison.OrdinalIgnoreCase))
+                    .Take(int.TryParse(q["take"], out var t) ? t : 20));
+            case "tiles":
+                return Ok(new PosTilesResponse { Products = all.Take(int.TryParse(q["take"], out var n) ? n : 40).ToList() });
+            default:
+                return Ok(Docs($"{who.Company}:api/taxmasters/tax-codes")
+                    .Select(c => new PosLookupItem { Id = (int)c["id"]!, Name = (string?)c["taxName"] ?? (string?)c["taxCode"] ?? "" }));
+        }
+    }
+});
+
+app.MapPost("api/pos/products/quick", async (HttpRequest req) =>
+{
+    var b = (await Body(req))?.Deserialize<PosQuickItemRequest>(json);
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    if (string.IsNullOrWhiteSpace(b?.Name) || b.Rate <= 0) return Fail(400, "Give the item a name and a price.");
+    lock (gate)
+    {
+        var p = new JsonObject
+        {
+            ["id"] = ++lastId, ["productName"] = b.Name.Trim(), ["barcode"] = b.Barcode, ["defaultTaxCodeId"] = b.TaxCodeId,
+            ["isActive"] = true, ["stockTracked"] = false,
+        };
+        Docs($"{who.Company}:api/commercialmasters/products").Add(p);
+        Docs($"{who.Company}:api/products/{lastId}/prices").Add(new JsonObject
+            { ["id"] = ++lastId, ["sellingPrice"] = b.Rate, ["mrp"] = b.Mrp, ["isActive"] = true });
+        return Ok(PosItem(who.Company, p), "Item added.");
+    }
+});
+
+app.MapMethods("api/pos/customers/{view:regex(^(walkin|lookup|quick)$)}", ["GET", "POST"], async (HttpRequest req, string view) =>
+{
+    var b = (await Body(req))?.Deserialize<PosQuickCustomerRequest>(json);
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        var list = Docs($"{who.Company}:api/customer");
+        if (view == "walkin") return Ok(walkIn);
+        if (view == "lookup")
+            return Ok(list.Select(PosCustomer).Where(c => $"{c.Name} {c.Phone}".Contains($"{req.Query["q"]}".Trim(), StringComparison.OrdinalIgnoreCase)).Take(20));
+        if (string.IsNullOrWhiteSpace(b?.Name)) return Fail(400, "Give the customer a name.");
+        var c = new JsonObject { ["id"] = ++lastId, ["legalName"] = b.Name.Trim(), ["phone"] = b.Phone, ["isActive"] = true };
+        list.Add(c);
+        return Ok(PosCustomer(c), "Customer added.");
+    }
+});
+
+app.MapPost("api/pos/bills", async (HttpRequest req) =>
+{
+    var b = (await Body(req))?.Deserialize<CreatePosBillRequest>(json);
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    if (b is null || b.Lines.Count == 0) return Fail(400, "The bill has no lines.");
+    lock (gate)
+    {
+        if (b.ClientRequestId is { } rid && bills.FirstOrDefault(x => x.Company == who.Company && x.RequestId == rid).Bill is { } again)
+            return Ok(again, "Bill already saved.");
+        if (sessions.FirstOrDefault(s => s.Company == who.Company && s.Session.Id == b.SessionId).Session is not { } s)
+            return Fail(400, "No open session for this counter.");
+        if (s.ClosedOn is not null && !b.FromOfflineQueue) return Fail(400, "This session is closed. Open a new one.");
+        var items = Catalogue(who.Company).ToDictionary(p => p.Id);
+        var cart = new PosCart { BillType = s.BillType, PricesIncludeTax = s.PricesIncludeTax, BillDiscAmt = b.BillDiscountAmount ?? 0, BillDiscPct = b.BillDiscountPercent ?? 0 };
+        foreach (var l in b.Lines)
+        {
+            if (!items.TryGetValue(l.ProductId ?? 0, out var item)) return Fail(400, $"Product {l.ProductId} is not in the catalogue.");
+            var line = cart.Add(item, l.Quantity);
+            line.RateOverride = l.Rate;
+            line.DiscAmt = l.DiscountAmount ?? 0;
+            line.DiscPct = l.DiscountPercent ?? 0;
+        }
+        var customer = Docs($"{who.Company}:api/customer").FirstOrDefault(c => (int)c["id"]! == b.CustomerId);
+        cart.Customer = customer is null ? walkIn : PosCustomer(customer);
+        var no = $"{s.CounterCode}-{bills.Count(x => x.Company == who.Company) + 1:D4}";
+        var company = Docs(Companies).FirstOrDefault(c => (int)c["id"]! == who.Company);
+        var bill = cart.BuildProvisional(no, s.CounterCode, s.CashierName, (string?)company?["companyName"] ?? "", s.PricesIncludeTax, b.Payments);
+        var invoice = new JsonObject
+        {
+            ["id"] = ++lastId, ["documentNo"] = no, ["documentDate"] = DateTime.Today, ["customerId"] = b.CustomerId,
+            ["customerName"] = bill.CustomerName, ["grandTotal"] = bill.GrandTotal, ["status"] = "Posted", ["source"] = "POS",
+        };
+        Docs($"{who.Company}:api/sales/invoices").Add(invoice);
+        bill = bill with
+        {
+            PosBillId = ++lastId, SalesInvoiceId = lastId - 1, Status = "Posted", CustomerId = b.CustomerId ?? 0,
+            UpiId = s.UpiId, UpiName = s.UpiName, CompanyState = (string?)company?["state"],
+        };
+        bills.Add((who.Company, s.Id, b.ClientRequestId, bill));
+        return Ok(bill, "Bill saved.");
+    }
+});
+
+app.MapGet("api/pos/bills/{key}", (HttpRequest req, string key) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        var mine = bills.Where(x => x.Company == who.Company).ToList();
+        if (key == "recent")
+            return Ok(mine.Where(x => !int.TryParse(req.Query["sessionId"], out var sid) || x.SessionId == sid).Reverse()
+                .Take(int.TryParse(req.Query["take"], out var t) ? t : 20)
+                .Select(x => new PosBillListItem { PosBillId = x.Bill.PosBillId, BillNo = x.Bill.BillNo, BillDate = x.Bill.BillDate,
+                                                    CustomerName = x.Bill.CustomerName, GrandTotal = x.Bill.GrandTotal, Status = x.Bill.Status }));
+        return mine.FirstOrDefault(x => $"{x.Bill.PosBillId}" == key).Bill is { } bill ? Ok(bill) : Fail(404, "Bill not found.");
+    }
+});
+
+app.MapGet("api/pos/bills/by-no/{no}", (HttpRequest req, string no) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+        return bills.FirstOrDefault(x => x.Company == who.Company && x.Bill.BillNo.Equals(no.Trim(), StringComparison.OrdinalIgnoreCase)).Bill is { } bill
+            ? Ok(bill) : Fail(404, $"No bill {no}.");
+});
+
+// A return takes back the given quantities of the bill's lines at their net price; a void takes back the whole bill.
+app.MapPost("api/pos/bills/{id:int}/{step:regex(^(return|void)$)}", async (HttpRequest req, int id, string step) =>
+{
+    var body = await Body(req);
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        var i = bills.FindIndex(x => x.Company == who.Company && x.Bill.PosBillId == id);
+        if (i < 0) return Fail(404, "Bill not found.");
+        var bill = bills[i].Bill;
+        if (bill.Status == "Void") return Fail(400, "This bill is void.");
+        var isVoid = step == "void";
+        if (isVoid && bill.ReturnedAmount > 0) return Fail(400, "Part of this bill was returned; return the rest instead.");
+        var r = isVoid ? null : body?.Deserialize<CreatePosReturnRequest>(json);
+        var wanted = isVoid ? bill.Lines.ToDictionary(l => l.LineNo, l => l.Quantity) : r!.Lines.Where(l => l.Quantity > 0).ToDictionary(l => l.LineNo, l => l.Quantity);
+        var back = new List<PosReceiptLine>();
+        foreach (var (lineNo, qty) in wanted)
+        {
+            if (bill.Lines.FirstOrDefault(l => l.LineNo == lineNo) is not { } l) return Fail(400, $"The bill has no line {lineNo}.");
+            if (qty > l.Quantity - l.ReturnedQuantity) return Fail(400, $"Only {l.Quantity - l.ReturnedQuantity:0.###} of {l.Name} can be returned.");
+            var part = qty / l.Quantity;
+            back.Add(l with { Quantity = qty, Discount = Math.Round(l.Discount * part, 2), Taxable = Math.Round(l.Taxable * part, 2), Tax = Math.Round(l.Tax * part, 2), Net = Math.Round(l.Net * part, 2) });
+        }
+        if (back.Count == 0) return Fail(400, "Choose what comes back.");
+        var amount = isVoid ? bill.GrandTotal : back.Sum(l => l.Net);
+        var lines = bill.Lines.Select(l => l with { ReturnedQuantity = l.ReturnedQuantity + (wanted.TryGetValue(l.LineNo, out var q) ? q : 0) }).ToList();
+        bill = bill with
+        {
+            Lines = lines, ReturnedAmount = bill.ReturnedAmount + (isVoid ? 0 : amount), VoidReason = isVoid ? (string?)body?["reason"] : bill.VoidReason,
+            Status = isVoid ? "Void" : lines.All(l => l.ReturnedQuantity >= l.Quantity) ? "Returned" : "PartReturned",
+        };
+        bills[i] = bills[i] with { Bill = bill };
+        var refund = isVoid ? bill.PaidAmount : Math.Min(amount, bill.PaidAmount);
+        return Ok(new PosReturnResponse
+        {
+            ReturnId = ++lastId, ReturnNo = isVoid ? $"{bill.BillNo}-V" : $"{bill.BillNo}-R{lastId}", PosBillId = id, BillNo = bill.BillNo,
+            BillStatus = bill.Status, IsVoid = isVoid, Reason = (string?)body?["reason"], ReturnDate = DateTime.Now, CompanyName = bill.CompanyName ?? "",
+            CounterCode = bill.CounterCode ?? "", CashierName = bill.CashierName, CustomerName = bill.CustomerName ?? "", Lines = back,
+            Taxable = back.Sum(l => l.Taxable), Tax = back.Sum(l => l.Tax), Amount = amount, RefundAmount = refund,
+            Refunds = [new PosReturnRefundDto { Mode = isVoid ? "Cash" : r!.RefundMode, Amount = refund }],
+        }, isVoid ? "Bill voided." : "Return saved.");
+    }
 });
 
 // ---- the generic store ----
