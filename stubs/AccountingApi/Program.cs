@@ -371,18 +371,18 @@ var walkIn = new PosCustomerDto { Id = 0, Name = "Walk-in customer", IsWalkIn = 
 PosSessionSummaryDto Summary(int company, PosSessionDto s)
 {
     var mine = bills.Where(b => b.Company == company && b.SessionId == s.Id).Select(b => b.Bill).ToList();
-    var sold = mine.Where(b => b.Status != "Void").ToList();
+    var sold = mine.Where(b => b.Status != "Voided").ToList();
     var pays = sold.SelectMany(b => b.Payments).ToList();
     var cash = pays.Where(p => p.Mode == "Cash").Sum(p => p.Amount);
-    var returned = mine.Sum(b => b.Status == "Void" ? 0 : b.ReturnedAmount);
+    var returned = mine.Sum(b => b.Status == "Voided" ? 0 : b.ReturnedAmount);
     return new PosSessionSummaryDto
     {
-        Session = s, BillCount = sold.Count, VoidCount = mine.Count - sold.Count, VoidAmount = mine.Where(b => b.Status == "Void").Sum(b => b.GrandTotal),
+        Session = s, BillCount = sold.Count, VoidCount = mine.Count - sold.Count, VoidAmount = mine.Where(b => b.Status == "Voided").Sum(b => b.GrandTotal),
         GrossSales = sold.Sum(b => b.SubTotal), DiscountTotal = sold.Sum(b => b.Discount), TaxableTotal = sold.Sum(b => b.Taxable),
         TaxTotal = sold.Sum(b => b.TotalTax), NetSales = sold.Sum(b => b.GrandTotal), FirstBillNo = mine.FirstOrDefault()?.BillNo,
         LastBillNo = mine.LastOrDefault()?.BillNo, OpeningCash = s.OpeningCash, CashSales = cash,
         ByMode = pays.GroupBy(p => p.Mode).Select(g => new PosPaymentModeTotal { Mode = g.Key, Count = g.Count(), Amount = g.Sum(p => p.Amount) }).ToList(),
-        ReturnCount = mine.Count(b => b.ReturnedAmount > 0 && b.Status != "Void"), ReturnAmount = returned, CashRefunds = returned,
+        ReturnCount = mine.Count(b => b.ReturnedAmount > 0 && b.Status != "Voided"), ReturnAmount = returned, CashRefunds = returned,
         ExpectedCash = s.OpeningCash + cash - returned,
         Entries = pays.Select(p => new PosShiftLine { EntryType = "Sale", Mode = p.Mode, Amount = p.Amount, Description = p.ReferenceNo }).ToList(),
     };
@@ -587,7 +587,7 @@ app.MapPost("api/pos/bills/{id:int}/{step:regex(^(return|void)$)}", async (HttpR
         var i = bills.FindIndex(x => x.Company == who.Company && x.Bill.PosBillId == id);
         if (i < 0) return Fail(404, "Bill not found.");
         var bill = bills[i].Bill;
-        if (bill.Status == "Void") return Fail(400, "This bill is void.");
+        if (bill.Status == "Voided") return Fail(400, "This bill is void.");
         var isVoid = step == "void";
         if (isVoid && bill.ReturnedAmount > 0) return Fail(400, "Part of this bill was returned; return the rest instead.");
         var r = isVoid ? null : body?.Deserialize<CreatePosReturnRequest>(json);
@@ -606,7 +606,7 @@ app.MapPost("api/pos/bills/{id:int}/{step:regex(^(return|void)$)}", async (HttpR
         bill = bill with
         {
             Lines = lines, ReturnedAmount = bill.ReturnedAmount + (isVoid ? 0 : amount), VoidReason = isVoid ? (string?)body?["reason"] : bill.VoidReason,
-            Status = isVoid ? "Void" : lines.All(l => l.ReturnedQuantity >= l.Quantity) ? "Returned" : "PartReturned",
+            Status = isVoid ? "Voided" : lines.All(l => l.ReturnedQuantity >= l.Quantity) ? "Returned" : "PartReturned",
         };
         bills[i] = bills[i] with { Bill = bill };
         var refund = isVoid ? bill.PaidAmount : Math.Min(amount, bill.PaidAmount);
