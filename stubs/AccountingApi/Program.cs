@@ -14,7 +14,7 @@
 // - api/billing/entitlements/me answers unpaid: enforcementMode "Enforce", modules POS and
 //   DOCUMENT_IMPORT not Active.
 // - api/Pos/*: the counters of "PosCounters", sessions, catalogue, bills, returns and shift summaries
-//   (see "POS counter" below); held bills are in the generic store.
+//   (see "POS counter" below); held bills are in the generic store, stamped when held.
 // - Test-only paths, which the app never calls: POST /test/billing/paid makes the entitlements
 //   paid (both modules Active), POST /test/billing/unpaid makes them unpaid again;
 //   GET /test/passwords/reset-token?user=NAME gives the last reset token made for that user.
@@ -384,7 +384,6 @@ PosSessionSummaryDto Summary(int company, PosSessionDto s)
         ByMode = pays.GroupBy(p => p.Mode).Select(g => new PosPaymentModeTotal { Mode = g.Key, Count = g.Count(), Amount = g.Sum(p => p.Amount) }).ToList(),
         ReturnCount = mine.Count(b => b.ReturnedAmount > 0 && b.Status != "Voided"), ReturnAmount = returned, CashRefunds = returned,
         ExpectedCash = s.OpeningCash + cash - returned,
-        Entries = pays.Select(p => new PosShiftLine { EntryType = "Sale", Mode = p.Mode, Amount = p.Amount, Description = p.ReferenceNo }).ToList(),
     };
 }
 
@@ -575,6 +574,21 @@ app.MapGet("api/pos/bills/by-no/{no}", (HttpRequest req, string no) =>
     lock (gate)
         return bills.FirstOrDefault(x => x.Company == who.Company && x.Bill.BillNo.Equals(no.Trim(), StringComparison.OrdinalIgnoreCase)).Bill is { } bill
             ? Ok(bill) : Fail(404, $"No bill {no}.");
+});
+
+// A held bill is kept in the generic store (which lists, reads and deletes it) with when and by whom.
+app.MapPost("api/pos/held", async (HttpRequest req) =>
+{
+    var held = await Body(req) as JsonObject ?? new JsonObject();
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        held["id"] = ++lastId;
+        held["createdOn"] = DateTime.UtcNow;
+        held["createdBy"] = who.User.FullName;
+        Docs($"{who.Company}:api/pos/held").Add(held);
+        return Ok(held, "Bill held.");
+    }
 });
 
 // A return takes back the given quantities of the bill's lines at their net price; a void takes back the whole bill.
