@@ -64,6 +64,14 @@ public class PosCartTests
     }
 
     [Fact]
+    public void Provisional_receipt_splits_the_applied_cash_over_several_cash_legs()
+    {
+        var r = Cart((P(1, 500), 1)).BuildProvisional("T-1", "C1", "Asha", "Shop", false, [Pay("Card", 200), Pay("Cash", 100), Pay("Cash", 400)]);
+        Assert.Equal(new[] { 200m, 100m, 200m }, r.Payments.Select(p => p.Amount));
+        Assert.Equal((500m, 200m), (r.PaidAmount, r.ChangeReturned));
+    }
+
+    [Fact]
     public void Provisional_credit_is_owed_not_paid()
     {
         var r = Cart((P(1, 500), 1)).BuildProvisional("T-1", "C1", "Asha", "Shop", false, [Pay("Credit", 200), Pay("Cash", 300)]);

@@ -122,6 +122,7 @@ namespace GalvoTro.Accounting.Model.Pos
             // Credit is counted among the non-cash tenders but is owed rather than paid, so
             // PaidAmount subtracts it again.
             var credit = payments.Where(p => p.Mode.Equals("Credit", StringComparison.OrdinalIgnoreCase)).Sum(p => p.Amount);
+            var cashLeft = cashApplied;
 
             return new PosBillResponse
             {
@@ -141,12 +142,13 @@ namespace GalvoTro.Accounting.Model.Pos
                 // What the customer handed over, and what is handed back.
                 CashTendered = tenderedCash,
                 ChangeReturned = Math.Max(0, tenderedCash - cashApplied),
-                Payments = payments.Select(p => new PosReceiptPayment
+                // Several cash legs share the applied cash in their order, so the legs add up to it.
+                Payments = payments.Select(p =>
                 {
-                    Mode = p.Mode,
-                    Amount = p.Mode.Equals("Cash", StringComparison.OrdinalIgnoreCase) ? cashApplied : p.Amount,
-                    Tendered = p.Mode.Equals("Cash", StringComparison.OrdinalIgnoreCase) ? p.Amount : null,
-                    ReferenceNo = p.ReferenceNo,
+                    var cash = p.Mode.Equals("Cash", StringComparison.OrdinalIgnoreCase);
+                    var applied = cash ? Math.Min(p.Amount, cashLeft) : p.Amount;
+                    if (cash) cashLeft -= applied;
+                    return new PosReceiptPayment { Mode = p.Mode, Amount = applied, Tendered = cash ? p.Amount : null, ReferenceNo = p.ReferenceNo };
                 }).ToList(),
             };
         }
