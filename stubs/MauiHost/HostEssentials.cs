@@ -26,8 +26,9 @@ static class HostEssentials
         Set(typeof(FileSystem), "SetCurrent", files);
         Set(typeof(Launcher), "SetDefault", new HostLauncher(log));
         Set(typeof(Share), "SetDefault", new HostShare(Path.Combine(dataFolder, "Shared"), log));
-        Set(typeof(FilePicker), "SetDefault", new HostPicker());
-        Set(typeof(MediaPicker), "SetDefault", new HostPicker());
+        var picker = new HostPicker(Path.Combine(dataFolder, "Pick"));
+        Set(typeof(FilePicker), "SetDefault", picker);
+        Set(typeof(MediaPicker), "SetDefault", picker);
         Set(typeof(DeviceInfo), "SetCurrent", new HostDeviceInfo(DevicePlatform.Create(platform)));
     }
 
@@ -253,11 +254,21 @@ sealed class HostShare(string folder, Action<string> log) : IShare
     }
 }
 
-/// <summary>No file or camera to pick from here: every pick is cancelled.</summary>
-sealed class HostPicker : IFilePicker, IMediaPicker
+/// <summary>
+/// Stands in for the file dialog: a pick takes the newest file put into the folder (&lt;data&gt;/Pick),
+/// and is cancelled when it is empty. No camera here: media picks are cancelled.
+/// </summary>
+sealed class HostPicker(string folder) : IFilePicker, IMediaPicker
 {
-    public Task<FileResult?> PickAsync(PickOptions? options = null) => Task.FromResult<FileResult?>(null);
-    public Task<IEnumerable<FileResult>?> PickMultipleAsync(PickOptions? options = null) => Task.FromResult<IEnumerable<FileResult>?>([]);
+    public Task<FileResult?> PickAsync(PickOptions? options = null)
+    {
+        Directory.CreateDirectory(folder);
+        var newest = new DirectoryInfo(folder).GetFiles().OrderByDescending(f => f.LastWriteTimeUtc).FirstOrDefault();
+        return Task.FromResult(newest is null ? null : new FileResult(newest.FullName));
+    }
+
+    public async Task<IEnumerable<FileResult>?> PickMultipleAsync(PickOptions? options = null) =>
+        await PickAsync(options) is { } one ? [one] : [];
 
     public bool IsCaptureSupported => false;
     public Task<FileResult?> PickPhotoAsync(MediaPickerOptions? options = null) => Task.FromResult<FileResult?>(null);
