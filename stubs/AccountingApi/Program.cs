@@ -18,6 +18,7 @@
 //   and records a reconciliation entry, .../unreconcile clears the mark.
 // - api/quick-order: parties from the customers (or vendors), products from the product master; an
 //   order placed there is filed as a sales (or purchase) order.
+// - api/Credit/policy answers the credit rule last saved there, changeable by an administrator.
 // - downloads/{name} serves the files of the downloads folder: latest.json is the update manifest
 //   (this build's version, so no update is offered).
 // - Test-only paths, which the app never calls: POST /test/billing/paid makes the entitlements
@@ -61,6 +62,7 @@ var plainList = new Regex(@"/(lines(/all)?|allocations|references|dispatches|ite
     + @"|unreconciled-transactions|domains|financial-years|periods|states|districts|stock-locations|variants|rates"
     + @"|lookup(/[^/]+)?|fields|batches|rules|counters|tax-options|recent|held|tax-types|tax-treatments"
     + @"|product-document-types|currencies|countries|sales-targets|budget|packs|agents|field-orders|approvals|trace"
+    + @"|lots|parts"
     + @"|variant-stock|by-product/\d+)$|^api/products/\d+/documents$");
 // Creates whose callers read back a bool or the new id instead of the document.
 string[] boolReplies = ["api/trade/schemes", "api/trade/party-rates", "api/trade/invoice-agent", "api/trade/cross-refs", "api/credit/reminders"];
@@ -425,6 +427,19 @@ async Task<IResult> QuickPost(HttpRequest req, string? what)
         return Ok(new JsonObject { ["id"] = lastId, ["documentNo"] = order["documentNo"]!.DeepClone(), ["grandTotal"] = total, ["tax"] = 0, ["party"] = QuickParty(c) }, "Order placed.");
     }
 }
+
+// ---- credit control: the company's credit rule as last saved (PUT api/Credit/policy), which an
+// administrator may change ----
+app.MapGet("api/credit/policy", (HttpRequest req) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        var policy = singles.GetValueOrDefault($"{who.Company}:api/credit/policy")?.DeepClone() as JsonObject ?? new JsonObject();
+        policy["canManage"] = Admin(who.User);
+        return Ok(policy);
+    }
+});
 
 // ---- the update server: the files in downloads/ (latest.json is the manifest the app checks) ----
 app.MapGet("downloads/{name}", (string name) =>
