@@ -278,7 +278,7 @@ app.MapMethods("api/organization/companies/{id:int}/{step:regex(^(setup-status|p
     lock (gate)
     {
         if (Docs(Companies).FirstOrDefault(c => (int)c["id"]! == id) is not { } co) return Fail(404, "Company not found.");
-        if (step == "provision") co["isCoreProvisioned"] = true;
+        if (step == "provision") { co["isCoreProvisioned"] = true; CoreSetup(id); }
         return Ok(SetupStatus(co));
     }
 });
@@ -301,7 +301,7 @@ app.MapMethods("api/setup-wizard/{step}", ["GET", "POST", "PUT"], async (HttpReq
                 co["isProfileComplete"] = true;
                 break;
             case "POST method": co["setupMethod"] = b?["method"]?.DeepClone(); break;
-            case "POST apply-core": co["isCoreProvisioned"] = true; break;
+            case "POST apply-core": co["isCoreProvisioned"] = true; CoreSetup(who.Company); break;
             case "POST complete":
                 if (!Flag(co, "isCoreProvisioned")) return Fail(400, "Install the core accounting setup first.");
                 co["setupStatus"] = "Completed";
@@ -337,6 +337,194 @@ app.MapPost("test/billing/{state:regex(^(paid|unpaid)$)}", (string state) =>
 {
     paid = state == "paid";
     return Ok(new { paid });
+});
+
+// Cash and bank accounts in one list, as the server derives it from both masters (fund transfers
+// pick from it), with any added directly.
+app.MapGet("api/banking/cash-bank-accounts", (HttpRequest req) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    JsonObject Row(JsonObject a, string name, string type, string link) => new()
+    {
+        ["id"] = a["id"]?.DeepClone(), ["accountName"] = a[name]?.DeepClone(), ["accountType"] = type,
+        [link] = a["id"]?.DeepClone(), ["isActive"] = a["isActive"]?.DeepClone(),
+    };
+    lock (gate)
+        return Listing(Docs($"{who.Company}:api/banking/bank-accounts").Select(a => Row(a, "bankName", "BANK", "bankAccountId"))
+            .Concat(Docs($"{who.Company}:api/banking/cash-accounts").Select(a => Row(a, "cashAccountName", "CASH", "cashAccountId")))
+            .Concat(Docs($"{who.Company}:api/banking/cash-bank-accounts")).ToList(), req.Query, true);
+});
+
+// Global search: the stored masters and documents whose fields hold the text, a few of each kind.
+app.MapGet("api/search", (HttpRequest req) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    var term = $"{req.Query["q"]}".Trim();
+    var per = int.TryParse(req.Query["perType"], out var n) ? n : 8;
+    (string Type, string Path, string Route)[] kinds =
+    [
+        ("customer", "api/customer", "/m/customer"), ("vendor", "api/vendor", "/m/vendor"),
+        ("product", "api/commercialmasters/products", "/m/product"),
+        ("sales-invoice", "api/sales/invoices", "/doc/sales-invoice"), ("sales-order", "api/sales/orders", "/doc/sales-order"),
+        ("purchase-invoice", "api/purchase/invoices", "/doc/purchase-invoice"),
+        ("purchase-order", "api/purchase/orders", "/doc/purchase-order"), ("payment", "api/payments", "/payments"),
+    ];
+    string? Text(JsonObject d, params string[] names) =>
+        names.Select(x => d[x] is JsonValue v ? v.ToString() : null).FirstOrDefault(x => !string.IsNullOrEmpty(x));
+    lock (gate)
+        return Ok(new
+        {
+            query = term,
+            hits = term == "" ? [] : kinds.SelectMany(k => Docs($"{who.Company}:{k.Path}")
+                .Where(d => d.Any(kv => kv.Value is JsonValue v && v.ToString().Contains(term, StringComparison.OrdinalIgnoreCase)))
+                .Take(per).Select(d => new
+                {
+                    type = k.Type, id = (int)d["id"]!,
+                    title = Text(d, "tradeName", "legalName", "productName", "documentNo") ?? $"#{d["id"]}",
+                    subtitle = Text(d, "customerCode", "vendorCode", "productCode", "customerName", "vendorName", "partyName"),
+                    route = $"{k.Route}/{d["id"]}",
+                })).ToList(),
+        });
+});
+
+// Company-setup imports of masters: each row becomes (or, by code or name, updates) a record of
+// the master's list; DryRun previews without saving. Other kinds keep their rows as documents.
+app.MapPost("api/company-setup/{entity:regex(^(account-groups|ledgers|customers|vendors|items|opening-balances|sales-bills|purchase-bills)$)}", async (HttpRequest req, string entity) =>
+{
+    var body = await Body(req) as JsonObject ?? new JsonObject();
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    (string Path, string Name, string Code, Dictionary<string, string> Names) target = entity.ToLowerInvariant() switch
+    {
+        "customers" => ("api/customer", "legalName", "customerCode", new() { ["Code"] = "customerCode", ["PartyType"] = "customerType" }),
+        "vendors" => ("api/vendor", "legalName", "vendorCode", new() { ["Code"] = "vendorCode", ["PartyType"] = "vendorType" }),
+        "account-groups" => ("api/accounting/account-groups", "groupName", "groupCode", new() { ["Nature"] = "natureOfGroup", ["ParentGroup"] = "parentGroupName" }),
+        "ledgers" => ("api/accounting/ledgers", "accountName", "accountCode", new() { ["LedgerName"] = "accountName", ["LedgerCode"] = "accountCode", ["Group"] = "accountGroupName", ["IsBank"] = "isBankAccount", ["IsCash"] = "isCashAccount" }),
+        "items" => ("api/commercialmasters/products", "productName", "productCode", new() { ["Category"] = "categoryName", ["Uom"] = "uomName", ["Quantity"] = "openingStock", ["Rate"] = "openingRate" }),
+        var other => ($"api/company-setup/{other}", "", "", new()),
+    };
+    string[] numbers = ["CreditLimit", "CreditDays", "SortOrder", "ReorderLevel", "SalesPrice", "CostPrice", "Mrp", "Quantity", "Rate", "Debit", "Credit", "Amount"];
+    string[] flags = ["IsBank", "IsCash", "IsService", "StockTracked"];
+    var dry = Flag(body, "dryRun");
+    var skip = (string?)body["duplicateMode"] == "Skip";
+    var preview = new JsonArray();
+    int created = 0, updated = 0, skipped = 0, rows = 0;
+    lock (gate)
+    {
+        var docs = Docs($"{who.Company}:{target.Path}");
+        foreach (var row in body["rows"] as JsonArray ?? [])
+        {
+            rows++;
+            var rec = new JsonObject();
+            foreach (var (name, value) in row?["values"] as JsonObject ?? [])
+            {
+                var field = target.Names.GetValueOrDefault(name, char.ToLowerInvariant(name[0]) + name[1..]);
+                var text = value?.ToString();
+                rec[field] = text is null ? null
+                    : numbers.Contains(name) && decimal.TryParse(text, out var d) ? d
+                    : flags.Contains(name) ? text.Trim().ToLowerInvariant() is "yes" or "y" or "true" or "1"
+                    : text;
+            }
+            var key = target.Code == "" ? null : (string?)rec[target.Code] ?? (string?)rec[target.Name];
+            var found = key is null ? null : docs.FirstOrDefault(x => key.Equals((string?)x[target.Code], StringComparison.OrdinalIgnoreCase)
+                || key.Equals((string?)x[target.Name], StringComparison.OrdinalIgnoreCase));
+            var action = found is null ? "Create" : skip ? "Skip" : "Update";
+            preview.Add(new JsonObject { ["row"] = row?["rowNumber"]?.DeepClone(), ["action"] = action, ["key"] = key ?? "" });
+            if (action == "Skip") { skipped++; continue; }
+            if (found is null) created++; else updated++;
+            if (dry) continue;
+            if (found is null)
+            {
+                rec["id"] = ++lastId;
+                rec["isActive"] = true;
+                docs.Add(rec);
+            }
+            else
+                foreach (var (name, value) in rec) found[name] = value?.DeepClone();
+        }
+    }
+    return Ok(new
+    {
+        success = true, dryRun = dry, totalRows = rows, created, updated, skipped, preview,
+        summary = $"{created} new, {updated} updated, {skipped} skipped",
+    });
+});
+
+// A product's variants: those saved (on product-variants) with its productId.
+app.MapGet("api/commercialmasters/products/{pid:int}/variants", (HttpRequest req, int pid) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+        return Ok(Docs($"{who.Company}:api/commercialmasters/product-variants").Where(d => (int?)d["productId"] == pid).ToList());
+});
+
+// Tax codes: the GST codes a company's default tax masters hold, saved on the first read, then
+// listed from the store like any other master.
+app.MapGet("api/taxmasters/tax-codes", (HttpRequest req) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        var codes = Docs($"{who.Company}:api/taxmasters/tax-codes");
+        if (codes.Count == 0)
+            foreach (var rate in new[] { 0, 5, 12, 18, 28 })
+                codes.Add(new JsonObject
+                {
+                    ["id"] = ++lastId, ["taxCode"] = $"GST{rate}", ["taxName"] = $"GST {rate}%", ["taxTypeName"] = "GST",
+                    ["isReverseCharge"] = false, ["isActive"] = true,
+                });
+        return Listing(codes, req.Query, true);
+    }
+});
+
+// Attribute values of a product or variant: a PUT sets one attribute's value (one row per
+// attribute, the row's id being the attribute's, so the generic DELETE by attribute id finds it).
+app.MapPut("api/{owner:regex(^(products|product-variants)$)}/{oid:int}/attribute-values", async (HttpRequest req, string owner, int oid) =>
+{
+    var rec = await Body(req) as JsonObject ?? new JsonObject();
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        var values = Docs($"{who.Company}:api/{owner}/{oid}/attribute-values");
+        var attr = Docs($"{who.Company}:api/product-attributes").FirstOrDefault(a => (int?)a["id"] == (int?)rec["attributeId"]);
+        rec["id"] = rec["attributeId"]?.DeepClone();
+        rec["attributeName"] ??= attr?["attributeName"]?.DeepClone();
+        rec["attributeCode"] ??= attr?["attributeCode"]?.DeepClone();
+        values.RemoveAll(v => (int?)v["id"] == (int?)rec["id"]);
+        values.Add(rec);
+        return Ok(rec, "Saved.");
+    }
+});
+
+// A product's one online-store detail row: read (none yet is no error) and upsert.
+app.MapMethods("api/products/{pid:int}/store-detail", ["GET", "PUT"], async (HttpRequest req, int pid) =>
+{
+    var body = await Body(req) as JsonObject;
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        var key = $"{who.Company}:api/products/{pid}/store-detail";
+        if (req.Method == "PUT" && body is not null)
+        {
+            body["productId"] = pid;
+            body["id"] = (singles.GetValueOrDefault(key) as JsonObject)?["id"]?.DeepClone() ?? ++lastId;
+            singles[key] = body;
+        }
+        return Ok(singles.GetValueOrDefault(key));
+    }
+});
+
+// Product document types: the server's own short list, saved on the first read.
+app.MapGet("api/product-document-types", (HttpRequest req) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        var types = Docs($"{who.Company}:api/product-document-types");
+        if (types.Count == 0)
+            foreach (var (code, name) in new[] { ("DATASHEET", "Datasheet"), ("MANUAL", "User manual"), ("WARRANTY", "Warranty card"), ("CERT", "Certificate") })
+                types.Add(new JsonObject { ["id"] = ++lastId, ["code"] = code, ["name"] = name, ["isActive"] = true });
+        return Ok(types);
+    }
 });
 
 // ---- bank reconciliation: a bank account's unreconciled transactions; reconcile marks one and records the entry ----
@@ -484,11 +672,16 @@ app.Map("{**path}", async (HttpRequest req, string? path) =>
             switch (req.Method)
             {
                 case "GET" when singles.TryGetValue(key, out var single): return Ok(single);
+                // A child list not kept on its own is the array of that name on the document.
+                case "GET" when Docs(key).Count == 0 && (doc?[list[(list.LastIndexOf('/') + 1)..]]) is JsonArray own:
+                    return Listing(own.OfType<JsonObject>().ToList(), q, paging || !plainList.IsMatch(p));
                 case "GET": return Listing(Docs(key), q, paging || !plainList.IsMatch(p));
                 case "PUT": singles[key] = body?.DeepClone(); return Ok(body);
                 case "POST":
                     var created = body as JsonObject ?? new JsonObject();
                     created["id"] = ++lastId;
+                    created["isActive"] ??= true; // the server's default for a new record
+                    NewDocument(created, scope, key);
                     Docs(key).Add(created);
                     return boolReplies.Contains(list) ? Ok(true) : idReplies.Contains(list) ? Ok(lastId) : Ok(created, "Created.");
                 default: return Fail(405, "Not allowed here.");
@@ -510,11 +703,95 @@ app.Map("{**path}", async (HttpRequest req, string? path) =>
                 if (doc["actions"] is not JsonArray actions) doc["actions"] = actions = new JsonArray();
                 actions.Add(new JsonObject { ["action"] = rest, ["atUtc"] = DateTime.UtcNow, ["request"] = body?.DeepClone() });
                 doc["lastAction"] = rest;
+                DocumentAction(doc, rest, body);
                 return Ok(doc, "Done.");
             default: return Fail(405, "Not allowed here.");
         }
     }
 });
+
+// The core accounting setup of a company: its system voucher types, installed once.
+void CoreSetup(int company)
+{
+    var types = Docs($"{company}:api/vouchers/types");
+    if (types.Count > 0) return;
+    foreach (var name in new[] { "Journal", "Contra", "Receipt", "Payment", "Sales", "Purchase" })
+        types.Add(new JsonObject
+        {
+            ["id"] = ++lastId, ["typeCode"] = name.ToUpperInvariant()[..3], ["typeName"] = name, ["voucherClass"] = name,
+            ["isAutoNumbering"] = true, ["isSystemType"] = true, ["isActive"] = true,
+        });
+}
+
+// Documents (orders, invoices, notes, quotations): what the server fills in on create and on a
+// workflow action (post, confirm, cancel, status, mark-converted), so the app reads the party's
+// name, the statuses and the balance.
+void NewDocument(JsonObject d, int company, string key)
+{
+    // A voucher gets its number, its type's name and its ledgers' names.
+    if ((int?)d["voucherTypeId"] is int typeId)
+    {
+        var type = Docs($"{company}:api/vouchers/types").FirstOrDefault(t => (int)t["id"]! == typeId);
+        d["voucherTypeName"] = (string?)type?["typeName"];
+        d["voucherNo"] ??= $"{(string?)type?["typeCode"] ?? "V"}-{d["id"]}";
+        foreach (var line in (d["lines"] as JsonArray ?? []).OfType<JsonObject>())
+            line["ledgerAccountName"] = (string?)Docs($"{company}:api/accounting/ledgers")
+                .FirstOrDefault(l => (int)l["id"]! == (int?)line["ledgerAccountId"])?["accountName"];
+    }
+    if (d["documentNo"] is null) return;
+    // A payment settles the invoices it is allocated to, and lists its allocations.
+    if (d["invoiceAllocations"] is JsonArray allocations)
+    {
+        var allocated = 0m;
+        foreach (var a in allocations.OfType<JsonObject>())
+        {
+            var amount = Amount(a["amount"]);
+            allocated += amount;
+            var side = (string?)a["invoiceType"] == "PurchaseInvoice" ? "purchase" : "sales";
+            if (Docs($"{company}:api/{side}/invoices").FirstOrDefault(x => (int)x["id"]! == (int?)a["invoiceId"]) is { } inv)
+            {
+                inv["paidAmount"] = Amount(inv["paidAmount"]) + amount;
+                inv["balanceAmount"] = Amount(inv["balanceAmount"]) - amount;
+            }
+            Docs($"{key}/{d["id"]}/allocations").Add(new JsonObject
+            {
+                ["id"] = ++lastId, ["allocationType"] = "Invoice", ["allocationAmount"] = amount,
+                ["targetDocumentType"] = a["invoiceType"]?.DeepClone(), ["targetDocumentId"] = a["invoiceId"]?.DeepClone(), ["isActive"] = true,
+            });
+        }
+        d["allocatedAmount"] = allocated;
+        d["unallocatedAmount"] = Amount(d["amount"]) - allocated;
+    }
+    d["companyId"] ??= company;
+    foreach (var side in new[] { "customer", "vendor" })
+        if ((int?)d[side + "Id"] is int id && Docs($"{company}:api/{side}").FirstOrDefault(x => (int)x["id"]! == id) is { } party)
+        {
+            d[side + "Name"] = (string?)(party["tradeName"] ?? party["legalName"]);
+            d["partyName"] = (string?)(party["tradeName"] ?? party["legalName"]);
+        }
+    if ((string?)d["quotationType"] == "Purchase") d["status"] ??= "Received";   // a vendor's quotation comes in received
+    d["documentStatus"] ??= "Draft";
+    d["workflowStatus"] ??= "Draft";
+    d["approvalStatus"] ??= "NotRequired";
+    if (d["grandTotal"] is not null) { d["paidAmount"] ??= 0; d["balanceAmount"] ??= d["grandTotal"]!.DeepClone(); }
+}
+
+static decimal Amount(JsonNode? n) =>
+    decimal.TryParse(n?.ToJsonString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var v) ? v : 0m;
+
+void DocumentAction(JsonObject d, string action, JsonNode? body)
+{
+    switch (action)
+    {
+        case "post": d["postingStatus"] = "Posted"; break;
+        case "confirm" or "cancel":
+            d["documentStatus"] = action == "confirm" ? "Confirmed" : "Cancelled";
+            d["workflowStatus"] = action == "confirm" ? "Confirmed" : "Cancelled";
+            break;
+        case "status": d["status"] = body?["status"]?.DeepClone(); break;
+        case "mark-converted": d["status"] = "Converted"; break;
+    }
+}
 
 // A list, filtered by search/q and by any other query name the documents carry; a page (newest
 // first) or the plain array in stored order.
