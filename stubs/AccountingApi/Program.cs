@@ -591,7 +591,8 @@ app.MapPost("api/pos/held", async (HttpRequest req) =>
     }
 });
 
-// A return takes back the given quantities of the bill's lines at their net price; a void takes back the whole bill.
+// A return takes back the given quantities of the bill's lines at their net price, refunded in the mode asked;
+// a void takes back the whole bill and refunds each payment in its own mode.
 app.MapPost("api/pos/bills/{id:int}/{step:regex(^(return|void)$)}", async (HttpRequest req, int id, string step) =>
 {
     var body = await Body(req);
@@ -630,7 +631,9 @@ app.MapPost("api/pos/bills/{id:int}/{step:regex(^(return|void)$)}", async (HttpR
             BillStatus = bill.Status, IsVoid = isVoid, Reason = (string?)body?["reason"], ReturnDate = DateTime.Now, CompanyName = bill.CompanyName ?? "",
             CounterCode = bill.CounterCode ?? "", CashierName = bill.CashierName, CustomerName = bill.CustomerName ?? "", Lines = back,
             Taxable = back.Sum(l => l.Taxable), Tax = back.Sum(l => l.Tax), Amount = amount, RefundAmount = refund,
-            Refunds = [new PosReturnRefundDto { Mode = isVoid ? "Cash" : r!.RefundMode, Amount = refund }],
+            Refunds = isVoid
+                ? bill.Payments.Where(p => p.Mode != "Credit").Select(p => new PosReturnRefundDto { Mode = p.Mode, Amount = p.Amount }).ToList()
+                : [new PosReturnRefundDto { Mode = r!.RefundMode, Amount = refund }],
         }, isVoid ? "Bill voided." : "Return saved.");
     }
 });
