@@ -518,6 +518,22 @@ app.MapGet("api/product-document-types", (HttpRequest req) =>
     }
 });
 
+// Company-setup counters: how many records each import area holds.
+app.MapGet("api/company-setup/status", (HttpRequest req) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    int N(string path) => Docs($"{who.Company}:{path}").Count;
+    lock (gate)
+        return Ok(new
+        {
+            companyId = who.Company, financialYearId = int.TryParse(req.Query["financialYearId"], out var fy) ? fy : (int?)null,
+            accountGroups = N("api/accounting/account-groups"), ledgers = N("api/accounting/ledgers"),
+            customers = N("api/customer"), vendors = N("api/vendor"), products = N("api/commercialmasters/products"),
+            ledgerOpeningBalances = N("api/company-setup/opening-balances"),
+            salesOpeningBills = N("api/company-setup/sales-bills"), purchaseOpeningBills = N("api/company-setup/purchase-bills"),
+        });
+});
+
 // ---- the generic store ----
 app.Map("{**path}", async (HttpRequest req, string? path) =>
 {
