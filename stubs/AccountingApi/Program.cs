@@ -13,6 +13,13 @@
 // - api/navigation/me answers the "Navigation" menu of appsettings.json.
 // - api/billing/entitlements/me answers unpaid: enforcementMode "Enforce", modules POS and
 //   DOCUMENT_IMPORT not Active.
+// - api/banking/bank-accounts/{id}/unreconciled-transactions lists that account's stored bank
+//   transactions not yet reconciled; POST api/banking/bank-transactions/{id}/reconcile marks one
+//   and records a reconciliation entry, .../unreconcile clears the mark.
+// - api/quick-order: parties from the customers (or vendors), products from the product master; an
+//   order placed there is filed as a sales (or purchase) order.
+// - downloads/{name} serves the files of the downloads folder: latest.json is the update manifest
+//   (this build's version, so no update is offered).
 // - Test-only paths, which the app never calls: POST /test/billing/paid makes the entitlements
 //   paid (both modules Active), POST /test/billing/unpaid makes them unpaid again;
 //   GET /test/passwords/reset-token?user=NAME gives the last reset token made for that user.
@@ -269,7 +276,7 @@ app.MapMethods("api/organization/companies/{id:int}/{step:regex(^(setup-status|p
     lock (gate)
     {
         if (Docs(Companies).FirstOrDefault(c => (int)c["id"]! == id) is not { } co) return Fail(404, "Company not found.");
-        if (step == "provision") co["isCoreProvisioned"] = true;
+        if (step == "provision") { co["isCoreProvisioned"] = true; CoreSetup(id); }
         return Ok(SetupStatus(co));
     }
 });
@@ -292,7 +299,7 @@ app.MapMethods("api/setup-wizard/{step}", ["GET", "POST", "PUT"], async (HttpReq
                 co["isProfileComplete"] = true;
                 break;
             case "POST method": co["setupMethod"] = b?["method"]?.DeepClone(); break;
-            case "POST apply-core": co["isCoreProvisioned"] = true; break;
+            case "POST apply-core": co["isCoreProvisioned"] = true; CoreSetup(who.Company); break;
             case "POST complete":
                 if (!Flag(co, "isCoreProvisioned")) return Fail(400, "Install the core accounting setup first.");
                 co["setupStatus"] = "Completed";
@@ -534,6 +541,102 @@ app.MapGet("api/company-setup/status", (HttpRequest req) =>
         });
 });
 
+// ---- bank reconciliation: a bank account's unreconciled transactions; reconcile marks one and records the entry ----
+app.MapGet("api/banking/bank-accounts/{id:int}/unreconciled-transactions", (HttpRequest req, int id) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+        return Ok(Docs($"{who.Company}:api/banking/bank-transactions")
+            .Where(t => $"{t["bankAccountId"]}" == $"{id}" && !Flag(t, "isReconciled")).ToList());
+});
+
+app.MapPost("api/banking/bank-transactions/{id:int}/{act:regex(^(reconcile|unreconcile)$)}", async (HttpRequest req, int id, string act) =>
+{
+    var b = await Body(req) as JsonObject ?? new JsonObject();
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        if (Docs($"{who.Company}:api/banking/bank-transactions").FirstOrDefault(t => (int)t["id"]! == id) is not { } txn)
+            return Fail(404, "Not found.");
+        txn["isReconciled"] = act == "reconcile";
+        if (act == "unreconcile") return Ok(null, "Done.");
+        b["id"] = ++lastId;
+        b["bankAccountId"] = txn["bankAccountId"]?.DeepClone();
+        b["bankName"] = txn["bankName"]?.DeepClone();
+        b["bankTransactionId"] = id;
+        b["bookAmount"] = txn["amount"]?.DeepClone();
+        b["reconciliationStatus"] = "Reconciled";
+        b["isActive"] = true;
+        Docs($"{who.Company}:api/banking/reconciliation-entries").Add(b);
+        return Ok(b, "Reconciled.");
+    }
+});
+
+// ---- quick order (the Trade UI's /quick-order): parties are the customers (or vendors), products the
+// product master with its latest price row; an order is filed as a sales (or purchase) order ----
+string QuickParties(string? purchase) => purchase is "true" or "True" ? "api/vendor" : "api/customer";
+JsonObject QuickParty(JsonObject c) => new()
+{
+    ["id"] = (int)c["id"]!, ["name"] = (string?)c["legalName"] ?? (string?)c["tradeName"] ?? "",
+    ["phone"] = c["phone"]?.DeepClone(), ["email"] = c["email"]?.DeepClone(),
+};
+
+app.MapGet("api/quick-order/{list:regex(^(parties|products)$)}", (HttpRequest req, string list) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    var term = $"{req.Query["search"]}".Trim();
+    bool Match(JsonObject o) => term == "" || o.Any(kv => kv.Value is JsonValue v && v.ToString().Contains(term, StringComparison.OrdinalIgnoreCase));
+    lock (gate)
+        return Ok(list == "parties"
+            ? Docs($"{who.Company}:{QuickParties(req.Query["purchase"])}").Where(Match).Select(QuickParty).ToList()
+            : Docs($"{who.Company}:api/commercialmasters/products").Where(Match).Select(p => new JsonObject
+            {
+                ["id"] = (int)p["id"]!, ["name"] = (string?)p["productName"] ?? "", ["code"] = p["productCode"]?.DeepClone(),
+                ["rate"] = Docs($"{who.Company}:api/products/{p["id"]}/prices").LastOrDefault()?["sellingPrice"]?.DeepClone(),
+                ["taxPercent"] = 0, ["stock"] = 0,
+            }).ToList());
+});
+
+app.MapPost("api/quick-order", (HttpRequest req) => QuickPost(req, null));
+app.MapPost("api/quick-order/parties", (HttpRequest req) => QuickPost(req, "parties"));
+async Task<IResult> QuickPost(HttpRequest req, string? what)
+{
+    var b = await Body(req) as JsonObject ?? new JsonObject();
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    var purchase = Flag(b, "purchase");
+    lock (gate)
+    {
+        if (what == "parties")
+        {
+            var party = new JsonObject { ["id"] = ++lastId, ["legalName"] = b["name"]?.DeepClone(), ["phone"] = b["phone"]?.DeepClone(), ["isActive"] = true };
+            Docs($"{who.Company}:{QuickParties(purchase ? "true" : null)}").Add(party);
+            return Ok(QuickParty(party), "Created.");
+        }
+        if (Docs($"{who.Company}:{QuickParties(purchase ? "true" : null)}").FirstOrDefault(c => (int)c["id"]! == (int?)b["partyId"]) is not { } c)
+            return Fail(400, "Choose the party first.");
+        var total = (b["lines"] as JsonArray ?? []).Sum(l => (decimal?)l?["quantity"] * (decimal?)l?["rate"] ?? 0);
+        var key = $"{who.Company}:api/{(purchase ? "purchase" : "sales")}/orders";
+        var order = new JsonObject
+        {
+            ["id"] = ++lastId, ["documentNo"] = $"{(purchase ? "PO" : "SO")}-{Docs(key).Count + 1:D4}", ["documentDate"] = DateTime.Today.ToString("yyyy-MM-dd"),
+            [purchase ? "vendorId" : "customerId"] = (int)c["id"]!, [purchase ? "vendorName" : "customerName"] = QuickParty(c)["name"]!.DeepClone(),
+            ["lines"] = b["lines"]?.DeepClone(), ["subTotal"] = total, ["totalTaxAmount"] = 0, ["grandTotal"] = total, ["companyId"] = who.Company,
+            ["documentStatus"] = "Draft", ["workflowStatus"] = "Draft", ["approvalStatus"] = "Pending", ["isActive"] = true,
+        };
+        foreach (var line in order["lines"] as JsonArray ?? [])
+            line!["productName"] = Docs($"{who.Company}:api/commercialmasters/products").FirstOrDefault(p => (int)p["id"]! == (int?)line["productId"])?["productName"]?.DeepClone();
+        Docs(key).Add(order);
+        return Ok(new JsonObject { ["id"] = lastId, ["documentNo"] = order["documentNo"]!.DeepClone(), ["grandTotal"] = total, ["tax"] = 0, ["party"] = QuickParty(c) }, "Order placed.");
+    }
+}
+
+// ---- the update server: the files in downloads/ (latest.json is the manifest the app checks) ----
+app.MapGet("downloads/{name}", (string name) =>
+{
+    var file = Path.Combine(app.Environment.ContentRootPath, "downloads", Path.GetFileName(name));
+    return File.Exists(file) ? Results.File(file, name.EndsWith(".json") ? "application/json" : "application/octet-stream") : Results.NotFound();
+});
+
 // ---- the generic store ----
 app.Map("{**path}", async (HttpRequest req, string? path) =>
 {
@@ -570,12 +673,16 @@ app.Map("{**path}", async (HttpRequest req, string? path) =>
             switch (req.Method)
             {
                 case "GET" when singles.TryGetValue(key, out var single): return Ok(single);
+                // A child list not kept on its own is the array of that name on the document.
+                case "GET" when Docs(key).Count == 0 && (doc?[list[(list.LastIndexOf('/') + 1)..]]) is JsonArray own:
+                    return Listing(own.OfType<JsonObject>().ToList(), q, paging || !plainList.IsMatch(p));
                 case "GET": return Listing(Docs(key), q, paging || !plainList.IsMatch(p));
                 case "PUT": singles[key] = body?.DeepClone(); return Ok(body);
                 case "POST":
                     var created = body as JsonObject ?? new JsonObject();
                     created["id"] = ++lastId;
                     created["isActive"] ??= true; // the server's default for a new record
+                    NewDocument(created, scope, key);
                     Docs(key).Add(created);
                     return boolReplies.Contains(list) ? Ok(true) : idReplies.Contains(list) ? Ok(lastId) : Ok(created, "Created.");
                 default: return Fail(405, "Not allowed here.");
@@ -597,11 +704,95 @@ app.Map("{**path}", async (HttpRequest req, string? path) =>
                 if (doc["actions"] is not JsonArray actions) doc["actions"] = actions = new JsonArray();
                 actions.Add(new JsonObject { ["action"] = rest, ["atUtc"] = DateTime.UtcNow, ["request"] = body?.DeepClone() });
                 doc["lastAction"] = rest;
+                DocumentAction(doc, rest, body);
                 return Ok(doc, "Done.");
             default: return Fail(405, "Not allowed here.");
         }
     }
 });
+
+// The core accounting setup of a company: its system voucher types, installed once.
+void CoreSetup(int company)
+{
+    var types = Docs($"{company}:api/vouchers/types");
+    if (types.Count > 0) return;
+    foreach (var name in new[] { "Journal", "Contra", "Receipt", "Payment", "Sales", "Purchase" })
+        types.Add(new JsonObject
+        {
+            ["id"] = ++lastId, ["typeCode"] = name.ToUpperInvariant()[..3], ["typeName"] = name, ["voucherClass"] = name,
+            ["isAutoNumbering"] = true, ["isSystemType"] = true, ["isActive"] = true,
+        });
+}
+
+// Documents (orders, invoices, notes, quotations): what the server fills in on create and on a
+// workflow action (post, confirm, cancel, status, mark-converted), so the app reads the party's
+// name, the statuses and the balance.
+void NewDocument(JsonObject d, int company, string key)
+{
+    // A voucher gets its number, its type's name and its ledgers' names.
+    if ((int?)d["voucherTypeId"] is int typeId)
+    {
+        var type = Docs($"{company}:api/vouchers/types").FirstOrDefault(t => (int)t["id"]! == typeId);
+        d["voucherTypeName"] = (string?)type?["typeName"];
+        d["voucherNo"] ??= $"{(string?)type?["typeCode"] ?? "V"}-{d["id"]}";
+        foreach (var line in (d["lines"] as JsonArray ?? []).OfType<JsonObject>())
+            line["ledgerAccountName"] = (string?)Docs($"{company}:api/accounting/ledgers")
+                .FirstOrDefault(l => (int)l["id"]! == (int?)line["ledgerAccountId"])?["accountName"];
+    }
+    if (d["documentNo"] is null) return;
+    // A payment settles the invoices it is allocated to, and lists its allocations.
+    if (d["invoiceAllocations"] is JsonArray allocations)
+    {
+        var allocated = 0m;
+        foreach (var a in allocations.OfType<JsonObject>())
+        {
+            var amount = Amount(a["amount"]);
+            allocated += amount;
+            var side = (string?)a["invoiceType"] == "PurchaseInvoice" ? "purchase" : "sales";
+            if (Docs($"{company}:api/{side}/invoices").FirstOrDefault(x => (int)x["id"]! == (int?)a["invoiceId"]) is { } inv)
+            {
+                inv["paidAmount"] = Amount(inv["paidAmount"]) + amount;
+                inv["balanceAmount"] = Amount(inv["balanceAmount"]) - amount;
+            }
+            Docs($"{key}/{d["id"]}/allocations").Add(new JsonObject
+            {
+                ["id"] = ++lastId, ["allocationType"] = "Invoice", ["allocationAmount"] = amount,
+                ["targetDocumentType"] = a["invoiceType"]?.DeepClone(), ["targetDocumentId"] = a["invoiceId"]?.DeepClone(), ["isActive"] = true,
+            });
+        }
+        d["allocatedAmount"] = allocated;
+        d["unallocatedAmount"] = Amount(d["amount"]) - allocated;
+    }
+    d["companyId"] ??= company;
+    foreach (var side in new[] { "customer", "vendor" })
+        if ((int?)d[side + "Id"] is int id && Docs($"{company}:api/{side}").FirstOrDefault(x => (int)x["id"]! == id) is { } party)
+        {
+            d[side + "Name"] = (string?)(party["tradeName"] ?? party["legalName"]);
+            d["partyName"] = (string?)(party["tradeName"] ?? party["legalName"]);
+        }
+    if ((string?)d["quotationType"] == "Purchase") d["status"] ??= "Received";   // a vendor's quotation comes in received
+    d["documentStatus"] ??= "Draft";
+    d["workflowStatus"] ??= "Draft";
+    d["approvalStatus"] ??= "NotRequired";
+    if (d["grandTotal"] is not null) { d["paidAmount"] ??= 0; d["balanceAmount"] ??= d["grandTotal"]!.DeepClone(); }
+}
+
+static decimal Amount(JsonNode? n) =>
+    decimal.TryParse(n?.ToJsonString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var v) ? v : 0m;
+
+void DocumentAction(JsonObject d, string action, JsonNode? body)
+{
+    switch (action)
+    {
+        case "post": d["postingStatus"] = "Posted"; break;
+        case "confirm" or "cancel":
+            d["documentStatus"] = action == "confirm" ? "Confirmed" : "Cancelled";
+            d["workflowStatus"] = action == "confirm" ? "Confirmed" : "Cancelled";
+            break;
+        case "status": d["status"] = body?["status"]?.DeepClone(); break;
+        case "mark-converted": d["status"] = "Converted"; break;
+    }
+}
 
 // A list, filtered by search/q and by any other query name the documents carry; a page (newest
 // first) or the plain array in stored order.
