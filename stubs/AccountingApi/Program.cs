@@ -330,6 +330,43 @@ app.MapPost("test/billing/{state:regex(^(paid|unpaid)$)}", (string state) =>
     return Ok(new { paid });
 });
 
+// ---- RFQ comparison: the RFQ with its vendors and products named, and each vendor's quotation ----
+app.MapGet("api/rfq/{id:int}/comparison", (HttpRequest req, int id) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        if (Docs($"{who.Company}:api/rfq").FirstOrDefault(r => (int)r["id"]! == id) is not { } rfq) return Fail(404, "Not found.");
+        JsonObject? Find(string path, JsonNode? key) => Docs($"{who.Company}:{path}").FirstOrDefault(x => (int)x["id"]! == (int?)key);
+        var quotes = Docs($"{who.Company}:api/quotation").Where(q => (int?)q["rfqId"] == id).ToList();
+        var vendors = new JsonArray((rfq["vendorIds"] as JsonArray ?? []).Select(v =>
+        {
+            var quote = quotes.LastOrDefault(q => (int?)q["vendorId"] == (int?)v);
+            var vendor = Find("api/vendor", v);
+            return (JsonNode)new JsonObject
+            {
+                ["vendorId"] = v?.DeepClone(), ["vendorName"] = (string?)(vendor?["tradeName"] ?? vendor?["legalName"]),
+                ["status"] = quote is null ? "Invited" : "Quoted", ["quotationId"] = quote?["id"]?.DeepClone(),
+                ["quotationNo"] = quote?["documentNo"]?.DeepClone(), ["quotationTotal"] = quote?["grandTotal"]?.DeepClone() ?? 0,
+            };
+        }).ToArray());
+        var view = rfq.DeepClone().AsObject();
+        view["documentNo"] ??= $"RFQ-{id}";
+        view["vendors"] = vendors.DeepClone();
+        var lines = (view["lines"] as JsonArray ?? []).OfType<JsonObject>().ToList();
+        foreach (var l in lines) l["productName"] = (string?)Find("api/commercialmasters/products", l["productId"])?["productName"];
+        return Ok(new JsonObject
+        {
+            ["rfq"] = view, ["vendors"] = vendors,
+            ["lines"] = new JsonArray(lines.Select(l => (JsonNode)new JsonObject
+            {
+                ["rfqLineId"] = l["id"]?.DeepClone(), ["productId"] = l["productId"]?.DeepClone(), ["productName"] = l["productName"]?.DeepClone(),
+                ["quantity"] = l["quantity"]?.DeepClone(), ["targetRate"] = l["targetRate"]?.DeepClone(), ["offers"] = new JsonArray(),
+            }).ToArray()),
+        });
+    }
+});
+
 // ---- the generic store ----
 app.Map("{**path}", async (HttpRequest req, string? path) =>
 {
@@ -462,6 +499,15 @@ void NewDocument(JsonObject d, int company, string key)
             d[side + "Name"] = (string?)(party["tradeName"] ?? party["legalName"]);
             d["partyName"] = (string?)(party["tradeName"] ?? party["legalName"]);
         }
+    // A goods receipt raised from a purchase order takes in the order's lines, all accepted.
+    if (d["receiptStatus"] is not null && d["lines"] is null && (int?)d["purchaseOrderId"] is int orderId
+        && Docs($"{company}:api/purchase/orders").FirstOrDefault(o => (int)o["id"]! == orderId)?["lines"] is JsonArray ordered)
+        d["lines"] = new JsonArray(ordered.OfType<JsonObject>().Select(l => (JsonNode)new JsonObject
+        {
+            ["id"] = ++lastId, ["productId"] = l["productId"]?.DeepClone(),
+            ["productName"] = (string?)Docs($"{company}:api/commercialmasters/products").FirstOrDefault(x => (int)x["id"]! == (int?)l["productId"])?["productName"] ?? (string?)l["description"],
+            ["receivedQuantity"] = l["quantity"]?.DeepClone(), ["acceptedQuantity"] = l["quantity"]?.DeepClone(), ["rejectedQuantity"] = 0,
+        }).ToArray());
     if ((string?)d["quotationType"] == "Purchase") d["status"] ??= "Received";   // a vendor's quotation comes in received
     d["documentStatus"] ??= "Draft";
     d["workflowStatus"] ??= "Draft";

@@ -475,7 +475,14 @@ public class RfqNew : Microsoft.AspNetCore.Components.ComponentBase
     }
 
     /// <summary>Keep the picked vendor's name so it can be shown as a chip.</summary>
-    private void OnVendorItem(LookupItem v) => _vendorName = v?.Name;
+    private void OnVendorItem(LookupItem v)
+    {
+        _vendorName = v?.Name;
+        // The lookup reports the id (ValueChanged) before the item, so the chip just added takes
+        // its name here.
+        var i = v is null ? -1 : _vendors.FindIndex(x => x.Id == v.Id);
+        if (i >= 0) _vendors[i] = _vendors[i] with { Name = v!.Name };
+    }
 
     /// <summary>
     /// Ignores null or non-positive ids and vendors already listed, so each vendor id appears once
