@@ -13,6 +13,15 @@
 // - api/navigation/me answers the "Navigation" menu of appsettings.json.
 // - api/billing/entitlements/me answers unpaid: enforcementMode "Enforce", modules POS and
 //   DOCUMENT_IMPORT not Active.
+// - api/banking/bank-accounts/{id}/unreconciled-transactions lists that account's stored bank
+//   transactions not yet reconciled; POST api/banking/bank-transactions/{id}/reconcile marks one
+//   and records a reconciliation entry, .../unreconcile clears the mark.
+// - api/quick-order: parties from the customers (or vendors), products from the product master; an
+//   order placed there is filed as a sales (or purchase) order.
+// - downloads/{name} serves the files of the downloads folder: latest.json is the update manifest
+//   (this build's version, so no update is offered).
+// - api/Pos/*: the counters of "PosCounters", sessions, catalogue, bills, returns and shift summaries
+//   (see "POS counter" below); held bills are in the generic store, stamped when held.
 // - Test-only paths, which the app never calls: POST /test/billing/paid makes the entitlements
 //   paid (both modules Active), POST /test/billing/unpaid makes them unpaid again;
 //   GET /test/passwords/reset-token?user=NAME gives the last reset token made for that user.
@@ -30,6 +39,8 @@ using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
+using GalvoTro.Accounting.Model.DTOs.Pos;
+using GalvoTro.Accounting.Model.Pos;
 
 var app = WebApplication.CreateBuilder(args).Build();
 var cfg = app.Configuration;
@@ -367,6 +378,591 @@ app.MapGet("api/rfq/{id:int}/comparison", (HttpRequest req, int id) =>
     }
 });
 
+// Cash and bank accounts in one list, as the server derives it from both masters (fund transfers
+// pick from it), with any added directly.
+app.MapGet("api/banking/cash-bank-accounts", (HttpRequest req) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    JsonObject Row(JsonObject a, string name, string type, string link) => new()
+    {
+        ["id"] = a["id"]?.DeepClone(), ["accountName"] = a[name]?.DeepClone(), ["accountType"] = type,
+        [link] = a["id"]?.DeepClone(), ["isActive"] = a["isActive"]?.DeepClone(),
+    };
+    lock (gate)
+        return Listing(Docs($"{who.Company}:api/banking/bank-accounts").Select(a => Row(a, "bankName", "BANK", "bankAccountId"))
+            .Concat(Docs($"{who.Company}:api/banking/cash-accounts").Select(a => Row(a, "cashAccountName", "CASH", "cashAccountId")))
+            .Concat(Docs($"{who.Company}:api/banking/cash-bank-accounts")).ToList(), req.Query, true);
+});
+
+// Global search: the stored masters and documents whose fields hold the text, a few of each kind.
+app.MapGet("api/search", (HttpRequest req) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    var term = $"{req.Query["q"]}".Trim();
+    var per = int.TryParse(req.Query["perType"], out var n) ? n : 8;
+    (string Type, string Path, string Route)[] kinds =
+    [
+        ("customer", "api/customer", "/m/customer"), ("vendor", "api/vendor", "/m/vendor"),
+        ("product", "api/commercialmasters/products", "/m/product"),
+        ("sales-invoice", "api/sales/invoices", "/doc/sales-invoice"), ("sales-order", "api/sales/orders", "/doc/sales-order"),
+        ("purchase-invoice", "api/purchase/invoices", "/doc/purchase-invoice"),
+        ("purchase-order", "api/purchase/orders", "/doc/purchase-order"), ("payment", "api/payments", "/payments"),
+    ];
+    string? Text(JsonObject d, params string[] names) =>
+        names.Select(x => d[x] is JsonValue v ? v.ToString() : null).FirstOrDefault(x => !string.IsNullOrEmpty(x));
+    lock (gate)
+        return Ok(new
+        {
+            query = term,
+            hits = term == "" ? [] : kinds.SelectMany(k => Docs($"{who.Company}:{k.Path}")
+                .Where(d => d.Any(kv => kv.Value is JsonValue v && v.ToString().Contains(term, StringComparison.OrdinalIgnoreCase)))
+                .Take(per).Select(d => new
+                {
+                    type = k.Type, id = (int)d["id"]!,
+                    title = Text(d, "tradeName", "legalName", "productName", "documentNo") ?? $"#{d["id"]}",
+                    subtitle = Text(d, "customerCode", "vendorCode", "productCode", "customerName", "vendorName", "partyName"),
+                    route = $"{k.Route}/{d["id"]}",
+                })).ToList(),
+        });
+});
+
+// Company-setup imports of masters: each row becomes (or, by code or name, updates) a record of
+// the master's list; DryRun previews without saving. Other kinds keep their rows as documents.
+app.MapPost("api/company-setup/{entity:regex(^(account-groups|ledgers|customers|vendors|items|opening-balances|sales-bills|purchase-bills)$)}", async (HttpRequest req, string entity) =>
+{
+    var body = await Body(req) as JsonObject ?? new JsonObject();
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    (string Path, string Name, string Code, Dictionary<string, string> Names) target = entity.ToLowerInvariant() switch
+    {
+        "customers" => ("api/customer", "legalName", "customerCode", new() { ["Code"] = "customerCode", ["PartyType"] = "customerType" }),
+        "vendors" => ("api/vendor", "legalName", "vendorCode", new() { ["Code"] = "vendorCode", ["PartyType"] = "vendorType" }),
+        "account-groups" => ("api/accounting/account-groups", "groupName", "groupCode", new() { ["Nature"] = "natureOfGroup", ["ParentGroup"] = "parentGroupName" }),
+        "ledgers" => ("api/accounting/ledgers", "accountName", "accountCode", new() { ["LedgerName"] = "accountName", ["LedgerCode"] = "accountCode", ["Group"] = "accountGroupName", ["IsBank"] = "isBankAccount", ["IsCash"] = "isCashAccount" }),
+        "items" => ("api/commercialmasters/products", "productName", "productCode", new() { ["Category"] = "categoryName", ["Uom"] = "uomName", ["Quantity"] = "openingStock", ["Rate"] = "openingRate" }),
+        var other => ($"api/company-setup/{other}", "", "", new()),
+    };
+    string[] numbers = ["CreditLimit", "CreditDays", "SortOrder", "ReorderLevel", "SalesPrice", "CostPrice", "Mrp", "Quantity", "Rate", "Debit", "Credit", "Amount"];
+    string[] flags = ["IsBank", "IsCash", "IsService", "StockTracked"];
+    var dry = Flag(body, "dryRun");
+    var skip = (string?)body["duplicateMode"] == "Skip";
+    var preview = new JsonArray();
+    int created = 0, updated = 0, skipped = 0, rows = 0;
+    lock (gate)
+    {
+        var docs = Docs($"{who.Company}:{target.Path}");
+        foreach (var row in body["rows"] as JsonArray ?? [])
+        {
+            rows++;
+            var rec = new JsonObject();
+            foreach (var (name, value) in row?["values"] as JsonObject ?? [])
+            {
+                var field = target.Names.GetValueOrDefault(name, char.ToLowerInvariant(name[0]) + name[1..]);
+                var text = value?.ToString();
+                rec[field] = text is null ? null
+                    : numbers.Contains(name) && decimal.TryParse(text, out var d) ? d
+                    : flags.Contains(name) ? text.Trim().ToLowerInvariant() is "yes" or "y" or "true" or "1"
+                    : text;
+            }
+            var key = target.Code == "" ? null : (string?)rec[target.Code] ?? (string?)rec[target.Name];
+            var found = key is null ? null : docs.FirstOrDefault(x => key.Equals((string?)x[target.Code], StringComparison.OrdinalIgnoreCase)
+                || key.Equals((string?)x[target.Name], StringComparison.OrdinalIgnoreCase));
+            var action = found is null ? "Create" : skip ? "Skip" : "Update";
+            preview.Add(new JsonObject { ["row"] = row?["rowNumber"]?.DeepClone(), ["action"] = action, ["key"] = key ?? "" });
+            if (action == "Skip") { skipped++; continue; }
+            if (found is null) created++; else updated++;
+            if (dry) continue;
+            if (found is null)
+            {
+                rec["id"] = ++lastId;
+                rec["isActive"] = true;
+                docs.Add(rec);
+            }
+            else
+                foreach (var (name, value) in rec) found[name] = value?.DeepClone();
+        }
+    }
+    return Ok(new
+    {
+        success = true, dryRun = dry, totalRows = rows, created, updated, skipped, preview,
+        summary = $"{created} new, {updated} updated, {skipped} skipped",
+    });
+});
+
+// A product's variants: those saved (on product-variants) with its productId.
+app.MapGet("api/commercialmasters/products/{pid:int}/variants", (HttpRequest req, int pid) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+        return Ok(Docs($"{who.Company}:api/commercialmasters/product-variants").Where(d => (int?)d["productId"] == pid).ToList());
+});
+
+// Tax codes: the GST codes a company's default tax masters hold, saved on the first read, then
+// listed from the store like any other master.
+app.MapGet("api/taxmasters/tax-codes", (HttpRequest req) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        var codes = Docs($"{who.Company}:api/taxmasters/tax-codes");
+        if (codes.Count == 0)
+            foreach (var rate in new[] { 0, 5, 12, 18, 28 })
+                codes.Add(new JsonObject
+                {
+                    ["id"] = ++lastId, ["taxCode"] = $"GST{rate}", ["taxName"] = $"GST {rate}%", ["taxTypeName"] = "GST",
+                    ["isReverseCharge"] = false, ["isActive"] = true,
+                });
+        return Listing(codes, req.Query, true);
+    }
+});
+
+// Attribute values of a product or variant: a PUT sets one attribute's value (one row per
+// attribute, the row's id being the attribute's, so the generic DELETE by attribute id finds it).
+app.MapPut("api/{owner:regex(^(products|product-variants)$)}/{oid:int}/attribute-values", async (HttpRequest req, string owner, int oid) =>
+{
+    var rec = await Body(req) as JsonObject ?? new JsonObject();
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        var values = Docs($"{who.Company}:api/{owner}/{oid}/attribute-values");
+        var attr = Docs($"{who.Company}:api/product-attributes").FirstOrDefault(a => (int?)a["id"] == (int?)rec["attributeId"]);
+        rec["id"] = rec["attributeId"]?.DeepClone();
+        rec["attributeName"] ??= attr?["attributeName"]?.DeepClone();
+        rec["attributeCode"] ??= attr?["attributeCode"]?.DeepClone();
+        values.RemoveAll(v => (int?)v["id"] == (int?)rec["id"]);
+        values.Add(rec);
+        return Ok(rec, "Saved.");
+    }
+});
+
+// A product's one online-store detail row: read (none yet is no error) and upsert.
+app.MapMethods("api/products/{pid:int}/store-detail", ["GET", "PUT"], async (HttpRequest req, int pid) =>
+{
+    var body = await Body(req) as JsonObject;
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        var key = $"{who.Company}:api/products/{pid}/store-detail";
+        if (req.Method == "PUT" && body is not null)
+        {
+            body["productId"] = pid;
+            body["id"] = (singles.GetValueOrDefault(key) as JsonObject)?["id"]?.DeepClone() ?? ++lastId;
+            singles[key] = body;
+        }
+        return Ok(singles.GetValueOrDefault(key));
+    }
+});
+
+// Product document types: the server's own short list, saved on the first read.
+app.MapGet("api/product-document-types", (HttpRequest req) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        var types = Docs($"{who.Company}:api/product-document-types");
+        if (types.Count == 0)
+            foreach (var (code, name) in new[] { ("DATASHEET", "Datasheet"), ("MANUAL", "User manual"), ("WARRANTY", "Warranty card"), ("CERT", "Certificate") })
+                types.Add(new JsonObject { ["id"] = ++lastId, ["code"] = code, ["name"] = name, ["isActive"] = true });
+        return Ok(types);
+    }
+});
+
+// ---- bank reconciliation: a bank account's unreconciled transactions; reconcile marks one and records the entry ----
+app.MapGet("api/banking/bank-accounts/{id:int}/unreconciled-transactions", (HttpRequest req, int id) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+        return Ok(Docs($"{who.Company}:api/banking/bank-transactions")
+            .Where(t => $"{t["bankAccountId"]}" == $"{id}" && !Flag(t, "isReconciled")).ToList());
+});
+
+app.MapPost("api/banking/bank-transactions/{id:int}/{act:regex(^(reconcile|unreconcile)$)}", async (HttpRequest req, int id, string act) =>
+{
+    var b = await Body(req) as JsonObject ?? new JsonObject();
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        if (Docs($"{who.Company}:api/banking/bank-transactions").FirstOrDefault(t => (int)t["id"]! == id) is not { } txn)
+            return Fail(404, "Not found.");
+        txn["isReconciled"] = act == "reconcile";
+        if (act == "unreconcile") return Ok(null, "Done.");
+        b["id"] = ++lastId;
+        b["bankAccountId"] = txn["bankAccountId"]?.DeepClone();
+        b["bankName"] = txn["bankName"]?.DeepClone();
+        b["bankTransactionId"] = id;
+        b["bookAmount"] = txn["amount"]?.DeepClone();
+        b["reconciliationStatus"] = "Reconciled";
+        b["isActive"] = true;
+        Docs($"{who.Company}:api/banking/reconciliation-entries").Add(b);
+        return Ok(b, "Reconciled.");
+    }
+});
+
+// ---- quick order (the Trade UI's /quick-order): parties are the customers (or vendors), products the
+// product master with its latest price row; an order is filed as a sales (or purchase) order ----
+string QuickParties(string? purchase) => purchase is "true" or "True" ? "api/vendor" : "api/customer";
+JsonObject QuickParty(JsonObject c) => new()
+{
+    ["id"] = (int)c["id"]!, ["name"] = (string?)c["legalName"] ?? (string?)c["tradeName"] ?? "",
+    ["phone"] = c["phone"]?.DeepClone(), ["email"] = c["email"]?.DeepClone(),
+};
+
+app.MapGet("api/quick-order/{list:regex(^(parties|products)$)}", (HttpRequest req, string list) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    var term = $"{req.Query["search"]}".Trim();
+    bool Match(JsonObject o) => term == "" || o.Any(kv => kv.Value is JsonValue v && v.ToString().Contains(term, StringComparison.OrdinalIgnoreCase));
+    lock (gate)
+        return Ok(list == "parties"
+            ? Docs($"{who.Company}:{QuickParties(req.Query["purchase"])}").Where(Match).Select(QuickParty).ToList()
+            : Docs($"{who.Company}:api/commercialmasters/products").Where(Match).Select(p => new JsonObject
+            {
+                ["id"] = (int)p["id"]!, ["name"] = (string?)p["productName"] ?? "", ["code"] = p["productCode"]?.DeepClone(),
+                ["rate"] = Docs($"{who.Company}:api/products/{p["id"]}/prices").LastOrDefault()?["sellingPrice"]?.DeepClone(),
+                ["taxPercent"] = 0, ["stock"] = 0,
+            }).ToList());
+});
+
+app.MapPost("api/quick-order", (HttpRequest req) => QuickPost(req, null));
+app.MapPost("api/quick-order/parties", (HttpRequest req) => QuickPost(req, "parties"));
+async Task<IResult> QuickPost(HttpRequest req, string? what)
+{
+    var b = await Body(req) as JsonObject ?? new JsonObject();
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    var purchase = Flag(b, "purchase");
+    lock (gate)
+    {
+        if (what == "parties")
+        {
+            var party = new JsonObject { ["id"] = ++lastId, ["legalName"] = b["name"]?.DeepClone(), ["phone"] = b["phone"]?.DeepClone(), ["isActive"] = true };
+            Docs($"{who.Company}:{QuickParties(purchase ? "true" : null)}").Add(party);
+            return Ok(QuickParty(party), "Created.");
+        }
+        if (Docs($"{who.Company}:{QuickParties(purchase ? "true" : null)}").FirstOrDefault(c => (int)c["id"]! == (int?)b["partyId"]) is not { } c)
+            return Fail(400, "Choose the party first.");
+        var total = (b["lines"] as JsonArray ?? []).Sum(l => (decimal?)l?["quantity"] * (decimal?)l?["rate"] ?? 0);
+        var key = $"{who.Company}:api/{(purchase ? "purchase" : "sales")}/orders";
+        var order = new JsonObject
+        {
+            ["id"] = ++lastId, ["documentNo"] = $"{(purchase ? "PO" : "SO")}-{Docs(key).Count + 1:D4}", ["documentDate"] = DateTime.Today.ToString("yyyy-MM-dd"),
+            [purchase ? "vendorId" : "customerId"] = (int)c["id"]!, [purchase ? "vendorName" : "customerName"] = QuickParty(c)["name"]!.DeepClone(),
+            ["lines"] = b["lines"]?.DeepClone(), ["subTotal"] = total, ["totalTaxAmount"] = 0, ["grandTotal"] = total, ["companyId"] = who.Company,
+            ["documentStatus"] = "Draft", ["workflowStatus"] = "Draft", ["approvalStatus"] = "Pending", ["isActive"] = true,
+        };
+        foreach (var line in order["lines"] as JsonArray ?? [])
+            line!["productName"] = Docs($"{who.Company}:api/commercialmasters/products").FirstOrDefault(p => (int)p["id"]! == (int?)line["productId"])?["productName"]?.DeepClone();
+        Docs(key).Add(order);
+        return Ok(new JsonObject { ["id"] = lastId, ["documentNo"] = order["documentNo"]!.DeepClone(), ["grandTotal"] = total, ["tax"] = 0, ["party"] = QuickParty(c) }, "Order placed.");
+    }
+}
+
+// ---- the update server: the files in downloads/ (latest.json is the manifest the app checks) ----
+app.MapGet("downloads/{name}", (string name) =>
+{
+    var file = Path.Combine(app.Environment.ContentRootPath, "downloads", Path.GetFileName(name));
+    return File.Exists(file) ? Results.File(file, name.EndsWith(".json") ? "application/json" : "application/octet-stream") : Results.NotFound();
+});
+
+// ---- POS counter ----
+// The counters are "PosCounters" of appsettings.json; sessions and bills are kept per company. The
+// catalogue is the product master (api/CommercialMasters/products with its latest active price row, the GST rate of its
+// tax code); a bill is worked out from the catalogue with the model library's PosCart, as the app
+// does it offline, and is filed as a sales invoice too. A bill sent again with the same
+// ClientRequestId (the offline queue's retry) answers the bill already made.
+var counterCfg = cfg.GetSection("PosCounters").Get<List<PosCounterDto>>() ?? [];
+var sessions = new List<(int Company, PosSessionDto Session)>();
+var bills = new List<(int Company, int SessionId, string? RequestId, PosBillResponse Bill)>();
+
+decimal TaxRate(int company, int? taxCodeId) => taxCodeId is { } t
+    ? Docs($"{company}:api/taxmasters/tax-rates").LastOrDefault(r => (int?)r["taxCodeId"] == t)?["ratePercentage"]?.GetValue<decimal>() ?? 0
+    : 0;
+
+PosProductDto PosItem(int company, JsonObject p)
+{
+    var id = (int)p["id"]!;
+    var price = Docs($"{company}:api/products/{id}/prices").LastOrDefault(r => r["isActive"] is null || Flag(r, "isActive"));
+    return new PosProductDto
+    {
+        Id = id, Code = (string?)p["productCode"] is { Length: > 0 } c ? c : $"P{id}", Name = (string?)p["productName"] ?? "",
+        Barcode = (string?)p["barcode"], Sku = (string?)p["sku"], CategoryId = (int?)p["categoryId"],
+        Rate = price?["sellingPrice"]?.GetValue<decimal>(), Mrp = price?["mrp"]?.GetValue<decimal?>(),
+        MinRate = price?["minSellingPrice"]?.GetValue<decimal?>(), MaxDiscountPct = p["maxDiscountPct"]?.GetValue<decimal?>(),
+        TaxPercent = TaxRate(company, (int?)p["defaultTaxCodeId"]), StockTracked = Flag(p, "stockTracked"),
+    };
+}
+
+List<PosProductDto> Catalogue(int company) =>
+    Docs($"{company}:api/commercialmasters/products").Where(p => p["isActive"] is null || Flag(p, "isActive")).Select(p => PosItem(company, p)).ToList();
+
+PosCustomerDto PosCustomer(JsonObject c) => new() { Id = (int)c["id"]!, Name = (string?)c["legalName"] ?? (string?)c["tradeName"] ?? "", Phone = (string?)c["phone"] };
+var walkIn = new PosCustomerDto { Id = 0, Name = "Walk-in customer", IsWalkIn = true };
+
+PosSessionSummaryDto Summary(int company, PosSessionDto s)
+{
+    var mine = bills.Where(b => b.Company == company && b.SessionId == s.Id).Select(b => b.Bill).ToList();
+    var sold = mine.Where(b => b.Status != "Voided").ToList();
+    var pays = sold.SelectMany(b => b.Payments).ToList();
+    var cash = pays.Where(p => p.Mode == "Cash").Sum(p => p.Amount);
+    var returned = mine.Sum(b => b.Status == "Voided" ? 0 : b.ReturnedAmount);
+    return new PosSessionSummaryDto
+    {
+        Session = s, BillCount = sold.Count, VoidCount = mine.Count - sold.Count, VoidAmount = mine.Where(b => b.Status == "Voided").Sum(b => b.GrandTotal),
+        GrossSales = sold.Sum(b => b.SubTotal), DiscountTotal = sold.Sum(b => b.Discount), TaxableTotal = sold.Sum(b => b.Taxable),
+        TaxTotal = sold.Sum(b => b.TotalTax), NetSales = sold.Sum(b => b.GrandTotal), FirstBillNo = mine.FirstOrDefault()?.BillNo,
+        LastBillNo = mine.LastOrDefault()?.BillNo, OpeningCash = s.OpeningCash, CashSales = cash,
+        ByMode = pays.GroupBy(p => p.Mode).Select(g => new PosPaymentModeTotal { Mode = g.Key, Count = g.Count(), Amount = g.Sum(p => p.Amount) }).ToList(),
+        ReturnCount = mine.Count(b => b.ReturnedAmount > 0 && b.Status != "Voided"), ReturnAmount = returned, CashRefunds = returned,
+        ExpectedCash = s.OpeningCash + cash - returned,
+    };
+}
+
+app.MapGet("api/pos/counters", (HttpRequest req) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+        return Ok(counterCfg.Select(c => c with { HasOpenSession = sessions.Any(s => s.Company == who.Company && s.Session.CounterId == c.Id && s.Session.ClosedOn is null) }));
+});
+
+app.MapGet("api/pos/session/current", (HttpRequest req) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+        return Ok(sessions.LastOrDefault(s => s.Company == who.Company && s.Session.CashierUserId == who.User.Username && s.Session.ClosedOn is null).Session);
+});
+
+app.MapPost("api/pos/session/open", async (HttpRequest req) =>
+{
+    var b = (await Body(req))?.Deserialize<OpenPosSessionRequest>(json);
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        if (counterCfg.FirstOrDefault(c => c.Id == b?.CounterId) is not { } c) return Fail(400, "Choose a counter.");
+        if (sessions.Any(s => s.Company == who.Company && s.Session.CounterId == c.Id && s.Session.ClosedOn is null))
+            return Fail(400, $"{c.CounterName} already has an open session.");
+        var session = new PosSessionDto
+        {
+            Id = ++lastId, CounterId = c.Id, CounterCode = c.CounterCode, CounterName = c.CounterName, PricesIncludeTax = c.PricesIncludeTax,
+            AllowNegativeStock = c.AllowNegativeStock, CanChangeRate = c.AllowRateChange, AllowQuickAdd = c.AllowQuickAdd, BillType = c.BillType,
+            UpiId = cfg["PosUpi:UpiId"], UpiName = cfg["PosUpi:UpiName"], CashierUserId = who.User.Username, CashierName = who.User.FullName,
+            Status = "Open", OpenedOn = DateTime.Now, OpeningCash = b!.OpeningCash,
+        };
+        sessions.Add((who.Company, session));
+        return Ok(session, "Session opened.");
+    }
+});
+
+app.MapMethods("api/pos/session/{id:int}/{step:regex(^(summary|close)$)}", ["GET", "POST"], async (HttpRequest req, int id, string step) =>
+{
+    var b = (await Body(req))?.Deserialize<ClosePosSessionRequest>(json);
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        var i = sessions.FindIndex(s => s.Company == who.Company && s.Session.Id == id);
+        if (i < 0) return Fail(404, "Session not found.");
+        var sum = Summary(who.Company, sessions[i].Session);
+        if (step == "summary") return Ok(sum);
+        if (sessions[i].Session.ClosedOn is not null) return Fail(400, "This session is closed.");
+        var closed = sessions[i].Session with
+        {
+            Status = "Closed", ClosedOn = DateTime.Now, ExpectedCash = sum.ExpectedCash, CountedCash = b?.CountedCash,
+            CashDifference = b?.CountedCash - sum.ExpectedCash, Notes = b?.Notes,
+        };
+        sessions[i] = (who.Company, closed);
+        return Ok(sum with { Session = closed }, "Session closed.");
+    }
+});
+
+app.MapGet("api/pos/products/{view:regex(^(catalog|lookup|tiles|tax-options)$)}", (HttpRequest req, string view) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    var q = req.Query;
+    lock (gate)
+    {
+        var all = Catalogue(who.Company);
+        switch (view)
+        {
+            case "catalog":
+                var size = int.TryParse(q["pageSize"], out var ps) ? Math.Max(1, ps) : 500;
+                var page = int.TryParse(q["page"], out var pg) ? Math.Max(1, pg) : 1;
+                var pages = (all.Count + size - 1) / size;
+                return Ok(new
+                {
+                    data = all.Skip((page - 1) * size).Take(size), currentPage = page, pageSize = size,
+                    totalCount = all.Count, totalPages = pages, hasPrevious = page > 1, hasNext = page < pages,
+                });
+            case "lookup":
+                var term = $"{q["q"]}".Trim();
+                return Ok(all.Where(p => $"{p.Name} {p.Code} {p.Barcode} {p.Sku}".Contains(term, StringComparison.OrdinalIgnoreCase))
+                    .Take(int.TryParse(q["take"], out var t) ? t : 20));
+            case "tiles":
+                return Ok(new PosTilesResponse { Products = all.Take(int.TryParse(q["take"], out var n) ? n : 40).ToList() });
+            default:
+                return Ok(Docs($"{who.Company}:api/taxmasters/tax-codes")
+                    .Select(c => new PosLookupItem { Id = (int)c["id"]!, Name = (string?)c["taxName"] ?? (string?)c["taxCode"] ?? "" }));
+        }
+    }
+});
+
+app.MapPost("api/pos/products/quick", async (HttpRequest req) =>
+{
+    var b = (await Body(req))?.Deserialize<PosQuickItemRequest>(json);
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    if (string.IsNullOrWhiteSpace(b?.Name) || b.Rate <= 0) return Fail(400, "Give the item a name and a price.");
+    lock (gate)
+    {
+        var p = new JsonObject
+        {
+            ["id"] = ++lastId, ["productName"] = b.Name.Trim(), ["barcode"] = b.Barcode, ["defaultTaxCodeId"] = b.TaxCodeId,
+            ["isActive"] = true, ["stockTracked"] = false,
+        };
+        Docs($"{who.Company}:api/commercialmasters/products").Add(p);
+        Docs($"{who.Company}:api/products/{lastId}/prices").Add(new JsonObject
+            { ["id"] = ++lastId, ["sellingPrice"] = b.Rate, ["mrp"] = b.Mrp, ["isActive"] = true });
+        return Ok(PosItem(who.Company, p), "Item added.");
+    }
+});
+
+app.MapMethods("api/pos/customers/{view:regex(^(walkin|lookup|quick)$)}", ["GET", "POST"], async (HttpRequest req, string view) =>
+{
+    var b = (await Body(req))?.Deserialize<PosQuickCustomerRequest>(json);
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        var list = Docs($"{who.Company}:api/customer");
+        if (view == "walkin") return Ok(walkIn);
+        if (view == "lookup")
+            return Ok(list.Select(PosCustomer).Where(c => $"{c.Name} {c.Phone}".Contains($"{req.Query["q"]}".Trim(), StringComparison.OrdinalIgnoreCase)).Take(20));
+        if (string.IsNullOrWhiteSpace(b?.Name)) return Fail(400, "Give the customer a name.");
+        var c = new JsonObject { ["id"] = ++lastId, ["legalName"] = b.Name.Trim(), ["phone"] = b.Phone, ["isActive"] = true };
+        list.Add(c);
+        return Ok(PosCustomer(c), "Customer added.");
+    }
+});
+
+app.MapPost("api/pos/bills", async (HttpRequest req) =>
+{
+    var b = (await Body(req))?.Deserialize<CreatePosBillRequest>(json);
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    if (b is null || b.Lines.Count == 0) return Fail(400, "The bill has no lines.");
+    lock (gate)
+    {
+        if (b.ClientRequestId is { } rid && bills.FirstOrDefault(x => x.Company == who.Company && x.RequestId == rid).Bill is { } again)
+            return Ok(again, "Bill already saved.");
+        if (sessions.FirstOrDefault(s => s.Company == who.Company && s.Session.Id == b.SessionId).Session is not { } s)
+            return Fail(400, "No open session for this counter.");
+        if (s.ClosedOn is not null && !b.FromOfflineQueue) return Fail(400, "This session is closed. Open a new one.");
+        var items = Catalogue(who.Company).ToDictionary(p => p.Id);
+        var cart = new PosCart { BillType = s.BillType, PricesIncludeTax = s.PricesIncludeTax, BillDiscAmt = b.BillDiscountAmount ?? 0, BillDiscPct = b.BillDiscountPercent ?? 0 };
+        foreach (var l in b.Lines)
+        {
+            if (!items.TryGetValue(l.ProductId ?? 0, out var item)) return Fail(400, $"Product {l.ProductId} is not in the catalogue.");
+            var line = cart.Add(item, l.Quantity);
+            line.RateOverride = l.Rate;
+            line.DiscAmt = l.DiscountAmount ?? 0;
+            line.DiscPct = l.DiscountPercent ?? 0;
+        }
+        var customer = Docs($"{who.Company}:api/customer").FirstOrDefault(c => (int)c["id"]! == b.CustomerId);
+        cart.Customer = customer is null ? walkIn : PosCustomer(customer);
+        var no = $"{s.CounterCode}-{bills.Count(x => x.Company == who.Company) + 1:D4}";
+        var company = Docs(Companies).FirstOrDefault(c => (int)c["id"]! == who.Company);
+        var bill = cart.BuildProvisional(no, s.CounterCode, s.CashierName, (string?)company?["companyName"] ?? "", s.PricesIncludeTax, b.Payments);
+        var invoice = new JsonObject
+        {
+            ["id"] = ++lastId, ["documentNo"] = no, ["documentDate"] = DateTime.Today, ["customerId"] = b.CustomerId,
+            ["customerName"] = bill.CustomerName, ["grandTotal"] = bill.GrandTotal, ["status"] = "Posted", ["source"] = "POS",
+        };
+        Docs($"{who.Company}:api/sales/invoices").Add(invoice);
+        bill = bill with
+        {
+            PosBillId = ++lastId, SalesInvoiceId = lastId - 1, Status = "Posted", CustomerId = b.CustomerId ?? 0,
+            UpiId = s.UpiId, UpiName = s.UpiName, CompanyState = (string?)company?["state"],
+        };
+        bills.Add((who.Company, s.Id, b.ClientRequestId, bill));
+        return Ok(bill, "Bill saved.");
+    }
+});
+
+app.MapGet("api/pos/bills/{key}", (HttpRequest req, string key) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        var mine = bills.Where(x => x.Company == who.Company).ToList();
+        if (key == "recent")
+            return Ok(mine.Where(x => !int.TryParse(req.Query["sessionId"], out var sid) || x.SessionId == sid).Reverse()
+                .Take(int.TryParse(req.Query["take"], out var t) ? t : 20)
+                .Select(x => new PosBillListItem { PosBillId = x.Bill.PosBillId, BillNo = x.Bill.BillNo, BillDate = x.Bill.BillDate,
+                                                    CustomerName = x.Bill.CustomerName, GrandTotal = x.Bill.GrandTotal, Status = x.Bill.Status }));
+        return mine.FirstOrDefault(x => $"{x.Bill.PosBillId}" == key).Bill is { } bill ? Ok(bill) : Fail(404, "Bill not found.");
+    }
+});
+
+app.MapGet("api/pos/bills/by-no/{no}", (HttpRequest req, string no) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+        return bills.FirstOrDefault(x => x.Company == who.Company && x.Bill.BillNo.Equals(no.Trim(), StringComparison.OrdinalIgnoreCase)).Bill is { } bill
+            ? Ok(bill) : Fail(404, $"No bill {no}.");
+});
+
+// A held bill is kept in the generic store (which lists, reads and deletes it) with when and by whom.
+app.MapPost("api/pos/held", async (HttpRequest req) =>
+{
+    var held = await Body(req) as JsonObject ?? new JsonObject();
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        held["id"] = ++lastId;
+        held["createdOn"] = DateTime.UtcNow;
+        held["createdBy"] = who.User.FullName;
+        Docs($"{who.Company}:api/pos/held").Add(held);
+        return Ok(held, "Bill held.");
+    }
+});
+
+// A return takes back the given quantities of the bill's lines at their net price; a void takes back the whole bill.
+app.MapPost("api/pos/bills/{id:int}/{step:regex(^(return|void)$)}", async (HttpRequest req, int id, string step) =>
+{
+    var body = await Body(req);
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        var i = bills.FindIndex(x => x.Company == who.Company && x.Bill.PosBillId == id);
+        if (i < 0) return Fail(404, "Bill not found.");
+        var bill = bills[i].Bill;
+        if (bill.Status == "Voided") return Fail(400, "This bill is void.");
+        var isVoid = step == "void";
+        if (isVoid && bill.ReturnedAmount > 0) return Fail(400, "Part of this bill was returned; return the rest instead.");
+        var r = isVoid ? null : body?.Deserialize<CreatePosReturnRequest>(json);
+        var wanted = isVoid ? bill.Lines.ToDictionary(l => l.LineNo, l => l.Quantity) : r!.Lines.Where(l => l.Quantity > 0).ToDictionary(l => l.LineNo, l => l.Quantity);
+        var back = new List<PosReceiptLine>();
+        foreach (var (lineNo, qty) in wanted)
+        {
+            if (bill.Lines.FirstOrDefault(l => l.LineNo == lineNo) is not { } l) return Fail(400, $"The bill has no line {lineNo}.");
+            if (qty > l.Quantity - l.ReturnedQuantity) return Fail(400, $"Only {l.Quantity - l.ReturnedQuantity:0.###} of {l.Name} can be returned.");
+            var part = qty / l.Quantity;
+            back.Add(l with { Quantity = qty, Discount = Math.Round(l.Discount * part, 2), Taxable = Math.Round(l.Taxable * part, 2), Tax = Math.Round(l.Tax * part, 2), Net = Math.Round(l.Net * part, 2) });
+        }
+        if (back.Count == 0) return Fail(400, "Choose what comes back.");
+        var amount = isVoid ? bill.GrandTotal : back.Sum(l => l.Net);
+        var lines = bill.Lines.Select(l => l with { ReturnedQuantity = l.ReturnedQuantity + (wanted.TryGetValue(l.LineNo, out var q) ? q : 0) }).ToList();
+        bill = bill with
+        {
+            Lines = lines, ReturnedAmount = bill.ReturnedAmount + (isVoid ? 0 : amount), VoidReason = isVoid ? (string?)body?["reason"] : bill.VoidReason,
+            Status = isVoid ? "Voided" : lines.All(l => l.ReturnedQuantity >= l.Quantity) ? "Returned" : "PartReturned",
+        };
+        bills[i] = bills[i] with { Bill = bill };
+        var refund = isVoid ? bill.PaidAmount : Math.Min(amount, bill.PaidAmount);
+        return Ok(new PosReturnResponse
+        {
+            ReturnId = ++lastId, ReturnNo = isVoid ? $"{bill.BillNo}-V" : $"{bill.BillNo}-R{lastId}", PosBillId = id, BillNo = bill.BillNo,
+            BillStatus = bill.Status, IsVoid = isVoid, Reason = (string?)body?["reason"], ReturnDate = DateTime.Now, CompanyName = bill.CompanyName ?? "",
+            CounterCode = bill.CounterCode ?? "", CashierName = bill.CashierName, CustomerName = bill.CustomerName ?? "", Lines = back,
+            Taxable = back.Sum(l => l.Taxable), Tax = back.Sum(l => l.Tax), Amount = amount, RefundAmount = refund,
+            Refunds = [new PosReturnRefundDto { Mode = isVoid ? "Cash" : r!.RefundMode, Amount = refund }],
+        }, isVoid ? "Bill voided." : "Return saved.");
+    }
+});
+
 // ---- the generic store ----
 app.Map("{**path}", async (HttpRequest req, string? path) =>
 {
@@ -411,6 +1007,7 @@ app.Map("{**path}", async (HttpRequest req, string? path) =>
                 case "POST":
                     var created = body as JsonObject ?? new JsonObject();
                     created["id"] = ++lastId;
+                    created["isActive"] ??= true; // the server's default for a new record
                     NewDocument(created, scope, key);
                     Docs(key).Add(created);
                     return boolReplies.Contains(list) ? Ok(true) : idReplies.Contains(list) ? Ok(lastId) : Ok(created, "Created.");
