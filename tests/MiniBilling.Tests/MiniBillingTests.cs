@@ -220,6 +220,8 @@ public sealed class MiniBillingTests : IDisposable
         Assert.Equal(2, await CountProductsAsync());
 
         await RemoveSugarAsync();
+        // The replaced database is kept under a name stamped to the second: the next restore waits for a new one.
+        await Task.Delay(1100);
         await Assert.ThrowsAsync<InvalidOperationException>(() => backup.RestorePortableAsync(file, "wrong password"));
         Assert.Equal(1, await CountProductsAsync());
         await backup.RestorePortableAsync(file, "open sesame 42");

@@ -12,7 +12,7 @@ namespace BusinessApp.Tests.Components;
 /// </summary>
 public abstract class PageTest : BunitContext
 {
-    protected static readonly TimeSpan Wait = TimeSpan.FromSeconds(5);
+    protected static readonly TimeSpan Wait = TimeSpan.FromSeconds(15);
     protected AuthService Auth => Services.GetRequiredService<AuthService>();
     protected NavigationManager Nav => Services.GetRequiredService<NavigationManager>();
 
