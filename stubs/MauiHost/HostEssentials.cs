@@ -264,7 +264,7 @@ sealed class HostPicker(string folder) : IFilePicker, IMediaPicker
     {
         Directory.CreateDirectory(folder);
         var newest = new DirectoryInfo(folder).GetFiles().OrderByDescending(f => f.LastWriteTimeUtc).FirstOrDefault();
-        return Task.FromResult(newest is null ? null : new FileResult(newest.FullName));
+        return Task.FromResult(newest is null ? null : HostFileResult.Create(newest.FullName));
     }
 
     public async Task<IEnumerable<FileResult>?> PickMultipleAsync(PickOptions? options = null) =>
