@@ -21,6 +21,7 @@
 // - api/Credit/policy answers the credit rule last saved there, changeable by an administrator.
 // - downloads/{name} serves the files of the downloads folder: latest.json is the update manifest
 //   (this build's version, so no update is offered).
+// - POST api/DocumentImport/analyze answers an empty draft of the type asked for (no reader here).
 // - api/Pos/*: the counters of "PosCounters", sessions, catalogue, bills, returns and shift summaries
 //   (see "POS counter" below); held bills are in the generic store, stamped when held.
 // - Test-only paths, which the app never calls: POST /test/billing/paid makes the entitlements
@@ -995,6 +996,15 @@ app.MapPost("api/pos/bills/{id:int}/{step:regex(^(return|void)$)}", async (HttpR
                 : [new PosReturnRefundDto { Mode = r!.RefundMode, Amount = refund }],
         }, isVoid ? "Bill voided." : "Return saved.");
     }
+});
+
+// ---- document import: no document reader stands in here, so the draft comes back empty, of the
+// type asked for, for the user to fill in ----
+app.MapPost("api/DocumentImport/analyze", async (HttpRequest req) =>
+{
+    if (Caller(req) is null) return Fail(401, "Please sign in.");
+    var form = await req.ReadFormAsync();
+    return Ok(new GalvoTro.Accounting.Model.DTOs.DocumentImport.ImportDraft { DocumentType = $"{form["documentType"]}", ProviderUsed = "none" });
 });
 
 // ---- the generic store ----
