@@ -21,6 +21,7 @@
 // - api/Credit/policy answers the credit rule last saved there, changeable by an administrator.
 // - downloads/{name} serves the files of the downloads folder: latest.json is the update manifest
 //   (this build's version, so no update is offered).
+// - api/Dashboard/cycles counts what waits at each order-to-cash and procure-to-pay step.
 // - POST api/DocumentImport/analyze answers an empty draft of the type asked for (no reader here).
 // - api/Pos/*: the counters of "PosCounters", sessions, catalogue, bills, returns and shift summaries
 //   (see "POS counter" below); held bills are in the generic store, stamped when held.
@@ -41,6 +42,7 @@ using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
+using GalvoTro.Accounting.Model.DTOs.Dashboard;
 using GalvoTro.Accounting.Model.DTOs.Pos;
 using GalvoTro.Accounting.Model.Pos;
 
@@ -1005,6 +1007,39 @@ app.MapPost("api/DocumentImport/analyze", async (HttpRequest req) =>
     if (Caller(req) is null) return Fail(401, "Please sign in.");
     var form = await req.ReadFormAsync();
     return Ok(new GalvoTro.Accounting.Model.DTOs.DocumentImport.ImportDraft { DocumentType = $"{form["documentType"]}", ProviderUsed = "none" });
+});
+
+// ---- the work cycles (Work Center, dashboard "waiting", hub badges): what waits at each step, counted
+// from the stored documents; steps the stand-in keeps nothing for are left out ----
+app.MapGet("api/Dashboard/cycles", (HttpRequest req) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    bool Open(JsonObject d) => (string?)d["documentStatus"] != "Cancelled";
+    bool Posted(JsonObject d) => (string?)d["postingStatus"] == "Posted";
+    CycleStep Step(string key, string title, string hint, string path, Func<JsonObject, bool> waits, bool amount = false)
+    {
+        var docs = Docs($"{who.Company}:{path}").Where(d => Open(d) && waits(d)).ToList();
+        return new CycleStep { Key = key, Title = title, Hint = hint, Count = docs.Count, Amount = amount ? docs.Sum(d => Amount(d["balanceAmount"])) : null };
+    }
+    lock (gate)
+        return Ok(new CyclesResponse
+        {
+            Cycles =
+            [
+                new Cycle { Key = "order-to-cash", Title = "Order to cash", Steps =
+                [
+                    Step("order", "Orders to deliver and bill", "Confirmed sales orders", "api/sales/orders", d => (string?)d["documentStatus"] == "Confirmed"),
+                    Step("invoice", "Invoices to post", "Sales invoices not yet posted", "api/sales/invoices", d => !Posted(d)),
+                    Step("collect", "Money to collect", "Posted invoices with a balance", "api/sales/invoices", d => Posted(d) && Amount(d["balanceAmount"]) > 0, true),
+                ] },
+                new Cycle { Key = "procure-to-pay", Title = "Procure to pay", Steps =
+                [
+                    Step("po", "Goods to receive", "Confirmed purchase orders", "api/purchase/orders", d => (string?)d["documentStatus"] == "Confirmed"),
+                    Step("bill", "Bills to post", "Purchase bills not yet posted", "api/purchase/invoices", d => !Posted(d)),
+                    Step("pay", "Bills to pay", "Posted bills with a balance", "api/purchase/invoices", d => Posted(d) && Amount(d["balanceAmount"]) > 0, true),
+                ] },
+            ],
+        });
 });
 
 // ---- the generic store ----
