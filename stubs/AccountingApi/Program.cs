@@ -361,7 +361,7 @@ app.MapGet("api/rfq/{id:int}/comparison", (HttpRequest req, int id) =>
             var vendor = Find("api/vendor", v);
             return (JsonNode)new JsonObject
             {
-                ["vendorId"] = v?.DeepClone(), ["vendorName"] = (string?)(vendor?["tradeName"] ?? vendor?["legalName"]),
+                ["vendorId"] = v?.DeepClone(), ["vendorName"] = PartyName(vendor),
                 ["status"] = quote is null ? "Invited" : "Quoted", ["quotationId"] = quote?["id"]?.DeepClone(),
                 ["quotationNo"] = quote?["documentNo"]?.DeepClone(), ["quotationTotal"] = quote?["grandTotal"]?.DeepClone() ?? 0,
             };
@@ -1172,8 +1172,8 @@ void NewDocument(JsonObject d, int company, string key)
     foreach (var side in new[] { "customer", "vendor" })
         if ((int?)d[side + "Id"] is int id && Docs($"{company}:api/{side}").FirstOrDefault(x => (int)x["id"]! == id) is { } party)
         {
-            d[side + "Name"] = (string?)(party["tradeName"] ?? party["legalName"]);
-            d["partyName"] = (string?)(party["tradeName"] ?? party["legalName"]);
+            d[side + "Name"] = PartyName(party);
+            d["partyName"] = PartyName(party);
         }
     // A goods receipt raised from a purchase order takes in the order's lines, all accepted.
     if (d["receiptStatus"] is not null && d["lines"] is null && (int?)d["purchaseOrderId"] is int orderId
@@ -1190,6 +1190,9 @@ void NewDocument(JsonObject d, int company, string key)
     d["approvalStatus"] ??= "NotRequired";
     if (d["grandTotal"] is not null) { d["paidAmount"] ??= 0; d["balanceAmount"] ??= d["grandTotal"]!.DeepClone(); }
 }
+
+// A party is named by its trade name, else its legal name.
+static string? PartyName(JsonObject? party) => (string?)(party?["tradeName"] ?? party?["legalName"]);
 
 static decimal Amount(JsonNode? n) =>
     decimal.TryParse(n?.ToJsonString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var v) ? v : 0m;
