@@ -346,42 +346,193 @@ app.MapPost("test/billing/{state:regex(^(paid|unpaid)$)}", (string state) =>
     return Ok(new { paid });
 });
 
-// ---- RFQ comparison: the RFQ with its vendors and products named, and each vendor's quotation ----
+// ---- RFQ comparison: an RFQ gets its number and line ids; the register counts its items, vendors and
+// quotes; the comparison ranks each vendor's quotation tied to it (rfqId) by price, line by line; the
+// award raises one purchase order per chosen vendor and marks the RFQ awarded ----
+app.MapPost("api/rfq", async (HttpRequest req) =>
+{
+    var rfq = await Body(req) as JsonObject ?? new JsonObject();
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        rfq["id"] = ++lastId;
+        rfq["documentNo"] = (string?)rfq["documentNo"] is { Length: > 0 } no ? no : NextNo(who.Company, "api/rfq/next-no", "RFQ");
+        rfq["status"] ??= "Open";
+        rfq["isActive"] = true;
+        foreach (var line in (rfq["lines"] as JsonArray ?? []).OfType<JsonObject>()) line["id"] = ++lastId;
+        Docs($"{who.Company}:api/rfq").Add(rfq);
+        return Ok(RfqView(rfq, who.Company), "Created.");
+    }
+});
+
+app.MapGet("api/rfq", (HttpRequest req) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+        return Listing(Docs($"{who.Company}:api/rfq").Select(r =>
+        {
+            var row = r.DeepClone().AsObject();
+            row["itemCount"] = (r["lines"] as JsonArray)?.Count ?? 0;
+            row["vendorCount"] = (r["vendorIds"] as JsonArray)?.Count ?? 0;
+            row["quotesReceived"] = RfqQuotes(r, who.Company).Select(q => (int?)q["vendorId"]).Distinct().Count();
+            return row;
+        }).ToList(), req.Query, true);
+});
+
 app.MapGet("api/rfq/{id:int}/comparison", (HttpRequest req, int id) =>
 {
     if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
     lock (gate)
     {
         if (Docs($"{who.Company}:api/rfq").FirstOrDefault(r => (int)r["id"]! == id) is not { } rfq) return Fail(404, "Not found.");
-        JsonObject? Find(string path, JsonNode? key) => Docs($"{who.Company}:{path}").FirstOrDefault(x => (int)x["id"]! == (int?)key);
-        var quotes = Docs($"{who.Company}:api/quotation").Where(q => (int?)q["rfqId"] == id).ToList();
-        var vendors = new JsonArray((rfq["vendorIds"] as JsonArray ?? []).Select(v =>
+        var view = RfqView(rfq, who.Company);
+        var rfqLines = view["lines"]!.AsArray().OfType<JsonObject>().ToList();
+        var quotes = view["vendors"]!.AsArray().OfType<JsonObject>().Where(v => v["quotationId"] is not null)
+            .Select(v => Docs($"{who.Company}:api/quotation").First(q => (int)q["id"]! == (int)v["quotationId"]!)).ToList();
+        // Each line's offers: every quote's line of the same product, at its rate less its discount, cheapest first.
+        var lines = rfqLines.Select(l =>
         {
-            var quote = quotes.LastOrDefault(q => (int?)q["vendorId"] == (int?)v);
-            var vendor = Find("api/vendor", v);
-            return (JsonNode)new JsonObject
+            var offers = quotes.Select(q => (q, x: QuotedLine(q, l))).Where(o => o.x is not null)
+                .Select(o => (o.q, rate: Amount(o.x!["rate"]), disc: Amount(o.x!["discountPercentage"])))
+                .Select(o => (o.q, o.rate, o.disc, landed: Math.Round(o.rate * (1 - o.disc / 100), 2))).OrderBy(o => o.landed).ToList();
+            var low = offers.Count > 0 ? offers[0].landed : 0;
+            return (line: l, offers: offers.Select(o => new JsonObject
             {
-                ["vendorId"] = v?.DeepClone(), ["vendorName"] = PartyName(vendor),
-                ["status"] = quote is null ? "Invited" : "Quoted", ["quotationId"] = quote?["id"]?.DeepClone(),
-                ["quotationNo"] = quote?["documentNo"]?.DeepClone(), ["quotationTotal"] = quote?["grandTotal"]?.DeepClone() ?? 0,
+                ["vendorId"] = o.q["vendorId"]?.DeepClone(), ["quotationId"] = o.q["id"]?.DeepClone(), ["quotedRate"] = o.rate,
+                ["discountPercentage"] = o.disc, ["landedRate"] = o.landed, ["priceScore"] = o.landed > 0 ? Math.Round(100 * low / o.landed, 1) : 100,
+                ["isLowest"] = o.landed == low, ["isRecommended"] = o.q == offers[0].q,
+            }).ToList());
+        }).ToList();
+        // A vendor's price score: the lowest offers' cost of the lines it quoted against its own, in
+        // the share of the lines it quoted.
+        var vendors = view["vendors"]!.AsArray().OfType<JsonObject>().Select(v =>
+        {
+            var mine = lines.Select(l => l.offers.FirstOrDefault(o => (int?)o["vendorId"] == (int?)v["vendorId"])).ToList();
+            var (low, own) = lines.Zip(mine).Where(x => x.Second is not null).Aggregate((low: 0m, own: 0m), (t, x) =>
+                (t.low + Amount(x.First.line["quantity"]) * Amount(x.First.offers[0]["landedRate"]), t.own + Amount(x.First.line["quantity"]) * Amount(x.Second!["landedRate"])));
+            var price = own == 0 ? 0 : Math.Round(100 * low / own * mine.Count(o => o is not null) / rfqLines.Count, 1);
+            var quote = quotes.FirstOrDefault(q => (int?)q["id"] == (int?)v["quotationId"]);
+            return new JsonObject
+            {
+                ["vendorId"] = v["vendorId"]?.DeepClone(), ["vendorName"] = v["vendorName"]?.DeepClone(), ["quotationId"] = v["quotationId"]?.DeepClone(),
+                ["quotationNo"] = v["quotationNo"]?.DeepClone(), ["quotationTotal"] = v["quotationTotal"]?.DeepClone() ?? 0,
+                ["deliveryDays"] = quote?["deliveryDays"]?.DeepClone(), ["paymentTermDays"] = quote?["paymentTermDays"]?.DeepClone(),
+                ["linesQuoted"] = mine.Count(o => o is not null), ["linesRequested"] = rfqLines.Count, ["priceScore"] = price, ["totalScore"] = price,
+                ["weights"] = new JsonObject { ["price"] = 100 }, ["reason"] = "Ranked by price",
             };
-        }).ToArray());
-        var view = rfq.DeepClone().AsObject();
-        view["documentNo"] ??= $"RFQ-{id}";
-        view["vendors"] = vendors.DeepClone();
-        var lines = (view["lines"] as JsonArray ?? []).OfType<JsonObject>().ToList();
-        foreach (var l in lines) l["productName"] = (string?)Find("api/commercialmasters/products", l["productId"])?["productName"];
+        }).OrderByDescending(v => Amount(v["totalScore"])).ToList();
+        for (var i = 0; i < vendors.Count; i++) vendors[i]["rank"] = i + 1;
+        // The cheapest vendor quoting every line, against taking each line from its cheapest offer.
+        decimal Cost(Func<List<JsonObject>, JsonObject?> pick) => lines.Sum(l => Amount(l.line["quantity"]) * Amount(pick(l.offers)?["landedRate"]));
+        var single = vendors.Where(v => (int)v["linesQuoted"]! == rfqLines.Count && rfqLines.Count > 0)
+            .Select(v => (v, total: Cost(o => o.FirstOrDefault(x => (int?)x["vendorId"] == (int?)v["vendorId"])))).OrderBy(x => x.total).FirstOrDefault();
+        var split = lines.All(l => l.offers.Count > 0) ? Cost(o => o.FirstOrDefault()) : (decimal?)null;
         return Ok(new JsonObject
         {
-            ["rfq"] = view, ["vendors"] = vendors,
+            ["rfq"] = view, ["vendors"] = new JsonArray(vendors.ToArray<JsonNode?>()),
             ["lines"] = new JsonArray(lines.Select(l => (JsonNode)new JsonObject
             {
-                ["rfqLineId"] = l["id"]?.DeepClone(), ["productId"] = l["productId"]?.DeepClone(), ["productName"] = l["productName"]?.DeepClone(),
-                ["quantity"] = l["quantity"]?.DeepClone(), ["targetRate"] = l["targetRate"]?.DeepClone(), ["offers"] = new JsonArray(),
+                ["rfqLineId"] = l.line["id"]?.DeepClone(), ["productId"] = l.line["productId"]?.DeepClone(), ["productName"] = l.line["productName"]?.DeepClone(),
+                ["quantity"] = l.line["quantity"]?.DeepClone(), ["targetRate"] = l.line["targetRate"]?.DeepClone(),
+                ["awardedQuotationId"] = l.line["awardedQuotationId"]?.DeepClone(), ["offers"] = new JsonArray(l.offers.ToArray<JsonNode?>()),
+                ["recommendedVendorId"] = l.offers.FirstOrDefault()?["vendorId"]?.DeepClone(),
             }).ToArray()),
+            ["bestSingleVendorId"] = single.v?["vendorId"]?.DeepClone(), ["bestSingleVendorTotal"] = single.v is null ? null : single.total,
+            ["splitTotal"] = split, ["splitSavings"] = single.v is null || split is null ? null : single.total - split,
+            ["recommendation"] = split is null ? null : single.v is not null && single.total <= split
+                ? $"{single.v["vendorName"]} quotes the lowest total for every item: {single.total:N2}."
+                : $"Take each item from its lowest offer: {split:N2}" + (single.v is null ? "." : $", {single.total - split:N2} less than {single.v["vendorName"]} alone."),
         });
     }
 });
+
+// Award: each chosen line goes on the purchase order of its quotation's vendor, at the quoted rate.
+app.MapPost("api/rfq/{id:int}/award", async (HttpRequest req, int id) =>
+{
+    var ask = (await Body(req))?.Deserialize<GalvoTro.Accounting.Model.DTOs.Quotation.AwardRfqRequest>(json);
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        if (Docs($"{who.Company}:api/rfq").FirstOrDefault(r => (int)r["id"]! == id) is not { } rfq) return Fail(404, "Not found.");
+        if ((string?)rfq["status"] is not ("Draft" or "Open")) return Fail(400, $"This RFQ is {rfq["status"]}.");
+        var quotes = RfqQuotes(rfq, who.Company);
+        var awards = (ask?.Awards ?? []).Select(a => (line: (rfq["lines"] as JsonArray ?? []).OfType<JsonObject>().FirstOrDefault(l => (int?)l["id"] == a.RfqLineId),
+            quote: quotes.FirstOrDefault(q => (int)q["id"]! == a.QuotationId))).Where(a => a.line is not null && a.quote is not null).ToList();
+        if (awards.Count == 0) return Fail(400, "Choose a quote for at least one item.");
+        var result = new GalvoTro.Accounting.Model.DTOs.Quotation.AwardRfqResult();
+        foreach (var (line, quote) in awards) line!["awardedQuotationId"] = quote!["id"]!.DeepClone();
+        foreach (var q in quotes) q["status"] = awards.Any(a => a.quote == q) ? "Accepted" : "Rejected";
+        foreach (var byQuote in awards.GroupBy(a => a.quote!).Where(_ => ask!.CreatePurchaseOrders))
+        {
+            var quoted = byQuote.Select(a => (a.line!, QuotedLine(byQuote.Key, a.line!))).ToList();
+            var bill = GalvoTro.Accounting.Model.Billing.BillCalculator.Calculate(quoted.Select(x => new GalvoTro.Accounting.Model.Billing.BillLineInput(
+                Amount(x.Item1["quantity"]), Amount(x.Item2?["rate"]), Amount(x.Item2?["taxPercentage"]), Amount(x.Item2?["discountPercentage"]))).ToList(),
+                0, 0, Amount(byQuote.Key["totalIgst"]) == 0, false, true);
+            var order = new JsonObject
+            {
+                ["id"] = ++lastId, ["documentNo"] = NextNo(who.Company, "api/purchase/next-doc-no", "PO"), ["documentDate"] = DateTime.Today.ToString("yyyy-MM-dd"),
+                ["vendorId"] = byQuote.Key["vendorId"]?.DeepClone(), ["referenceNo"] = rfq["documentNo"]?.DeepClone(), ["expectedDeliveryDate"] = rfq["requiredByDate"]?.DeepClone(),
+                ["quotationId"] = byQuote.Key["id"]!.DeepClone(), ["rfqId"] = id, ["notes"] = ask!.Note,
+                ["subTotal"] = bill.SubTotal, ["discountAmount"] = bill.Discount, ["taxableAmount"] = bill.Taxable, ["totalTaxAmount"] = bill.Tax,
+                ["roundOff"] = bill.RoundOff, ["grandTotal"] = bill.GrandTotal, ["isActive"] = true,
+                ["lines"] = new JsonArray(quoted.Zip(bill.Lines, (x, r) => (JsonNode)new JsonObject
+                {
+                    ["id"] = ++lastId, ["productId"] = x.Item1["productId"]?.DeepClone(), ["productName"] = ProductName(who.Company, x.Item1["productId"]),
+                    ["description"] = ProductName(who.Company, x.Item1["productId"]), ["quantity"] = x.Item1["quantity"]?.DeepClone(), ["rate"] = x.Item2?["rate"]?.DeepClone() ?? 0,
+                    ["grossAmount"] = r.Gross, ["discountPercentage"] = x.Item2?["discountPercentage"]?.DeepClone(), ["discountAmount"] = r.Discount,
+                    ["taxableAmount"] = r.Taxable, ["taxPercentage"] = r.TaxPercent, ["cgstAmount"] = r.Cgst, ["sgstAmount"] = r.Sgst, ["igstAmount"] = r.Igst,
+                    ["totalTaxAmount"] = r.Tax, ["netAmount"] = r.Net,
+                }).ToArray()),
+            };
+            NewDocument(order, who.Company, $"{who.Company}:api/purchase/orders");
+            Docs($"{who.Company}:api/purchase/orders").Add(order);
+            byQuote.Key["status"] = "Converted";
+            byQuote.Key["convertedToType"] = "PurchaseOrder";
+            byQuote.Key["convertedToId"] = order["id"]!.DeepClone();
+            result.PurchaseOrderIds.Add((int)order["id"]!);
+            result.PurchaseOrderNos.Add((string)order["documentNo"]!);
+        }
+        rfq["status"] = "Awarded";
+        rfq["awardNote"] = ask?.Note;
+        rfq["awardedOn"] = DateTime.Now;
+        rfq["awardedBy"] = who.User.FullName;
+        return Ok(result, "Awarded.");
+    }
+});
+
+// The vendor quotations tied to an RFQ, and the RFQ as read: its lines' products named, and each
+// invited vendor with its latest quotation.
+List<JsonObject> RfqQuotes(JsonObject rfq, int company) =>
+    Docs($"{company}:api/quotation").Where(q => (int?)q["rfqId"] == (int)rfq["id"]! && (string?)q["quotationType"] == "Purchase").ToList();
+
+JsonObject RfqView(JsonObject rfq, int company)
+{
+    var quotes = RfqQuotes(rfq, company);
+    var view = rfq.DeepClone().AsObject();
+    foreach (var l in (view["lines"] as JsonArray ?? []).OfType<JsonObject>()) l["productName"] = ProductName(company, l["productId"]);
+    view["vendors"] = new JsonArray((rfq["vendorIds"] as JsonArray ?? []).Select(v =>
+    {
+        var quote = quotes.LastOrDefault(q => (int?)q["vendorId"] == (int?)v);
+        return (JsonNode)new JsonObject
+        {
+            ["vendorId"] = v?.DeepClone(), ["vendorName"] = PartyName(Docs($"{company}:api/vendor").FirstOrDefault(x => (int)x["id"]! == (int?)v)),
+            ["status"] = quote is null ? "Invited" : "Quoted", ["quotationId"] = quote?["id"]?.DeepClone(),
+            ["quotationNo"] = quote?["documentNo"]?.DeepClone(), ["quotationTotal"] = quote?["grandTotal"]?.DeepClone(),
+        };
+    }).ToArray());
+    return view;
+}
+
+// A quotation's line for an RFQ line: the one tied to it, else the first of its product.
+JsonObject? QuotedLine(JsonObject quote, JsonObject rfqLine) => (quote["lines"] as JsonArray ?? []).OfType<JsonObject>()
+    .OrderBy(x => (int?)x["rfqLineId"] == (int?)rfqLine["id"] ? 0 : 1).FirstOrDefault(x => (int?)x["rfqLineId"] == (int?)rfqLine["id"] || (int?)x["productId"] == (int?)rfqLine["productId"]);
+
+string? ProductName(int company, JsonNode? id) =>
+    (string?)Docs($"{company}:api/commercialmasters/products").FirstOrDefault(p => (int)p["id"]! == (int?)id)?["productName"];
+
+// The next number of a series the app also draws from (GET .../next-doc-no?prefix= or next-no?type=).
+string NextNo(int company, string series, string prefix) =>
+    $"{prefix}-{counters[$"{company}:{series}:{prefix}"] = counters.GetValueOrDefault($"{company}:{series}:{prefix}") + 1:D4}";
 
 // Cash and bank accounts in one list, as the server derives it from both masters (fund transfers
 // pick from it), with any added directly.
@@ -1000,14 +1151,138 @@ app.MapPost("api/pos/bills/{id:int}/{step:regex(^(return|void)$)}", async (HttpR
     }
 });
 
-// ---- document import: no document reader stands in here, so the draft comes back empty, of the
-// type asked for, for the user to fill in ----
+// ---- document import: the file is read by the stand-in reader (DocumentReader.cs) against the
+// stored parties and products; recalculate, create-missing and convert work from the edited draft ----
 app.MapPost("api/DocumentImport/analyze", async (HttpRequest req) =>
 {
-    if (Caller(req) is null) return Fail(401, "Please sign in.");
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    if (!paid) return Fail(403, "Document import is not part of your plan.");
     var form = await req.ReadFormAsync();
-    return Ok(new GalvoTro.Accounting.Model.DTOs.DocumentImport.ImportDraft { DocumentType = $"{form["documentType"]}", ProviderUsed = "none" });
+    var draft = new ImportDraft { DocumentType = $"{form["documentType"]}", ProviderUsed = "text" };
+    string? text;
+    try
+    {
+        using var file = new MemoryStream();
+        if (form.Files["file"] is { } f) await f.CopyToAsync(file);
+        text = form.Files["file"] is { } picked ? DocumentReader.Text(file.ToArray(), picked.FileName, picked.ContentType) : null;
+    }
+    catch (Exception e) { return Fail(400, "The file could not be read: " + e.Message); }
+    if (string.IsNullOrWhiteSpace(text))
+    {
+        draft.ReadMode = "Image";
+        draft.Issues.Add(new("Warning", "file", "This file has no text to read (an image or a scan): choose a PDF with text, or enter the document by hand."));
+        return Ok(draft);
+    }
+    lock (gate)
+    {
+        DocumentReader.Read(text, draft, Docs(ImportParties(who.Company, draft)), Docs($"{who.Company}:api/commercialmasters/products"), CompanyGstin(who.Company));
+        return Ok(WorkDraft(draft, who.Company));
+    }
 });
+
+app.MapPost("api/DocumentImport/recalculate", async (HttpRequest req) =>
+{
+    var draft = (await Body(req))?.Deserialize<ImportDraft>(json);
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    if (draft is null) return Fail(400, "No draft was sent.");
+    lock (gate) return Ok(WorkDraft(draft, who.Company));
+});
+
+// The missing party (named as asked, else as read) and products (named as their lines) are added
+// to the masters, and the draft is matched again.
+app.MapPost("api/DocumentImport/create-missing", async (HttpRequest req) =>
+{
+    var ask = (await Body(req))?.Deserialize<CreateMissingRequest>(json);
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    if (ask?.Draft is not { } d) return Fail(400, "No draft was sent.");
+    var created = new List<string>();
+    lock (gate)
+    {
+        var name = (ask.PartyName ?? d.DetectedPartyName)?.Trim();
+        if (ask.CreateParty && !(d.PartyId > 0) && !string.IsNullOrEmpty(name))
+        {
+            Docs(ImportParties(who.Company, d)).Add(new JsonObject { ["id"] = d.PartyId = ++lastId, ["legalName"] = name, ["gstin"] = d.DetectedPartyGstin, ["isActive"] = true });
+            d.PartyMatchedBy = "Created";
+            created.Add(name);
+        }
+        foreach (var (l, i) in d.Lines.Select((l, i) => (l, i)))
+            if (ask.CreateProducts && !(l.ProductId > 0) && (ask.OnlyLines?.Contains(i) ?? true) && (l.Description ?? l.ItemCode) is { Length: > 0 } product)
+            {
+                Docs($"{who.Company}:api/commercialmasters/products").Add(new JsonObject { ["id"] = l.ProductId = ++lastId, ["productName"] = product, ["productCode"] = l.ItemCode, ["isActive"] = true });
+                l.MatchStatus = "Created";
+                created.Add(product);
+            }
+        return Ok(new CreateMissingResult { Draft = WorkDraft(d, who.Company), Created = created });
+    }
+});
+
+// The draft becomes the document of its type, numbered in the app's series; a vendor quote keeps its
+// RFQ, each line tied to the RFQ line of its product.
+app.MapPost("api/DocumentImport/convert", async (HttpRequest req) =>
+{
+    var d = (await Body(req))?.Deserialize<ImportDraft>(json);
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    if (d is null) return Fail(400, "No draft was sent.");
+    (string Path, string Series, string Prefix)? kind = d.DocumentType switch
+    {
+        ImportDocumentTypes.PurchaseQuotation => ("api/quotation", "api/quotation/next-no", "Purchase"),
+        ImportDocumentTypes.PurchaseOrder => ("api/purchase/orders", "api/purchase/next-doc-no", "PO"),
+        ImportDocumentTypes.PurchaseInvoice => ("api/purchase/invoices", "api/purchase/next-doc-no", "PINV"),
+        ImportDocumentTypes.PurchaseCreditNote => ("api/purchase/credit-notes", "api/purchase/next-doc-no", "PCN"),
+        ImportDocumentTypes.PurchaseDebitNote => ("api/purchase/debit-notes", "api/purchase/next-doc-no", "PDN"),
+        ImportDocumentTypes.SalesOrder => ("api/sales/orders", "api/sales/next-doc-no", "SO"),
+        ImportDocumentTypes.SalesInvoice => ("api/sales/invoices", "api/sales/next-doc-no", "INV"),
+        ImportDocumentTypes.SalesCreditNote => ("api/sales/credit-notes", "api/sales/next-doc-no", "SCN"),
+        ImportDocumentTypes.SalesDebitNote => ("api/sales/debit-notes", "api/sales/next-doc-no", "SDN"),
+        _ => null,
+    };
+    if (kind is not { } k) return Fail(400, "Choose the kind of document to create.");
+    lock (gate)
+    {
+        WorkDraft(d, who.Company);
+        if (!(d.PartyId > 0) || d.Lines.Count == 0 || d.Lines.Any(l => !(l.ProductId > 0)) || d.Issues.Any(i => i.Severity == "Error"))
+            return Fail(400, "Match the party and every item first.");
+        var purchase = ImportDocumentTypes.IsPurchase(d.DocumentType);
+        var rfqLines = Docs($"{who.Company}:api/rfq").FirstOrDefault(r => (int)r["id"]! == d.RfqId)?["lines"] as JsonArray ?? [];
+        var doc = new JsonObject
+        {
+            ["id"] = ++lastId, ["documentNo"] = NextNo(who.Company, k.Series, k.Prefix), ["documentDate"] = $"{d.DocumentDate:yyyy-MM-dd}",
+            [purchase ? "vendorId" : "customerId"] = d.PartyId, ["referenceNo"] = d.ExternalDocumentNo, ["referenceDate"] = d.ExternalDocumentDate?.ToString("yyyy-MM-dd"),
+            ["isIntraState"] = d.IsIntraState, ["subTotal"] = d.SubTotal, ["discountAmount"] = d.DiscountAmount, ["taxableAmount"] = d.TaxableAmount,
+            ["totalCgst"] = d.TotalCgst, ["totalSgst"] = d.TotalSgst, ["totalIgst"] = d.TotalIgst, ["totalTaxAmount"] = d.TotalCgst + d.TotalSgst + d.TotalIgst,
+            ["roundOff"] = d.RoundOff, ["grandTotal"] = d.GrandTotal, ["notes"] = d.Notes, ["isActive"] = true,
+            ["lines"] = new JsonArray(d.Lines.Select(l =>
+            {
+                var line = JsonSerializer.SerializeToNode(l, json)!.AsObject();
+                line["id"] = ++lastId;
+                line["grossAmount"] = l.Quantity * l.Rate;
+                line["totalTaxAmount"] = l.CgstAmount + l.SgstAmount + l.IgstAmount;
+                line["rfqLineId"] = rfqLines.FirstOrDefault(r => (int?)r?["productId"] == l.ProductId)?["id"]?.DeepClone();
+                return (JsonNode)line;
+            }).ToArray()),
+        };
+        if (d.DocumentType == ImportDocumentTypes.PurchaseQuotation) { doc["quotationType"] = "Purchase"; doc["rfqId"] = d.RfqId; }
+        if (d.DocumentType == ImportDocumentTypes.PurchaseInvoice) { doc["vendorInvoiceNo"] = d.ExternalDocumentNo; doc["vendorInvoiceDate"] = doc["referenceDate"]?.DeepClone(); }
+        NewDocument(doc, who.Company, $"{who.Company}:{k.Path}");
+        Docs($"{who.Company}:{k.Path}").Add(doc);
+        return Ok(new ConvertImportResult(d.DocumentType, (int)doc["id"]!, (string)doc["documentNo"]!), "Created.");
+    }
+});
+
+// The parties a draft is matched against: vendors for a purchase document, else customers.
+string ImportParties(int company, ImportDraft d) => $"{company}:api/{(ImportDocumentTypes.IsPurchase(d.DocumentType) ? "vendor" : "customer")}";
+string? CompanyGstin(int company) => (string?)Docs(Companies).FirstOrDefault(c => (int)c["id"]! == company)?["gstin"];
+
+// The draft with its party named from its id, its lines matched to the products and its totals worked out.
+ImportDraft WorkDraft(ImportDraft d, int company)
+{
+    var party = Docs(ImportParties(company, d)).FirstOrDefault(p => (int)p["id"]! == d.PartyId);
+    d.PartyId = (int?)party?["id"];
+    d.PartyName = PartyName(party);
+    d.PartyGstin = (string?)party?["gstin"];
+    DocumentReader.Work(d, Docs($"{company}:api/commercialmasters/products"), CompanyGstin(company));
+    return d;
+}
 
 // ---- the work cycles (Work Center, dashboard "waiting", hub badges): what waits at each step, counted
 // from the stored documents; steps the stand-in keeps nothing for are left out ----
