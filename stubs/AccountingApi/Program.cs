@@ -22,7 +22,12 @@
 // - downloads/{name} serves the files of the downloads folder: latest.json is the update manifest
 //   (this build's version, so no update is offered).
 // - api/Dashboard/cycles counts what waits at each order-to-cash and procure-to-pay step.
-// - POST api/DocumentImport/analyze answers an empty draft of the type asked for (no reader here).
+// - POST api/DocumentImport/analyze reads the file's text (DocumentReader.cs) into a draft matched to
+//   the stored parties and products; /recalculate, /create-missing and /convert work from the edited
+//   draft (convert files it as its document; a vendor quote keeps its RFQ). Analyze needs the plan paid.
+// - api/Rfq: an RFQ gets its number and line ids; the list counts items, vendors and quotes;
+//   /comparison ranks the quotations tied to it by price; /award raises one purchase order per chosen
+//   vendor and marks it Awarded.
 // - api/Pos/*: the counters of "PosCounters", sessions, catalogue, bills, returns and shift summaries
 //   (see "POS counter" below); held bills are in the generic store, stamped when held.
 // - Test-only paths, which the app never calls: POST /test/billing/paid makes the entitlements
