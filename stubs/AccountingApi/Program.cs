@@ -52,6 +52,8 @@ var key = Encoding.UTF8.GetBytes(cfg["TokenKey"]!);
 var appId = cfg.GetValue<long>("AppId");
 var tokenMinutes = cfg.GetValue("AccessTokenMinutes", 60);
 var users = cfg.GetSection("Users").Get<List<User>>()!;
+// Seed data of appsettings.json as written, numbers and flags kept (NameFields, RegisterLedgers, CoreSetup, ReferenceData).
+var seeds = JsonNode.Parse(File.ReadAllText(Path.Combine(app.Environment.ContentRootPath, "appsettings.json")))!;
 var nodeOptions = new JsonNodeOptions { PropertyNameCaseInsensitive = true };
 var json = new JsonSerializerOptions(JsonSerializerDefaults.Web);
 var gate = new object();
@@ -154,7 +156,12 @@ JsonObject SetupStatus(JsonObject co) => new()
 {
     ["companyId"] = (int)co["id"]!, ["isProvisioned"] = Flag(co, "isCoreProvisioned"),
     ["isReadyForTransactions"] = Flag(co, "isCoreProvisioned"), ["lastEvaluatedOnUtc"] = DateTime.UtcNow,
-    ["steps"] = new JsonArray(), ["missingSteps"] = Flag(co, "isCoreProvisioned") ? new JsonArray() : new JsonArray("CoreAccounting"),
+    ["steps"] = new JsonArray(new JsonObject
+    {
+        ["stepKey"] = "CoreAccounting", ["stepName"] = "Core accounting setup", ["isRequired"] = true,
+        ["isCompleted"] = Flag(co, "isCoreProvisioned"), ["generatedCount"] = CoreCount((int)co["id"]!),
+    }),
+    ["missingSteps"] = Flag(co, "isCoreProvisioned") ? new JsonArray() : new JsonArray("CoreAccounting"),
 };
 
 JsonObject WizardState(JsonObject co)
@@ -322,6 +329,115 @@ app.MapMethods("api/setup-wizard/{step}", ["GET", "POST", "PUT"], async (HttpReq
     }
 });
 
+// ---- reference data and the names of referenced records ----
+// Currencies, countries and states are shared by all companies (api/Organization/*), from "ReferenceData".
+foreach (var (path, rows) in seeds["ReferenceData"]!.AsObject())
+    foreach (var row in rows!.AsArray()) Seed(0, path, row!.AsObject());
+
+// The list a path's records are kept in: api/Organization/* is shared (company 0).
+List<JsonObject> At(int company, string path) => Docs($"{(path.StartsWith("api/organization/") ? 0 : company)}:{path}");
+
+// A seed record saved with a new id, its references found by name (Link).
+JsonObject Seed(int company, string path, JsonObject row)
+{
+    var rec = row.DeepClone().AsObject();
+    rec["id"] = ++lastId;
+    rec["isActive"] ??= true;
+    Link(rec, company, true);
+    At(company, path).Add(rec);
+    return rec;
+}
+
+// Fills each name field of "NameFields" from the record its id points to; byName (seed data and
+// imports) finds a missing id from the name instead.
+void Link(JsonObject d, int company, bool byName = false)
+{
+    foreach (var f in seeds["NameFields"]!.AsArray())
+    {
+        string id = (string)f!["id"]!, name = (string)f["name"]!, field = (string)f["field"]!;
+        var refs = At(company, (string)f["from"]!);
+        if (int.TryParse($"{d[id]}", out var n) && n > 0)
+        {
+            if (refs.FirstOrDefault(r => (int)r["id"]! == n) is { } hit) d[name] = hit[field]?.DeepClone();
+        }
+        else if (byName && d[name] is JsonValue v && refs.FirstOrDefault(r => $"{r[field]}".Equals($"{v}", StringComparison.OrdinalIgnoreCase)) is { } match)
+            d[id] = match["id"]!.DeepClone();
+    }
+}
+
+// What the server fills in when the generic store saves a record: a bank or cash account without a
+// ledger gets one of its own ("RegisterLedgers"), and every record the names its ids point to (Link).
+void Refs(JsonObject d, int company, string key)
+{
+    if (key.Contains(":api/banking/") && seeds["RegisterLedgers"]![key[(key.LastIndexOf('/') + 1)..]] is JsonObject reg
+        && !(int.TryParse($"{d["ledgerAccountId"]}", out var given) && given > 0))
+    {
+        var link = (string)reg["link"]!;
+        var ledger = At(company, "api/accounting/ledgers").FirstOrDefault(l => $"{l[link]}" == $"{d["id"]}");
+        if (ledger is null)
+        {
+            ledger = reg["ledger"]!.DeepClone().AsObject();
+            ledger["accountCode"] = $"{ledger["accountType"]}-{d["id"]}".ToUpperInvariant();
+            ledger["accountName"] = d[(string)reg["name"]!]?.DeepClone();
+            ledger[link] = d["id"]!.DeepClone();
+            ledger = Seed(company, "api/accounting/ledgers", ledger);
+        }
+        d["ledgerAccountId"] = ledger["id"]!.DeepClone();
+    }
+    Link(d, company);
+}
+
+// How many records the core setup holds: voucher types and the "CoreSetup" masters.
+int CoreCount(int company) =>
+    Docs($"{company}:api/vouchers/types").Count + seeds["CoreSetup"]!.AsObject().Sum(s => Docs($"{company}:{s.Key}").Count);
+
+// A tax code's rates, a country's states and a state's districts are created flat (tax-rates,
+// states, districts) and listed under their parent's id.
+IResult Children(HttpRequest req, string path, string parent, int id)
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate) return Ok(At(who.Company, path).Where(d => $"{d[parent]}" == $"{id}").ToList());
+}
+app.MapGet("api/taxmasters/tax-codes/{id:int}/rates", (HttpRequest req, int id) => Children(req, "api/taxmasters/tax-rates", "taxCodeId", id));
+app.MapGet("api/organization/countries/{id:int}/states", (HttpRequest req, int id) => Children(req, "api/organization/states", "countryId", id));
+app.MapGet("api/organization/states/{id:int}/districts", (HttpRequest req, int id) => Children(req, "api/organization/districts", "stateId", id));
+
+// ---- a company's branches, financial years and domains by their own id (kept under
+// companies/{id}/...): read, changed, removed; a domain enabled, disabled or made primary ----
+(List<JsonObject>? List, JsonObject? Doc) OrgRecord(string kind, int id)
+{
+    var list = store.Where(s => s.Key.StartsWith("0:api/organization/companies/") && s.Key.EndsWith("/" + kind.ToLowerInvariant()))
+        .Select(s => s.Value).FirstOrDefault(l => l.Any(d => (int)d["id"]! == id));
+    return (list, list?.First(d => (int)d["id"]! == id));
+}
+
+app.MapMethods("api/organization/{kind:regex(^(branches|financial-years|domains)$)}/{id:int}", ["GET", "PUT", "DELETE"], async (HttpRequest req, string kind, int id) =>
+{
+    var body = await Body(req) as JsonObject;
+    if (Caller(req) is null) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        if (OrgRecord(kind, id) is not { List: { } list, Doc: { } doc }) return Fail(404, "Not found.");
+        if (req.Method == "DELETE") { list.Remove(doc); return Ok(true, "Deleted."); }
+        if (req.Method == "GET") return Ok(doc);
+        foreach (var (name, value) in body ?? []) if (name != "id") doc[name] = value?.DeepClone();
+        Link(doc, 0);
+        return Ok(doc, "Updated.");
+    }
+});
+
+app.MapPost("api/organization/domains/{id:int}/{act:regex(^(enable|disable|set-primary)$)}", (HttpRequest req, int id, string act) =>
+{
+    if (Caller(req) is null) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        if (OrgRecord("domains", id) is not { List: { } list, Doc: { } doc }) return Fail(404, "Not found.");
+        if (act == "set-primary") foreach (var d in list) d["isPrimary"] = d == doc;
+        else doc["isActive"] = act == "enable";
+        return Ok(doc, "Done.");
+    }
+});
+
 // ---- access and billing ----
 app.MapGet("api/navigation/me", (HttpRequest req) => Caller(req) is null
     ? Fail(401, "Please sign in.")
@@ -451,6 +567,7 @@ app.MapPost("api/company-setup/{entity:regex(^(account-groups|ledgers|customers|
     var dry = Flag(body, "dryRun");
     var skip = (string?)body["duplicateMode"] == "Skip";
     var preview = new JsonArray();
+    var errors = new JsonArray();
     int created = 0, updated = 0, skipped = 0, rows = 0;
     lock (gate)
     {
@@ -468,6 +585,13 @@ app.MapPost("api/company-setup/{entity:regex(^(account-groups|ledgers|customers|
                     : flags.Contains(name) ? text.Trim().ToLowerInvariant() is "yes" or "y" or "true" or "1"
                     : text;
             }
+            // A row without its name (the required value of every master) is not saved.
+            if (target.Name != "" && string.IsNullOrWhiteSpace((string?)rec[target.Name]))
+            {
+                var column = target.Names.FirstOrDefault(n => n.Value == target.Name).Key ?? char.ToUpperInvariant(target.Name[0]) + target.Name[1..];
+                errors.Add(new JsonObject { ["row"] = row?["rowNumber"]?.DeepClone(), ["field"] = column, ["message"] = "The name is required." });
+                continue;
+            }
             var key = target.Code == "" ? null : (string?)rec[target.Code] ?? (string?)rec[target.Name];
             var found = key is null ? null : docs.FirstOrDefault(x => key.Equals((string?)x[target.Code], StringComparison.OrdinalIgnoreCase)
                 || key.Equals((string?)x[target.Name], StringComparison.OrdinalIgnoreCase));
@@ -476,6 +600,7 @@ app.MapPost("api/company-setup/{entity:regex(^(account-groups|ledgers|customers|
             if (action == "Skip") { skipped++; continue; }
             if (found is null) created++; else updated++;
             if (dry) continue;
+            Link(rec, who.Company, true);
             if (found is null)
             {
                 rec["id"] = ++lastId;
@@ -488,7 +613,7 @@ app.MapPost("api/company-setup/{entity:regex(^(account-groups|ledgers|customers|
     }
     return Ok(new
     {
-        success = true, dryRun = dry, totalRows = rows, created, updated, skipped, preview,
+        success = errors.Count == 0, dryRun = dry, totalRows = rows, created, updated, skipped, preview, errors,
         summary = $"{created} new, {updated} updated, {skipped} skipped",
     });
 });
@@ -501,8 +626,8 @@ app.MapGet("api/commercialmasters/products/{pid:int}/variants", (HttpRequest req
         return Ok(Docs($"{who.Company}:api/commercialmasters/product-variants").Where(d => (int?)d["productId"] == pid).ToList());
 });
 
-// Tax codes: the GST codes a company's default tax masters hold, saved on the first read, then
-// listed from the store like any other master.
+// Tax codes: the GST codes a company's default tax masters hold, each with its rate (on tax-rates),
+// saved on the first read, then listed from the store like any other master.
 app.MapGet("api/taxmasters/tax-codes", (HttpRequest req) =>
 {
     if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
@@ -511,11 +636,18 @@ app.MapGet("api/taxmasters/tax-codes", (HttpRequest req) =>
         var codes = Docs($"{who.Company}:api/taxmasters/tax-codes");
         if (codes.Count == 0)
             foreach (var rate in new[] { 0, 5, 12, 18, 28 })
+            {
                 codes.Add(new JsonObject
                 {
                     ["id"] = ++lastId, ["taxCode"] = $"GST{rate}", ["taxName"] = $"GST {rate}%", ["taxTypeName"] = "GST",
                     ["isReverseCharge"] = false, ["isActive"] = true,
                 });
+                Docs($"{who.Company}:api/taxmasters/tax-rates").Add(new JsonObject
+                {
+                    ["id"] = ++lastId, ["taxCodeId"] = lastId - 1, ["taxCodeName"] = $"GST {rate}%", ["ratePercentage"] = (decimal)rate,
+                    ["effectiveFrom"] = "2017-07-01", ["isActive"] = true,
+                });
+            }
         return Listing(codes, req.Query, true);
     }
 });
@@ -1088,6 +1220,7 @@ app.Map("{**path}", async (HttpRequest req, string? path) =>
                     created["id"] = ++lastId;
                     created["isActive"] ??= true; // the server's default for a new record
                     NewDocument(created, scope, key);
+                    Refs(created, scope, key);
                     Docs(key).Add(created);
                     return boolReplies.Contains(list) ? Ok(true) : idReplies.Contains(list) ? Ok(lastId) : Ok(created, "Created.");
                 default: return Fail(405, "Not allowed here.");
@@ -1104,6 +1237,7 @@ app.Map("{**path}", async (HttpRequest req, string? path) =>
             case "PUT" or "POST" when rest == "":
                 foreach (var (name, value) in body as JsonObject ?? new JsonObject())
                     if (name != "id") doc[name] = value?.DeepClone();
+                Refs(doc, scope, $"{scope}:{string.Join('/', seg[..k])}");
                 return Ok(doc, "Updated.");
             case "PUT" or "POST":
                 if (doc["actions"] is not JsonArray actions) doc["actions"] = actions = new JsonArray();
@@ -1116,7 +1250,7 @@ app.Map("{**path}", async (HttpRequest req, string? path) =>
     }
 });
 
-// The core accounting setup of a company: its system voucher types, installed once.
+// The core accounting setup of a company: its system voucher types, chart of accounts and lookups, installed once.
 void CoreSetup(int company)
 {
     var types = Docs($"{company}:api/vouchers/types");
@@ -1127,6 +1261,9 @@ void CoreSetup(int company)
             ["id"] = ++lastId, ["typeCode"] = name.ToUpperInvariant()[..3], ["typeName"] = name, ["voucherClass"] = name,
             ["isAutoNumbering"] = true, ["isSystemType"] = true, ["isActive"] = true,
         });
+    // The chart of accounts (groups, then ledgers) and the company's starting lookups, from "CoreSetup".
+    foreach (var (path, rows) in seeds["CoreSetup"]!.AsObject())
+        foreach (var row in rows!.AsArray()) Seed(company, path, row!.AsObject());
 }
 
 // Documents (orders, invoices, notes, quotations): what the server fills in on create and on a
@@ -1163,6 +1300,7 @@ void NewDocument(JsonObject d, int company, string key)
             {
                 ["id"] = ++lastId, ["allocationType"] = "Invoice", ["allocationAmount"] = amount,
                 ["targetDocumentType"] = a["invoiceType"]?.DeepClone(), ["targetDocumentId"] = a["invoiceId"]?.DeepClone(), ["isActive"] = true,
+                ["invoiceNo"] = Docs($"{company}:api/{side}/invoices").FirstOrDefault(x => (int)x["id"]! == (int?)a["invoiceId"])?["documentNo"]?.DeepClone(),
             });
         }
         d["allocatedAmount"] = allocated;

@@ -67,5 +67,7 @@ public sealed record PaymentAllocationListItem
     public decimal AllocationAmount { get; init; }
     public string? TargetDocumentType { get; init; }
     public int? TargetDocumentId { get; init; }
+    /// <summary>The number of the invoice allocated to, which the payment screen shows.</summary>
+    public string? InvoiceNo { get; init; }
     public bool IsActive { get; init; }
 }
