@@ -44,6 +44,7 @@ using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using GalvoTro.Accounting.Model.DTOs.Dashboard;
 using GalvoTro.Accounting.Model.DTOs.Pos;
+using GalvoTro.Accounting.Model.DTOs.Trade;
 using GalvoTro.Accounting.Model.Pos;
 
 var app = WebApplication.CreateBuilder(args).Build();
@@ -619,7 +620,9 @@ app.MapPost("api/banking/bank-transactions/{id:int}/{act:regex(^(reconcile|unrec
 });
 
 // ---- quick order (the Trade UI's /quick-order): parties are the customers (or vendors), products the
-// product master with its latest price row; an order is filed as a sales (or purchase) order ----
+// product master with its latest price row (the selling price for a sale, the cost price for a purchase),
+// its GST rate as the POS catalogue has it and its stock; an order is filed as a sales (or purchase)
+// order, each line taxed at its product's rate ----
 string QuickParties(string? purchase) => purchase is "true" or "True" ? "api/vendor" : "api/customer";
 JsonObject QuickParty(JsonObject c) => new()
 {
@@ -638,8 +641,8 @@ app.MapGet("api/quick-order/{list:regex(^(parties|products)$)}", (HttpRequest re
             : Docs($"{who.Company}:api/commercialmasters/products").Where(Match).Select(p => new JsonObject
             {
                 ["id"] = (int)p["id"]!, ["name"] = (string?)p["productName"] ?? "", ["code"] = p["productCode"]?.DeepClone(),
-                ["rate"] = Docs($"{who.Company}:api/products/{p["id"]}/prices").LastOrDefault()?["sellingPrice"]?.DeepClone(),
-                ["taxPercent"] = 0, ["stock"] = 0,
+                ["rate"] = Docs($"{who.Company}:api/products/{p["id"]}/prices").LastOrDefault()?[req.Query["purchase"] == "true" ? "costPrice" : "sellingPrice"]?.DeepClone(),
+                ["taxPercent"] = TaxRate(who.Company, (int?)p["defaultTaxCodeId"]), ["stock"] = Stock(who.Company, (int)p["id"]!),
             }).ToList());
 });
 
@@ -660,20 +663,46 @@ async Task<IResult> QuickPost(HttpRequest req, string? what)
         }
         if (Docs($"{who.Company}:{QuickParties(purchase ? "true" : null)}").FirstOrDefault(c => (int)c["id"]! == (int?)b["partyId"]) is not { } c)
             return Fail(400, "Choose the party first.");
-        var total = (b["lines"] as JsonArray ?? []).Sum(l => (decimal?)l?["quantity"] * (decimal?)l?["rate"] ?? 0);
-        var key = $"{who.Company}:api/{(purchase ? "purchase" : "sales")}/orders";
-        var order = new JsonObject
+        var order = FileOrder(who.Company, purchase, c, (b["lines"] as JsonArray ?? []).Select(l => ((int?)l?["productId"] ?? 0, (decimal?)l?["quantity"] ?? 0, (decimal?)l?["rate"] ?? 0, 0m)));
+        return Ok(new JsonObject
         {
-            ["id"] = ++lastId, ["documentNo"] = $"{(purchase ? "PO" : "SO")}-{Docs(key).Count + 1:D4}", ["documentDate"] = DateTime.Today.ToString("yyyy-MM-dd"),
-            [purchase ? "vendorId" : "customerId"] = (int)c["id"]!, [purchase ? "vendorName" : "customerName"] = QuickParty(c)["name"]!.DeepClone(),
-            ["lines"] = b["lines"]?.DeepClone(), ["subTotal"] = total, ["totalTaxAmount"] = 0, ["grandTotal"] = total, ["companyId"] = who.Company,
-            ["documentStatus"] = "Draft", ["workflowStatus"] = "Draft", ["approvalStatus"] = "Pending", ["isActive"] = true,
-        };
-        foreach (var line in order["lines"] as JsonArray ?? [])
-            line!["productName"] = Docs($"{who.Company}:api/commercialmasters/products").FirstOrDefault(p => (int)p["id"]! == (int?)line["productId"])?["productName"]?.DeepClone();
-        Docs(key).Add(order);
-        return Ok(new JsonObject { ["id"] = lastId, ["documentNo"] = order["documentNo"]!.DeepClone(), ["grandTotal"] = total, ["tax"] = 0, ["party"] = QuickParty(c) }, "Order placed.");
+            ["id"] = order["id"]!.DeepClone(), ["documentNo"] = order["documentNo"]!.DeepClone(), ["grandTotal"] = order["grandTotal"]!.DeepClone(),
+            ["tax"] = order["totalTaxAmount"]!.DeepClone(), ["party"] = QuickParty(c),
+        }, "Order placed.");
     }
+}
+
+// Files a sales (or purchase) order for the party from (product, quantity, rate, discount %) lines, each
+// line taxed at its product's GST rate.
+JsonObject FileOrder(int company, bool purchase, JsonObject party, IEnumerable<(int ProductId, decimal Quantity, decimal Rate, decimal DiscountPct)> lines)
+{
+    var key = $"{company}:api/{(purchase ? "purchase" : "sales")}/orders";
+    var rows = new JsonArray();
+    foreach (var (pid, qty, rate, discountPct) in lines)
+    {
+        var product = Record(company, "api/commercialmasters/products", pid);
+        var gross = qty * rate;
+        var discount = Math.Round(gross * discountPct / 100, 2);
+        var pct = TaxRate(company, (int?)product?["defaultTaxCodeId"]);
+        var tax = Math.Round((gross - discount) * pct / 100, 2);
+        rows.Add(new JsonObject
+        {
+            ["id"] = ++lastId, ["productId"] = pid, ["productName"] = product?["productName"]?.DeepClone(), ["quantity"] = qty, ["rate"] = rate,
+            ["grossAmount"] = gross, ["discountPercentage"] = discountPct, ["discountAmount"] = discount, ["taxableAmount"] = gross - discount,
+            ["taxCodeId"] = product?["defaultTaxCodeId"]?.DeepClone(), ["taxPercentage"] = pct, ["totalTaxAmount"] = tax, ["netAmount"] = gross - discount + tax,
+        });
+    }
+    decimal Sum(string field) => rows.Sum(l => (decimal)l![field]!);
+    var order = new JsonObject
+    {
+        ["id"] = ++lastId, ["documentNo"] = $"{(purchase ? "PO" : "SO")}-{Docs(key).Count + 1:D4}", ["documentDate"] = DateTime.Today.ToString("yyyy-MM-dd"),
+        [purchase ? "vendorId" : "customerId"] = (int)party["id"]!, [purchase ? "vendorName" : "customerName"] = QuickParty(party)["name"]!.DeepClone(),
+        ["lines"] = rows, ["subTotal"] = Sum("grossAmount"), ["discountAmount"] = Sum("discountAmount"), ["taxableAmount"] = Sum("taxableAmount"),
+        ["totalTaxAmount"] = Sum("totalTaxAmount"), ["grandTotal"] = Sum("netAmount"), ["companyId"] = company,
+        ["documentStatus"] = "Draft", ["workflowStatus"] = "Draft", ["approvalStatus"] = "Pending", ["isActive"] = true,
+    };
+    Docs(key).Add(order);
+    return order;
 }
 
 // ---- credit control: the company's credit rule as last saved (PUT api/Credit/policy), which an
@@ -687,6 +716,512 @@ app.MapGet("api/credit/policy", (HttpRequest req) =>
         policy["canManage"] = Admin(who.User);
         return Ok(policy);
     }
+});
+
+// ---- credit check, dues and interest (the Trade UI's /trade/credit, /trade/dues, /trade/interest):
+// worked out from each customer's credit limit and days, their unpaid sales invoices and the saved
+// credit rule; an approval lets one bill over the rule through until it expires ----
+JsonObject CreditRule(int company) => singles.GetValueOrDefault($"{company}:api/credit/policy") as JsonObject ?? new JsonObject();
+
+// A customer's unpaid sales invoices (cancelled ones aside), each due on its due date, else on its date
+// plus the customer's credit days.
+List<(JsonObject Doc, decimal Balance, DateOnly Due)> OpenBills(int company, JsonObject customer, int? except = null) =>
+    Docs($"{company}:api/sales/invoices")
+        .Where(d => (int?)d["customerId"] == (int)customer["id"]! && (int)d["id"]! != except && (string?)d["documentStatus"] != "Cancelled" && Amount(d["balanceAmount"]) > 0)
+        .Select(d => (d, Amount(d["balanceAmount"]), d["dueDate"] is JsonValue due ? Day(due) : Day(d["documentDate"]).AddDays((int?)customer["creditDays"] ?? 0)))
+        .ToList();
+
+// Simple interest at a yearly rate on a balance, from the day after the interest-free days (or from) up to a day.
+static (int Days, decimal Interest) OverdueInterest(decimal balance, DateOnly due, int graceDays, decimal yearlyRate, DateOnly from, DateOnly upTo)
+{
+    var days = upTo.DayNumber - Math.Max(due.AddDays(graceDays).DayNumber, from.DayNumber);
+    return days > 0 ? (days, Math.Round(balance * yearlyRate / 100 * days / 365, 2)) : (0, 0);
+}
+
+app.MapGet("api/credit/check", (HttpRequest req, int customerId, decimal? amount, int? excludeInvoiceId) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        if (Record(who.Company, "api/customer", customerId) is not { } customer) return Fail(404, "Customer not found.");
+        var rule = CreditRule(who.Company);
+        var today = DateOnly.FromDateTime(DateTime.Today);
+        var bills = OpenBills(who.Company, customer, excludeInvoiceId);
+        var check = new CreditCheckDto
+        {
+            CustomerId = customerId, CustomerName = PartyName(customer) ?? "", Limit = (decimal?)customer["creditLimit"] is > 0 and var limit ? limit : null,
+            Outstanding = bills.Sum(b => b.Balance), Overdue = bills.Where(b => b.Due < today).Sum(b => b.Balance),
+            OldestOverdueDays = bills.Select(b => today.DayNumber - b.Due.DayNumber).Append(0).Max(), Amount = amount ?? 0,
+            Mode = (string?)rule["mode"] ?? "Off", CanManage = Admin(who.User),
+        };
+        if (check.Mode != "Off" && check.Limit is { } max && check.Outstanding + check.Amount > max)
+            check.Reasons.Add($"Over the credit limit of {max:N2}: {check.Outstanding:N2} unpaid and {check.Amount:N2} more.");
+        if (check.Mode != "Off" && (int?)rule["overdueDays"] is { } allowed && check.OldestOverdueDays > allowed)
+            check.Reasons.Add($"A bill is {check.OldestOverdueDays} days overdue; the rule allows {allowed}.");
+        check.Approved = Docs($"{who.Company}:api/credit/approvals").Any(a => (int?)a["customerId"] == customerId && a["usedOn"] is null
+            && Amount(a["amount"]) >= check.Amount && (DateTime?)a["validUntil"] > DateTime.UtcNow);
+        return Ok(check);
+    }
+});
+
+app.MapPost("api/credit/approvals", async (HttpRequest req) =>
+{
+    var b = (await Body(req))?.Deserialize<CreditApprovalRequest>(json) ?? new CreditApprovalRequest();
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    if (!Admin(who.User)) return Fail(403, "Only the company owner can approve.");
+    lock (gate)
+    {
+        var approval = new CreditApprovalDto
+        {
+            Id = ++lastId, CustomerId = b.CustomerId, CustomerName = PartyName(Record(who.Company, "api/customer", b.CustomerId)) ?? "",
+            Amount = b.Amount, Reason = b.Reason, ValidUntil = DateTime.UtcNow.AddHours(b.ValidHours), CreatedBy = who.User.FullName,
+        };
+        Docs($"{who.Company}:api/credit/approvals").Add(JsonSerializer.SerializeToNode(approval, json)!.AsObject());
+        return Ok(approval, "Approved.");
+    }
+});
+
+// A reminder sent is kept with when it was sent.
+app.MapPost("api/credit/reminders", async (HttpRequest req) =>
+{
+    var b = await Body(req) as JsonObject ?? new JsonObject();
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        b["id"] = ++lastId;
+        b["sentOn"] = DateTime.UtcNow;
+        Docs($"{who.Company}:api/credit/reminders").Add(b);
+        return Ok(true);
+    }
+});
+
+app.MapGet("api/credit/dues", (HttpRequest req, bool? overdueOnly) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        var rule = CreditRule(who.Company);
+        var today = DateOnly.FromDateTime(DateTime.Today);
+        var companyName = (string?)Docs(Companies).FirstOrDefault(c => (int)c["id"]! == who.Company)?["companyName"] ?? "";
+        var parties = Docs($"{who.Company}:api/customer").Select(c =>
+        {
+            var bills = OpenBills(who.Company, c).Select(b => new DueBillDto
+            {
+                SalesInvoiceId = (int)b.Doc["id"]!, DocumentNo = (string?)b.Doc["documentNo"] ?? "", DocumentDate = Day(b.Doc["documentDate"]), DueDate = b.Due,
+                Balance = b.Balance, OverdueDays = Math.Max(0, today.DayNumber - b.Due.DayNumber),
+                Interest = OverdueInterest(b.Balance, b.Due, (int?)rule["interestGraceDays"] ?? 0, (decimal?)rule["interestRate"] ?? 0, DateOnly.MinValue, today).Interest,
+            }).ToList();
+            var party = new DuePartyDto
+            {
+                CustomerId = (int)c["id"]!, Name = PartyName(c) ?? "", Phone = (string?)c["phone"], Outstanding = bills.Sum(b => b.Balance),
+                Overdue = bills.Where(b => b.OverdueDays > 0).Sum(b => b.Balance), OldestOverdueDays = bills.Select(b => b.OverdueDays).Append(0).Max(),
+                Interest = bills.Sum(b => b.Interest), Bills = bills,
+                LastReminderOn = Docs($"{who.Company}:api/credit/reminders").Where(r => (int?)r["customerId"] == (int)c["id"]!).Select(r => (DateTime?)r["sentOn"]).Max(),
+            };
+            party.Message = ((string?)rule["reminderTemplate"] is { Length: > 0 } template ? template : cfg["CreditReminder"] ?? "")
+                .Replace("{customer}", party.Name).Replace("{company}", companyName).Replace("{amount}", $"{party.Outstanding:N2}")
+                .Replace("{overdue}", $"{party.Overdue:N2}").Replace("{bills}", string.Join(", ", bills.Select(b => b.DocumentNo)));
+            party.WhatsAppUrl = $"https://wa.me/{new string((party.Phone ?? "").Where(char.IsDigit).ToArray())}?text={Uri.EscapeDataString(party.Message)}";
+            return party;
+        }).Where(p => p.Bills.Count > 0 && (overdueOnly != true || p.Overdue > 0)).OrderByDescending(p => p.Overdue).ThenByDescending(p => p.Outstanding).ToList();
+        return Ok(new DueListDto { AsOf = today, Outstanding = parties.Sum(p => p.Outstanding), Overdue = parties.Sum(p => p.Overdue), Parties = parties });
+    }
+});
+
+app.MapGet("api/credit/interest", (HttpRequest req, DateOnly from, DateOnly to, int? customerId, decimal? rate) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        var rule = CreditRule(who.Company);
+        var yearly = rate ?? (decimal?)rule["interestRate"] ?? 0;
+        var grace = (int?)rule["interestGraceDays"] ?? 0;
+        var lines = Docs($"{who.Company}:api/customer").Where(c => customerId is null || (int)c["id"]! == customerId)
+            .SelectMany(c => OpenBills(who.Company, c).Select(b =>
+            {
+                var (days, interest) = OverdueInterest(b.Balance, b.Due, grace, yearly, from, to);
+                return new InterestLineDto
+                {
+                    CustomerName = PartyName(c) ?? "", CustomerId = (int)c["id"]!, SalesInvoiceId = (int)b.Doc["id"]!, DocumentNo = (string?)b.Doc["documentNo"] ?? "",
+                    DueDate = b.Due, Amount = b.Balance, UpTo = to, Days = days, Interest = interest, Kind = "Overdue",
+                };
+            })).Where(l => l.Days > 0).ToList();
+        return Ok(new InterestReportDto { From = from, To = to, Rate = yearly, GraceDays = grace, Total = lines.Sum(l => l.Interest), Lines = lines });
+    }
+});
+
+// ---- the trade pages (the Trade UI's /trade screens): what they read is worked out from the stored
+// masters and documents; a product's stock from its stored stock balances, else from posted bills ----
+JsonObject? Record(int company, string path, JsonNode? id) => Docs($"{company}:{path}").FirstOrDefault(x => (int)x["id"]! == (int?)id);
+string? ProductName(int company, JsonNode? id) => (string?)Record(company, "api/commercialmasters/products", id)?["productName"];
+bool Holds(JsonObject d, string term) => d.Any(kv => kv.Value is JsonValue v && v.ToString().Contains(term, StringComparison.OrdinalIgnoreCase));
+
+// The lines of posted purchase bills ("purchase") or sales invoices ("sales"), each with its document.
+List<(JsonObject Doc, JsonObject Line)> PostedLines(int company, string side) =>
+    Docs($"{company}:api/{side}/invoices").Where(d => (string?)d["postingStatus"] == "Posted" && (string?)d["documentStatus"] != "Cancelled")
+        .SelectMany(d => (d["lines"] as JsonArray ?? []).OfType<JsonObject>().Select(l => (d, l))).ToList();
+
+// A product's stock: its stock balances if any are stored, else its opening stock and what posted bills
+// brought in less what posted invoices sold.
+decimal Stock(int company, int productId)
+{
+    bool Mine(JsonObject o) => (int?)o["productId"] == productId;
+    var balances = Docs($"{company}:api/inventory/stock-balances").Where(Mine).ToList();
+    return balances.Count > 0 ? balances.Sum(b => Amount(b["currentQuantity"]))
+        : Amount(Record(company, "api/commercialmasters/products", productId)?["openingStock"])
+          + PostedLines(company, "purchase").Where(x => Mine(x.Line)).Sum(x => Amount(x.Line["quantity"]))
+          - PostedLines(company, "sales").Where(x => Mine(x.Line)).Sum(x => Amount(x.Line["quantity"]));
+}
+
+static DateOnly Day(JsonNode? n) =>
+    DateTime.TryParse(n?.ToJsonString().Trim('"'), System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out var t)
+        ? DateOnly.FromDateTime(t) : default;
+
+// ---- delivery challan (/trade/challan): over the sales dispatches; its items are those saved on the
+// dispatch, else the order's lines less what other dispatches of the order carry ----
+ChallanDto Challan(int company, JsonObject d)
+{
+    var order = Record(company, "api/sales/orders", d["salesOrderId"]);
+    var customer = Record(company, "api/customer", d["customerId"]);
+    var co = Docs(Companies).FirstOrDefault(c => (int)c["id"]! == company);
+    var sent = Docs($"{company}:api/sales/dispatches").Where(x => x != d && (int?)x["salesOrderId"] == (int?)d["salesOrderId"] && order is not null)
+        .SelectMany(x => x["items"]?.Deserialize<List<DispatchItemDto>>(json) ?? []).ToList();
+    return new ChallanDto
+    {
+        DispatchId = (int)d["id"]!, DocumentNo = (string?)d["documentNo"] ?? "", DocumentDate = Day(d["documentDate"]), Status = (string?)d["dispatchStatus"] ?? "",
+        CompanyName = (string?)co?["companyName"] ?? "", CompanyGstin = (string?)co?["gstin"], CustomerName = PartyName(customer) ?? (string?)d["customerName"] ?? "",
+        OrderNo = (string?)order?["documentNo"], CustomerGstin = (string?)customer?["gstin"], CustomerPhone = (string?)customer?["phone"],
+        ShippingAddress = (string?)d["shippingAddress"], Transporter = (string?)d["transporterName"], VehicleNo = (string?)d["vehicleNo"],
+        LrNo = (string?)d["lrnumber"], EwayBillNo = (string?)d["ewayBillNo"], Notes = (string?)d["notes"],
+        Items = d["items"]?.Deserialize<List<DispatchItemDto>>(json) ?? (order?["lines"] as JsonArray ?? []).OfType<JsonObject>().Select(l =>
+        {
+            var ordered = Amount(l["quantity"]);
+            var earlier = sent.Where(i => i.ProductId == (int?)l["productId"]).Sum(i => i.Quantity);
+            return new DispatchItemDto
+            {
+                ProductId = (int?)l["productId"] ?? 0, ProductName = ProductName(company, l["productId"]) ?? (string?)l["description"] ?? "",
+                Description = (string?)l["description"], Quantity = Math.Max(0, ordered - earlier), Ordered = ordered, SentEarlier = earlier,
+                Unit = (string?)Record(company, "api/commercialmasters/products", l["productId"])?["uomName"] ?? "",
+            };
+        }).ToList(),
+    };
+}
+
+app.MapGet("api/trade/dispatches", (HttpRequest req, string? search) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+        return Ok(Docs($"{who.Company}:api/sales/dispatches").Where(d => Holds(d, (search ?? "").Trim())).Reverse().Select(d => new DispatchPickDto
+        {
+            Id = (int)d["id"]!, DocumentNo = (string?)d["documentNo"] ?? "", DocumentDate = Day(d["documentDate"]),
+            CustomerName = (string?)d["customerName"] ?? "", Status = (string?)d["dispatchStatus"] ?? "", Items = (d["items"] as JsonArray)?.Count ?? 0,
+        }).ToList());
+});
+
+app.MapMethods("api/trade/dispatches/{id:int}/{part:regex(^(challan|items)$)}", ["GET", "PUT"], async (HttpRequest req, int id, string part) =>
+{
+    var b = await Body(req);
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        if (Record(who.Company, "api/sales/dispatches", id) is not { } d) return Fail(404, "Dispatch not found.");
+        if (req.Method == "PUT") d["items"] = b?["items"]?.DeepClone() ?? new JsonArray();
+        return Ok(Challan(who.Company, d), req.Method == "PUT" ? "Items saved." : "Success");
+    }
+});
+
+// ---- product trade settings (/trade/products): warranty and GST slab kept on the product, its other
+// part numbers (cross-refs) and free-quantity schemes; a part search over those numbers and the
+// products' codes and names ----
+CrossRefDto CrossRef(int company, JsonObject r)
+{
+    var dto = r.Deserialize<CrossRefDto>(json)!;
+    dto.ProductName = ProductName(company, r["productId"]) ?? "";
+    dto.Stock = Stock(company, dto.ProductId);
+    return dto;
+}
+
+app.MapMethods("api/trade/products/{id:int}/extras", ["GET", "PUT"], async (HttpRequest req, int id) =>
+{
+    var b = await Body(req);
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        if (Record(who.Company, "api/commercialmasters/products", id) is not { } p) return Fail(404, "Product not found.");
+        if (req.Method == "PUT")
+            foreach (var f in new[] { "warrantyMonths", "gstSlabPrice", "gstAboveTaxCodeId" }) p[f] = b?[f]?.DeepClone();
+        return Ok(new ProductExtrasDto
+        {
+            ProductId = id, ProductName = (string?)p["productName"] ?? "", WarrantyMonths = (int?)p["warrantyMonths"],
+            GstSlabPrice = (decimal?)p["gstSlabPrice"], GstAboveTaxCodeId = (int?)p["gstAboveTaxCodeId"],
+            TaxCodes = Docs($"{who.Company}:api/taxmasters/tax-codes").Select(c => new NamedId { Id = (int)c["id"]!, Name = (string?)c["taxName"] ?? "" }).ToList(),
+            CrossRefs = Docs($"{who.Company}:api/trade/cross-refs").Where(r => (int?)r["productId"] == id).Select(r => CrossRef(who.Company, r)).ToList(),
+            Schemes = Docs($"{who.Company}:api/trade/schemes").Where(s => (int?)s["productId"] == id).Select(s => s.Deserialize<SchemeDto>(json)!).ToList(),
+        }, req.Method == "PUT" ? "Saved." : "Success");
+    }
+});
+
+app.MapGet("api/trade/parts", (HttpRequest req, string? number) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    var term = (number ?? "").Trim();
+    lock (gate)
+        return Ok(Docs($"{who.Company}:api/trade/cross-refs").Where(r => $"{r["refNo"]}".Contains(term, StringComparison.OrdinalIgnoreCase))
+            .Select(r => CrossRef(who.Company, r))
+            .Concat(Docs($"{who.Company}:api/commercialmasters/products").Where(p => $"{p["productCode"]} {p["productName"]}".Contains(term, StringComparison.OrdinalIgnoreCase))
+                .Select(p => new CrossRefDto
+                {
+                    Id = (int)p["id"]!, ProductId = (int)p["id"]!, ProductName = (string?)p["productName"] ?? "", RefNo = (string?)p["productCode"] ?? "",
+                    Stock = Stock(who.Company, (int)p["id"]!),
+                })).ToList());
+});
+
+// ---- party rates (/trade/rates): a customer's price list and agent kept on the customer, its own
+// rates (one per product) ----
+app.MapMethods("api/trade/customers/{id:int}/pricing", ["GET", "PUT"], async (HttpRequest req, int id) =>
+{
+    var b = await Body(req);
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        if (Record(who.Company, "api/customer", id) is not { } c) return Fail(404, "Customer not found.");
+        if (req.Method == "PUT") { c["priceListId"] = b?["priceListId"]?.DeepClone(); c["agentId"] = b?["agentId"]?.DeepClone(); }
+        return Ok(new CustomerPricingDto
+        {
+            CustomerId = id, CustomerName = PartyName(c) ?? "", PriceListId = (int?)c["priceListId"], AgentId = (int?)c["agentId"],
+            PriceLists = Docs($"{who.Company}:api/commercialmasters/price-lists").Select(l => new NamedId { Id = (int)l["id"]!, Name = (string?)l["priceListName"] ?? "" }).ToList(),
+            Agents = Docs($"{who.Company}:api/trade/agents").Where(a => a["isActive"] is null || Flag(a, "isActive"))
+                .Select(a => new NamedId { Id = (int)a["id"]!, Name = (string?)a["name"] ?? "" }).ToList(),
+            Rates = Docs($"{who.Company}:api/trade/party-rates").Where(r => (int?)r["customerId"] == id).Select(r => new PartyRateDto
+            {
+                Id = (int)r["id"]!, ProductId = (int?)r["productId"] ?? 0, ProductName = ProductName(who.Company, r["productId"]) ?? "", Rate = Amount(r["rate"]),
+                NormalRate = (decimal?)Docs($"{who.Company}:api/products/{r["productId"]}/prices").LastOrDefault()?["sellingPrice"],
+            }).ToList(),
+        }, req.Method == "PUT" ? "Saved." : "Success");
+    }
+});
+
+app.MapPost("api/trade/party-rates", async (HttpRequest req) =>
+{
+    var b = await Body(req) as JsonObject ?? new JsonObject();
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        var rates = Docs($"{who.Company}:api/trade/party-rates");
+        rates.RemoveAll(r => (int?)r["customerId"] == (int?)b["customerId"] && (int?)r["productId"] == (int?)b["productId"]);
+        b["id"] = ++lastId;
+        rates.Add(b);
+        return Ok(true);
+    }
+});
+
+// A customer's own rate of a product, as an order picks it up.
+app.MapGet("api/trade/rates", (HttpRequest req, int customerId, int? productId) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+        return Ok(Docs($"{who.Company}:api/trade/party-rates").Where(r => (int?)r["customerId"] == customerId && (productId is null || (int?)r["productId"] == productId))
+            .Select(r => new RateDto { ProductId = (int?)r["productId"] ?? 0, Rate = Amount(r["rate"]), Source = "Party rate" }).ToList());
+});
+
+// ---- agents and commission (/trade/agents): a save with an id changes that agent. An agent's
+// invoices are those linked to it, else those of the customers it is set on in Party rates; what is
+// due is the commission earned less the payments recorded ----
+List<CommissionLineDto> Commissions(int company, JsonObject agent) =>
+    Docs($"{company}:api/sales/invoices").Where(d => (string?)d["documentStatus"] != "Cancelled"
+            && (d.ContainsKey("agentId") ? (int?)d["agentId"] : (int?)Record(company, "api/customer", d["customerId"])?["agentId"]) == (int)agent["id"]!)
+        .Select(d =>
+        {
+            var total = Amount(d["grandTotal"]);
+            var line = new CommissionLineDto
+            {
+                SalesInvoiceId = (int)d["id"]!, DocumentNo = (string?)d["documentNo"] ?? "", DocumentDate = Day(d["documentDate"]), CustomerName = (string?)d["customerName"] ?? "",
+                Taxable = Amount(d["taxableAmount"] ?? d["grandTotal"]), Percent = Amount(d["commissionPct"] ?? agent["commissionPct"]),
+                Collected = total > 0 ? Math.Min(1, Amount(d["paidAmount"]) / total) : 0,
+            };
+            line.Commission = Math.Round(line.Taxable * line.Percent / 100, 2);
+            line.Earned = (string?)agent["payableOn"] == "Collection" ? Math.Round(line.Commission * line.Collected, 2) : line.Commission;
+            return line;
+        }).ToList();
+
+List<CommissionPaymentDto> CommissionPayments(int company, int agentId) =>
+    Docs($"{company}:api/trade/commission-payments").Where(p => (int?)p["agentId"] == agentId).Select(p => p.Deserialize<CommissionPaymentDto>(json)!).ToList();
+
+AgentDto Agent(int company, JsonObject a)
+{
+    var dto = a.Deserialize<AgentDto>(json)!;
+    dto.Balance = Commissions(company, a).Sum(l => l.Earned) - CommissionPayments(company, dto.Id).Sum(p => p.Amount);
+    return dto;
+}
+
+app.MapMethods("api/trade/agents", ["GET", "POST"], async (HttpRequest req) =>
+{
+    var b = await Body(req) as JsonObject ?? new JsonObject();
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        var agents = Docs($"{who.Company}:api/trade/agents");
+        if (req.Method == "GET") return Ok(agents.Select(a => Agent(who.Company, a)).ToList());
+        if (agents.FirstOrDefault(a => (int)a["id"]! == (int?)b["id"]) is { } agent)
+            foreach (var (name, value) in b) agent[name] = value?.DeepClone();
+        else
+        {
+            b["id"] = ++lastId;
+            agents.Add(agent = b);
+        }
+        return Ok(Agent(who.Company, agent), "Saved.");
+    }
+});
+
+app.MapGet("api/trade/agents/{id:int}/statement", (HttpRequest req, int id, DateOnly from, DateOnly to) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        if (Record(who.Company, "api/trade/agents", id) is not { } a) return Fail(404, "Agent not found.");
+        var lines = Commissions(who.Company, a).Where(l => l.DocumentDate >= from && l.DocumentDate <= to).ToList();
+        var payments = CommissionPayments(who.Company, id).Where(p => p.PaidOn >= from && p.PaidOn <= to).ToList();
+        return Ok(new CommissionStatementDto
+        {
+            Agent = Agent(who.Company, a), From = from, To = to, Lines = lines, Payments = payments,
+            Commission = lines.Sum(l => l.Commission), Earned = lines.Sum(l => l.Earned), Paid = payments.Sum(p => p.Amount),
+        });
+    }
+});
+
+// Linking an invoice to an agent (or to nobody) takes a sales invoice that exists.
+app.MapPost("api/trade/invoice-agent", async (HttpRequest req) =>
+{
+    var b = (await Body(req))?.Deserialize<InvoiceAgentRequest>(json) ?? new InvoiceAgentRequest();
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        if (Docs($"{who.Company}:api/sales/invoices").FirstOrDefault(d => b.DocumentNo.Trim().Equals((string?)d["documentNo"], StringComparison.OrdinalIgnoreCase)) is not { } invoice)
+            return Reply(404, false, $"There is no sales invoice {b.DocumentNo.Trim()}.", false);   // the page reads a bool
+        invoice["agentId"] = b.AgentId;
+        invoice["commissionPct"] = b.CommissionPct;
+        return Ok(true);
+    }
+});
+
+// ---- units and packs (/trade/units): a pack saved is named by its product ----
+app.MapPost("api/pos/packs", async (HttpRequest req) =>
+{
+    var pack = await Body(req) as JsonObject ?? new JsonObject();
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        pack["id"] = ++lastId;
+        pack["productName"] = ProductName(who.Company, pack["productId"]);
+        Docs($"{who.Company}:api/pos/packs").Add(pack);
+        return Ok(pack, "Pack saved.");
+    }
+});
+
+// ---- field orders (/trade/order): filed as a sales order for the office to confirm, each line at the
+// customer's own rate, else the product's selling price, less the customer's discount; the same
+// request sent again answers the order already made. The salesman's recent ones are listed ----
+FieldOrderResult FieldOrder(JsonObject o) => new()
+{
+    SalesOrderId = (int)o["id"]!, DocumentNo = (string?)o["documentNo"] ?? "", DocumentDate = Day(o["documentDate"]), CustomerName = (string?)o["customerName"] ?? "",
+    GrandTotal = Amount(o["grandTotal"]), Status = (string?)o["documentStatus"] ?? "",
+    Lines = (o["lines"] as JsonArray ?? []).OfType<JsonObject>().Select(l => new FieldOrderLineResult
+    {
+        ProductName = (string?)l["productName"] ?? "", Quantity = Amount(l["quantity"]), Rate = Amount(l["rate"]),
+        Discount = Amount(l["discountAmount"]), Tax = Amount(l["totalTaxAmount"]), Net = Amount(l["netAmount"]),
+    }).ToList(),
+};
+
+app.MapMethods("api/trade/field-orders", ["GET", "POST"], async (HttpRequest req) =>
+{
+    var b = (await Body(req))?.Deserialize<FieldOrderRequest>(json) ?? new FieldOrderRequest();
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        var orders = Docs($"{who.Company}:api/sales/orders").Where(o => (string?)o["source"] == "FieldOrder" && (string?)o["createdBy"] == who.User.Username).ToList();
+        if (req.Method == "GET") return Ok(orders.AsEnumerable().Reverse().Take(10).Select(FieldOrder).ToList());
+        if (b.ClientRequestId != "" && orders.FirstOrDefault(o => (string?)o["clientRequestId"] == b.ClientRequestId) is { } again)
+            return Ok(FieldOrder(again), "Order already saved.");
+        if (Record(who.Company, "api/customer", b.CustomerId) is not { } c) return Fail(400, "Choose the customer first.");
+        if (b.Lines.Count == 0) return Fail(400, "The order has no items.");
+        var order = FileOrder(who.Company, false, c, b.Lines.Select(l => (l.ProductId, l.Quantity,
+            Docs($"{who.Company}:api/trade/party-rates").LastOrDefault(r => (int?)r["customerId"] == b.CustomerId && (int?)r["productId"] == l.ProductId)?["rate"] is { } own
+                ? Amount(own) : Amount(Docs($"{who.Company}:api/products/{l.ProductId}/prices").LastOrDefault()?["sellingPrice"]),
+            Amount(c["defaultDiscountPct"]))));
+        order["source"] = "FieldOrder";
+        order["createdBy"] = who.User.Username;
+        order["clientRequestId"] = b.ClientRequestId;
+        order["notes"] = b.Notes;
+        return Ok(FieldOrder(order), "Order saved.");
+    }
+});
+
+// ---- lots, serials and variants (/trade/lots): a lot is a posted purchase bill line with a batch or
+// serial number (its expiry from the Batch / Serial master), less what posted sales invoices sold of
+// that product and number; variant stock counts the posted lines where a variant was chosen ----
+bool SameLot(JsonObject line, int productId, string? batch, string? serial) => (int?)line["productId"] == productId
+    && (batch is { Length: > 0 } && batch.Equals((string?)line["batchNo"], StringComparison.OrdinalIgnoreCase)
+        || serial is { Length: > 0 } && serial.Equals((string?)line["serialNo"], StringComparison.OrdinalIgnoreCase));
+
+List<LotRowDto> Lots(int company)
+{
+    var sold = PostedLines(company, "sales");
+    return PostedLines(company, "purchase").Where(x => $"{x.Line["batchNo"]}{x.Line["serialNo"]}".Trim() != "")
+        .GroupBy(x => ((int?)x.Line["productId"] ?? 0, (string?)x.Line["batchNo"], (string?)x.Line["serialNo"]))
+        .Select(g => new LotRowDto
+        {
+            Id = (int?)g.First().Line["id"] ?? (int)g.First().Doc["id"]!, ProductId = g.Key.Item1, ProductName = ProductName(company, g.Key.Item1) ?? "",
+            BatchNo = g.Key.Item2, SerialNo = g.Key.Item3,
+            ExpiryDate = Docs($"{company}:api/inventory/batch-serial-trackings").Where(t => SameLot(t, g.Key.Item1, g.Key.Item2, g.Key.Item3))
+                .Select(t => t["expiryDate"] is JsonValue e ? Day(e) : (DateOnly?)null).FirstOrDefault(),
+            Quantity = g.Sum(x => Amount(x.Line["quantity"])) - sold.Where(x => SameLot(x.Line, g.Key.Item1, g.Key.Item2, g.Key.Item3)).Sum(x => Amount(x.Line["quantity"])),
+            Warehouse = (string?)Record(company, "api/commercialmasters/warehouses", g.First().Line["warehouseId"])?["warehouseName"] ?? "",
+        }).ToList();
+}
+
+app.MapGet("api/trade/lots", (HttpRequest req, string? search, int? expiringInDays) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    var until = DateOnly.FromDateTime(DateTime.Today.AddDays(expiringInDays ?? 0));
+    lock (gate)
+        return Ok(Lots(who.Company).Where(l => l.Quantity > 0 && $"{l.ProductName} {l.BatchNo} {l.SerialNo}".Contains((search ?? "").Trim(), StringComparison.OrdinalIgnoreCase)
+            && (expiringInDays is null || l.ExpiryDate <= until)).OrderBy(l => l.ExpiryDate ?? DateOnly.MaxValue).ToList());
+});
+
+app.MapGet("api/trade/trace", (HttpRequest req, string? number) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    var n = (number ?? "").Trim();
+    lock (gate)
+        return Ok(Lots(who.Company).Where(l => n != "" && (n.Equals(l.BatchNo, StringComparison.OrdinalIgnoreCase) || n.Equals(l.SerialNo, StringComparison.OrdinalIgnoreCase))).Select(lot =>
+        {
+            TraceMoveDto Move((JsonObject Doc, JsonObject Line) x, string type, int sign) => new()
+            {
+                Date = Day(x.Doc["documentDate"]), DocumentType = type, DocumentNo = (string?)x.Doc["documentNo"] ?? "",
+                Party = (string?)x.Doc["partyName"] ?? (string?)x.Doc["vendorName"] ?? (string?)x.Doc["customerName"] ?? "", Quantity = sign * Amount(x.Line["quantity"]),
+            };
+            var moves = PostedLines(who.Company, "purchase").Where(x => SameLot(x.Line, lot.ProductId, lot.BatchNo, lot.SerialNo)).Select(x => Move(x, "Purchase bill", 1))
+                .Concat(PostedLines(who.Company, "sales").Where(x => SameLot(x.Line, lot.ProductId, lot.BatchNo, lot.SerialNo)).Select(x => Move(x, "Sales invoice", -1)))
+                .OrderBy(m => m.Date).ToList();
+            var soldOn = moves.Where(m => m.Quantity < 0).Select(m => (DateOnly?)m.Date).FirstOrDefault();
+            var months = (int?)Record(who.Company, "api/commercialmasters/products", lot.ProductId)?["warrantyMonths"];
+            return new TraceDto { Lot = lot, Moves = moves, WarrantyMonths = months, SoldOn = soldOn, WarrantyUntil = soldOn?.AddMonths(months ?? 0) };
+        }).ToList());
+});
+
+app.MapGet("api/trade/variant-stock", (HttpRequest req) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+        return Ok(PostedLines(who.Company, "purchase").Select(x => (x.Line, In: true)).Concat(PostedLines(who.Company, "sales").Select(x => (x.Line, In: false)))
+            .Where(x => (int?)x.Line["productVariantId"] is > 0)
+            .GroupBy(x => ((int?)x.Line["productId"] ?? 0, (int)x.Line["productVariantId"]!))
+            .Select(g => new VariantStockDto
+            {
+                ProductId = g.Key.Item1, ProductName = ProductName(who.Company, g.Key.Item1) ?? "", VariantId = g.Key.Item2,
+                VariantName = (string?)Record(who.Company, "api/commercialmasters/product-variants", g.Key.Item2)?["variantName"] ?? "",
+                Bought = g.Where(x => x.In).Sum(x => Amount(x.Line["quantity"])), Sold = g.Where(x => !x.In).Sum(x => Amount(x.Line["quantity"])),
+            }).ToList());
 });
 
 // ---- the update server: the files in downloads/ (latest.json is the manifest the app checks) ----
