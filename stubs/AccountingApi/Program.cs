@@ -16,9 +16,21 @@
 // - api/banking/bank-accounts/{id}/unreconciled-transactions lists that account's stored bank
 //   transactions not yet reconciled; POST api/banking/bank-transactions/{id}/reconcile marks one
 //   and records a reconciliation entry, .../unreconcile clears the mark.
-// - api/quick-order: parties from the customers (or vendors), products from the product master; an
-//   order placed there is filed as a sales (or purchase) order.
+// - The core setup (wizard apply-core, companies/{id}/provision) installs voucher types, the chart of
+//   accounts and the lookups of "CoreSetup"; "ReferenceData" (currencies, countries, states) is
+//   shared. Records saved in the generic store get the names their ids point to ("NameFields"); a
+//   bank or cash account gets its own ledger ("RegisterLedgers").
+// - api/Organization/branches|financial-years|domains/{id} read, update and remove what sits under
+//   companies/{id}/...; tax-codes/{id}/rates, countries/{id}/states and states/{id}/districts list the
+//   flat tax-rates, states and districts. A company-setup import answers a nameless row as a row error.
+// - api/quick-order: parties from the customers (or vendors), products from the product master with
+//   the selling (or cost) price, GST rate and stock; an order placed there is filed as a sales (or
+//   purchase) order.
 // - api/Credit/policy answers the credit rule last saved there, changeable by an administrator.
+// - The trade pages: api/trade/* (challans over sales dispatches, product extras and parts, party
+//   rates, agents and statements, field orders as sales orders, lots/trace/variant stock from posted
+//   bills), api/Pos/packs, and api/Credit/check, dues, interest, approvals, reminders from the
+//   customers' limits, open invoices and the saved credit rule.
 // - downloads/{name} serves the files of the downloads folder: latest.json is the update manifest
 //   (this build's version, so no update is offered).
 // - api/Dashboard/cycles counts what waits at each order-to-cash and procure-to-pay step.
