@@ -618,6 +618,276 @@ app.MapPost("api/banking/bank-transactions/{id:int}/{act:regex(^(reconcile|unrec
     }
 });
 
+// ---- view-only roles: a viewer or auditor reads and changes nothing (403), as the server answers;
+// signing in and out, choosing a company and a PDF asked for by POST stay open ----
+bool LookOnly(User u) => u.Roles.All(r => r is "ACC_VIEWER" or "ACC_AUDITOR" or "USER") && u.Roles.Any(r => r != "USER");
+app.Use(async (ctx, next) =>
+{
+    var req = ctx.Request;
+    if (!HttpMethods.IsGet(req.Method) && Caller(req) is { } who && LookOnly(who.User)
+        && !req.Path.StartsWithSegments("/api/auth") && !req.Path.StartsWithSegments("/api/app-onboarding")
+        && !req.Path.Value!.EndsWith("/pdf", StringComparison.OrdinalIgnoreCase))
+    {
+        await Fail(403, "You have view-only access: nothing can be changed.").ExecuteAsync(ctx);
+        return;
+    }
+    await next();
+});
+
+// ---- stock: a posted purchase or sales invoice, goods receipt or stock adjustment records a stock
+// transaction per line and moves the balance of its product and warehouse (once); a confirmed sales
+// order reserves its quantities until it is cancelled or its invoice is posted ----
+JsonObject? ById(int company, string path, JsonNode? id) => Docs($"{company}:{path}").FirstOrDefault(x => (int?)x["id"] == (int?)id);
+
+// The balance of a product in a warehouse (the company's first when none is named), made at 0 when new.
+JsonObject StockBalance(int company, int product, int? warehouse)
+{
+    warehouse ??= (int?)Docs($"{company}:api/commercialmasters/warehouses").FirstOrDefault()?["id"];
+    var list = Docs($"{company}:api/inventory/stock-balances");
+    if (list.FirstOrDefault(b => (int?)b["productId"] == product && (int?)b["warehouseId"] == warehouse) is { } found) return found;
+    var bal = new JsonObject
+    {
+        ["id"] = ++lastId, ["productId"] = product, ["productName"] = ById(company, "api/commercialmasters/products", product)?["productName"]?.DeepClone(),
+        ["warehouseId"] = warehouse, ["warehouseName"] = ById(company, "api/commercialmasters/warehouses", warehouse)?["warehouseName"]?.DeepClone(),
+        ["currentQuantity"] = 0m, ["reservedQuantity"] = 0m, ["availableQuantity"] = 0m, ["isActive"] = true,
+    };
+    list.Add(bal);
+    return bal;
+}
+
+void Settle(JsonObject bal, decimal moved, decimal reserved)
+{
+    bal["currentQuantity"] = Amount(bal["currentQuantity"]) + moved;
+    bal["reservedQuantity"] = Amount(bal["reservedQuantity"]) + reserved;
+    bal["availableQuantity"] = Amount(bal["currentQuantity"]) - Amount(bal["reservedQuantity"]);
+    bal["lastUpdatedOn"] = DateTime.UtcNow;
+}
+
+void MoveStock(int company, JsonObject d, string type, JsonNode? product, JsonNode? warehouse, decimal qty, decimal rate)
+{
+    if ((int?)product is not > 0 || qty == 0) return;
+    var bal = StockBalance(company, (int)product!, (int?)warehouse);
+    Settle(bal, qty, 0);
+    Docs($"{company}:api/inventory/stock-transactions").Add(new JsonObject
+    {
+        ["id"] = ++lastId, ["productId"] = bal["productId"]?.DeepClone(), ["productName"] = bal["productName"]?.DeepClone(),
+        ["warehouseId"] = bal["warehouseId"]?.DeepClone(), ["warehouseName"] = bal["warehouseName"]?.DeepClone(),
+        ["transactionType"] = qty > 0 ? "IN" : "OUT", ["transactionDate"] = d["documentDate"]?.DeepClone() ?? DateTime.Today.ToString("yyyy-MM-dd"),
+        ["referenceDocumentType"] = type, ["referenceDocumentId"] = d["id"]?.DeepClone(), ["referenceDocumentNo"] = d["documentNo"]?.DeepClone(),
+        ["quantity"] = Math.Abs(qty), ["rate"] = rate, ["amount"] = Math.Abs(qty) * rate, ["balanceQuantity"] = bal["currentQuantity"]?.DeepClone(),
+        ["isActive"] = true,
+    });
+}
+
+// A sales order's active reservations, closed with the given status.
+void Release(int company, JsonNode? orderId, string status)
+{
+    foreach (var r in Docs($"{company}:api/inventory/stock-reservations")
+                 .Where(r => (string?)r["status"] == "Active" && (int?)r["referenceDocumentId"] == (int?)orderId))
+    {
+        Settle(StockBalance(company, (int)r["productId"]!, (int?)r["warehouseId"]), 0, -Amount(r["reservedQuantity"]));
+        r["status"] = status;
+    }
+}
+
+// Called on each workflow action of a stored document.
+void StockAction(JsonObject d, string action)
+{
+    if (store.FirstOrDefault(kv => kv.Value.Contains(d)).Key is not { } key) return;
+    var company = int.Parse(key[..key.IndexOf(':')]);
+    var path = key[(key.IndexOf(':') + 1)..];
+    var lines = Docs($"{key}/{d["id"]}/lines") is { Count: > 0 } kept ? kept : (d["lines"] as JsonArray ?? []).OfType<JsonObject>().ToList();
+    switch (path, action)
+    {
+        case ("api/inventory/stock-adjustments", "approve"):
+            d["documentStatus"] = "Approved";
+            break;
+        case ("api/inventory/stock-adjustments", "post") when !Flag(d, "stockPosted"):
+            var q = Amount(d["quantity"]);
+            var decrease = $"{d["adjustmentType"]}".Contains("dec", StringComparison.OrdinalIgnoreCase);
+            MoveStock(company, d, "StockAdjustment", d["productId"], d["warehouseId"], decrease ? -Math.Abs(q) : q, Amount(d["rate"]));
+            d["documentStatus"] = "Posted";
+            d["stockPosted"] = true;
+            break;
+        case ("api/purchase/invoices" or "api/purchase/receipts" or "api/sales/invoices", "post" or "post-inventory") when !Flag(d, "stockPosted"):
+            var sales = path == "api/sales/invoices";
+            var type = sales ? "SalesInvoice" : path.EndsWith("receipts") ? "GoodsReceipt" : "PurchaseInvoice";
+            foreach (var l in lines)
+                MoveStock(company, d, type, l["productId"], l["warehouseId"] ?? d["warehouseId"],
+                    (sales ? -1 : 1) * Amount(l["acceptedQuantity"] ?? l["quantity"]), Amount(l["rate"]));
+            d["stockPosted"] = true;
+            if (sales && d["salesOrderId"] is not null) Release(company, d["salesOrderId"], "Fulfilled");
+            break;
+        case ("api/sales/orders", "confirm") when !Flag(d, "stockReserved"):
+            foreach (var l in lines.Where(l => (int?)l["productId"] > 0 && Amount(l["quantity"]) > 0))
+            {
+                var bal = StockBalance(company, (int)l["productId"]!, (int?)(l["warehouseId"] ?? d["warehouseId"]));
+                Settle(bal, 0, Amount(l["quantity"]));
+                Docs($"{company}:api/inventory/stock-reservations").Add(new JsonObject
+                {
+                    ["id"] = ++lastId, ["productId"] = bal["productId"]?.DeepClone(), ["productName"] = bal["productName"]?.DeepClone(),
+                    ["warehouseId"] = bal["warehouseId"]?.DeepClone(), ["warehouseName"] = bal["warehouseName"]?.DeepClone(),
+                    ["reservedQuantity"] = Amount(l["quantity"]), ["referenceDocumentType"] = "SalesOrder", ["referenceDocumentId"] = d["id"]?.DeepClone(),
+                    ["referenceDocumentNo"] = d["documentNo"]?.DeepClone(), ["reservedOn"] = DateTime.UtcNow, ["status"] = "Active", ["isActive"] = true,
+                });
+            }
+            d["stockReserved"] = true;
+            break;
+        case ("api/sales/orders", "cancel"):
+            Release(company, d["id"], "Released");
+            break;
+    }
+}
+
+app.MapGet("api/inventory/stock-balances/by-product/{pid:int}", (HttpRequest req, int pid) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+        return Ok(Docs($"{who.Company}:api/inventory/stock-balances").Where(b => (int?)b["productId"] == pid).ToList());
+});
+
+// A valuation refresh writes today's snapshot of each balance (of a product or warehouse if asked):
+// its quantity at the weighted average cost of what came in.
+app.MapPost("api/inventory/stock-valuation-snapshots/refresh", (HttpRequest req) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    int? product = int.TryParse(req.Query["productId"], out var p) ? p : null, warehouse = int.TryParse(req.Query["warehouseId"], out var w) ? w : null;
+    var today = DateTime.Today.ToString("yyyy-MM-dd");
+    lock (gate)
+    {
+        var snapshots = Docs($"{who.Company}:api/inventory/stock-valuation-snapshots");
+        var balances = Docs($"{who.Company}:api/inventory/stock-balances")
+            .Where(b => product is null || (int?)b["productId"] == product).Where(b => warehouse is null || (int?)b["warehouseId"] == warehouse).ToList();
+        foreach (var b in balances)
+        {
+            bool Same(JsonObject x) => (int?)x["productId"] == (int?)b["productId"] && (int?)x["warehouseId"] == (int?)b["warehouseId"];
+            var inward = Docs($"{who.Company}:api/inventory/stock-transactions").Where(t => Same(t) && (string?)t["transactionType"] == "IN").ToList();
+            var qtyIn = inward.Sum(t => Amount(t["quantity"]));
+            var cost = qtyIn == 0 ? 0 : Math.Round(inward.Sum(t => Amount(t["amount"])) / qtyIn, 2);
+            var qty = Amount(b["currentQuantity"]);
+            snapshots.RemoveAll(s => Same(s) && (string?)s["snapshotDate"] == today);
+            snapshots.Add(new JsonObject
+            {
+                ["id"] = ++lastId, ["productId"] = b["productId"]?.DeepClone(), ["productName"] = b["productName"]?.DeepClone(),
+                ["warehouseId"] = b["warehouseId"]?.DeepClone(), ["warehouseName"] = b["warehouseName"]?.DeepClone(), ["snapshotDate"] = today,
+                ["quantity"] = qty, ["unitCost"] = cost, ["totalValue"] = Math.Round(qty * cost, 2), ["valuationMethod"] = "Weighted average", ["isActive"] = true,
+            });
+        }
+        return Ok(new { snapshots = balances.Count }, $"{balances.Count} stock balances valued.");
+    }
+});
+
+// ---- product media: an uploaded image, document or video is kept and answered as the URL it is served from ----
+var media = new Dictionary<string, (byte[] Bytes, string Type)>();
+app.MapPost("api/product-media/{kind:regex(^upload-(image|document|video)$)}", async (HttpRequest req) =>
+{
+    if (Caller(req) is null) return Fail(401, "Please sign in.");
+    var file = req.HasFormContentType ? (await req.ReadFormAsync()).Files["file"] : null;
+    if (file is not { Length: > 0 }) return Fail(400, "Choose a file to upload.");
+    var ext = Path.GetExtension(file.FileName).ToLowerInvariant();
+    var name = Convert.ToHexString(RandomNumberGenerator.GetBytes(8)).ToLowerInvariant() + (Regex.IsMatch(ext, @"^\.[a-z0-9]{1,8}$") ? ext : "");
+    using var copy = new MemoryStream();
+    await file.CopyToAsync(copy);
+    lock (gate) media[name] = (copy.ToArray(), string.IsNullOrEmpty(file.ContentType) ? "application/octet-stream" : file.ContentType);
+    return Ok($"{req.Scheme}://{req.Host}/media/{name}", "Uploaded.");
+});
+
+app.MapGet("media/{name}", (string name) =>
+{
+    lock (gate) return media.TryGetValue(name, out var f) ? Results.File(f.Bytes, f.Type) : Results.NotFound();
+});
+
+// ---- fund transfers: each names its two accounts; one saved as Posted withdraws from its bank
+// account and deposits into the other, as bank transactions (a cash account keeps none), once ----
+app.Use(async (ctx, next) =>
+{
+    await next();
+    if (ctx.Request.Method is not ("POST" or "PUT") || !ctx.Request.Path.StartsWithSegments("/api/banking/fund-transfers")
+        || Caller(ctx.Request) is not { } who) return;
+    JsonNode? Account(JsonNode? id) =>
+        (ById(who.Company, "api/banking/bank-accounts", id)?["bankName"] ?? ById(who.Company, "api/banking/cash-accounts", id)?["cashAccountName"])?.DeepClone();
+    lock (gate)
+        foreach (var t in Docs($"{who.Company}:api/banking/fund-transfers"))
+        {
+            foreach (var side in new[] { "from", "to" })
+                if (Account(t[side + "AccountId"]) is { } name) t[side + "AccountName"] = name;
+            if (!"Posted".Equals((string?)t["status"], StringComparison.OrdinalIgnoreCase) || Flag(t, "bankPosted")) continue;
+            foreach (var (side, type, other) in new[] { ("fromAccountId", "Debit", "toAccountName"), ("toAccountId", "Credit", "fromAccountName") })
+                if (ById(who.Company, "api/banking/bank-accounts", t[side]) is { } bank)
+                    Docs($"{who.Company}:api/banking/bank-transactions").Add(new JsonObject
+                    {
+                        ["id"] = ++lastId, ["bankAccountId"] = bank["id"]?.DeepClone(), ["bankName"] = bank["bankName"]?.DeepClone(),
+                        ["transactionDate"] = t["transferDate"]?.DeepClone(), ["transactionType"] = type, ["amount"] = t["amount"]?.DeepClone(),
+                        ["referenceDocumentType"] = "FundTransfer", ["referenceDocumentNo"] = t["referenceNo"]?.DeepClone() ?? $"FT-{t["id"]}",
+                        ["description"] = $"Fund transfer {(type == "Debit" ? "to" : "from")} {t[other]}", ["isReconciled"] = false, ["isActive"] = true,
+                    });
+            t["bankPosted"] = true;
+        }
+});
+
+// ---- company data export (administrators): a zip of CSV files, one per kind of record the company keeps ----
+app.MapGet("api/company-data/export", (HttpRequest req) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    if (!Admin(who.User)) return Fail(403, "Only a company administrator can export the company's data.");
+    static string Cell(string s) => s.IndexOfAny([',', '"', '\n', '\r']) < 0 ? s : "\"" + s.Replace("\"", "\"\"") + "\"";
+    using var zip = new MemoryStream();
+    lock (gate)
+        using (var archive = new System.IO.Compression.ZipArchive(zip, System.IO.Compression.ZipArchiveMode.Create, true))
+        {
+            var org = $"0:api/organization/companies/{who.Company}/";
+            var kinds = store.Where(kv => kv.Value.Count > 0 && (kv.Key.StartsWith($"{who.Company}:") || kv.Key.StartsWith(org)))
+                .Select(kv => (Name: kv.Key[(kv.Key.IndexOf(':') + 1)..].Replace("api/", ""), Rows: kv.Value))
+                .Prepend(("company", Docs(Companies).Where(c => (int)c["id"]! == who.Company).ToList()));
+            foreach (var (name, rows) in kinds)
+            {
+                var columns = rows.SelectMany(r => r.Select(kv => kv.Key)).Distinct().ToList();
+                using var w = new StreamWriter(archive.CreateEntry(name + ".csv").Open(), new UTF8Encoding(false));
+                w.WriteLine(string.Join(',', columns.Select(Cell)));
+                foreach (var r in rows)
+                    w.WriteLine(string.Join(',', columns.Select(c => Cell((r[c] is JsonValue v && v.GetValueKind() == JsonValueKind.String
+                        ? JsonSerializer.Deserialize<string>(v.ToJsonString()) : r[c]?.ToJsonString()) ?? ""))));
+            }
+        }
+    return Results.File(zip.ToArray(), "application/zip", "company-data.zip");
+});
+
+// ---- store collections: each counts the products put in it ----
+app.MapGet("api/store-collections/{id:int?}", (HttpRequest req, int? id) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        var list = Docs($"{who.Company}:api/store-collections");
+        foreach (var c in list) c["productCount"] = Docs($"{who.Company}:api/store-collections/{c["id"]}/items").Count;
+        if (id is null) return Listing(list, req.Query, true);
+        return ById(who.Company, "api/store-collections", id) is { } one ? Ok(one) : Fail(404, "Not found.");
+    }
+});
+
+// ---- store domains: one of the company's domains is made primary, enabled, disabled or removed by its id ----
+app.MapPost("api/organization/domains/{id:int}/{act:regex(^(set-primary|enable|disable)$)}", (HttpRequest req, int id, string act) => DomainAction(req, id, act));
+app.MapDelete("api/organization/domains/{id:int}", (HttpRequest req, int id) => DomainAction(req, id, "delete"));
+IResult DomainAction(HttpRequest req, int id, string act)
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        var domains = Docs($"0:api/organization/companies/{who.Company}/domains");
+        if (domains.FirstOrDefault(d => (int)d["id"]! == id) is not { } domain) return Fail(404, "Not found.");
+        switch (act)
+        {
+            case "delete": domains.Remove(domain); return Ok(true, "Deleted.");
+            case "set-primary":
+                foreach (var d in domains) d["isPrimary"] = d == domain;
+                domain["isActive"] = true;
+                break;
+            default: domain["isActive"] = act == "enable"; break;
+        }
+        return Ok(domain, "Updated.");
+    }
+}
+
 // ---- quick order (the Trade UI's /quick-order): parties are the customers (or vendors), products the
 // product master with its latest price row; an order is filed as a sales (or purchase) order ----
 string QuickParties(string? purchase) => purchase is "true" or "True" ? "api/vendor" : "api/customer";
@@ -1199,6 +1469,7 @@ static decimal Amount(JsonNode? n) =>
 
 void DocumentAction(JsonObject d, string action, JsonNode? body)
 {
+    StockAction(d, action);
     switch (action)
     {
         case "post": d["postingStatus"] = "Posted"; break;
