@@ -31,6 +31,18 @@
 //   rates, agents and statements, field orders as sales orders, lots/trace/variant stock from posted
 //   bills), api/Pos/packs, and api/Credit/check, dues, interest, approvals, reminders from the
 //   customers' limits, open invoices and the saved credit rule.
+// - Stock: posting a purchase or sales invoice or a goods receipt, and approve -> post of a stock
+//   adjustment, records api/inventory/stock-transactions and moves stock-balances per product and
+//   warehouse (the first warehouse when none is named). A confirmed sales order reserves
+//   (stock-reservations) until it is cancelled or its invoice posted. stock-balances/by-product/{id}
+//   lists a product's balances; stock-valuation-snapshots/refresh writes today's snapshot of each
+//   balance at the weighted average cost of what came in.
+// - api/product-media/upload-* keeps the file in memory and answers the URL it is served from
+//   (media/{name}). A fund transfer saved as Posted makes a Debit and a Credit bank transaction on its
+//   bank accounts. api/company-data/export (administrators) is a zip of CSV files, one per kind of
+//   stored record. Store collections carry productCount.
+// - View-only roles (only ACC_VIEWER/ACC_AUDITOR/USER) get 403 on any write, except sign-in/out,
+//   choosing a company and PDFs.
 // - downloads/{name} serves the files of the downloads folder: latest.json is the update manifest
 //   (this build's version, so no update is offered).
 // - api/Dashboard/cycles counts what waits at each order-to-cash and procure-to-pay step.
@@ -1166,29 +1178,6 @@ app.MapGet("api/store-collections/{id:int?}", (HttpRequest req, int? id) =>
     }
 });
 
-// ---- store domains: one of the company's domains is made primary, enabled, disabled or removed by its id ----
-app.MapPost("api/organization/domains/{id:int}/{act:regex(^(set-primary|enable|disable)$)}", (HttpRequest req, int id, string act) => DomainAction(req, id, act));
-app.MapDelete("api/organization/domains/{id:int}", (HttpRequest req, int id) => DomainAction(req, id, "delete"));
-IResult DomainAction(HttpRequest req, int id, string act)
-{
-    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
-    lock (gate)
-    {
-        var domains = Docs($"0:api/organization/companies/{who.Company}/domains");
-        if (domains.FirstOrDefault(d => (int)d["id"]! == id) is not { } domain) return Fail(404, "Not found.");
-        switch (act)
-        {
-            case "delete": domains.Remove(domain); return Ok(true, "Deleted.");
-            case "set-primary":
-                foreach (var d in domains) d["isPrimary"] = d == domain;
-                domain["isActive"] = true;
-                break;
-            default: domain["isActive"] = act == "enable"; break;
-        }
-        return Ok(domain, "Updated.");
-    }
-}
-
 // ---- quick order (the Trade UI's /quick-order): parties are the customers (or vendors), products the
 // product master with its latest price row (the selling price for a sale, the cost price for a purchase),
 // its GST rate as the POS catalogue has it and its stock; an order is filed as a sales (or purchase)
@@ -1423,7 +1412,6 @@ app.MapGet("api/credit/interest", (HttpRequest req, DateOnly from, DateOnly to, 
 // ---- the trade pages (the Trade UI's /trade screens): what they read is worked out from the stored
 // masters and documents; a product's stock from its stored stock balances, else from posted bills ----
 JsonObject? Record(int company, string path, JsonNode? id) => Docs($"{company}:{path}").FirstOrDefault(x => (int)x["id"]! == (int?)id);
-string? ProductName(int company, JsonNode? id) => (string?)Record(company, "api/commercialmasters/products", id)?["productName"];
 bool Holds(JsonObject d, string term) => d.Any(kv => kv.Value is JsonValue v && v.ToString().Contains(term, StringComparison.OrdinalIgnoreCase));
 
 // The lines of posted purchase bills ("purchase") or sales invoices ("sales"), each with its document.
