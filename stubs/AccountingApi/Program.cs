@@ -1009,6 +1009,28 @@ app.MapPost("api/DocumentImport/analyze", async (HttpRequest req) =>
     return Ok(new GalvoTro.Accounting.Model.DTOs.DocumentImport.ImportDraft { DocumentType = $"{form["documentType"]}", ProviderUsed = "none" });
 });
 
+// ---- reports, dashboard figures and insights data: worked out from the stored documents (Reports.cs);
+// insights data keeps the counts read at its last refresh and says when the books have changed since ----
+foreach (var path in Reports.Paths)
+    app.MapGet("api/" + path, (HttpRequest req) =>
+    {
+        if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+        lock (gate)
+            return Ok(Reports.Answer(path, p => Docs($"{who.Company}:{p}"), Docs(Companies).FirstOrDefault(c => (int)c["id"]! == who.Company), req.Query));
+    });
+
+app.MapMethods("api/bi/data/{step:regex(^(status|refresh)$)}", ["GET", "POST"], (HttpRequest req, string step) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        var books = Reports.BiData(p => Docs($"{who.Company}:{p}"));
+        if (step == "refresh") singles[$"{who.Company}:api/bi/data"] = JsonSerializer.SerializeToNode(books with { LastRefreshedUtc = DateTime.UtcNow }, json);
+        var copied = singles.GetValueOrDefault($"{who.Company}:api/bi/data")?.Deserialize<GalvoTro.Accounting.Model.DTOs.Intelligence.BiDataStatus>(json);
+        return Ok(copied is null ? new() { BooksChangedSince = books.LiveRows > 0 } : copied with { BooksChangedSince = !copied.Kinds.SequenceEqual(books.Kinds) });
+    }
+});
+
 // ---- the work cycles (Work Center, dashboard "waiting", hub badges): what waits at each step, counted
 // from the stored documents; steps the stand-in keeps nothing for are left out ----
 app.MapGet("api/Dashboard/cycles", (HttpRequest req) =>
