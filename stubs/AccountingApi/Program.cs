@@ -45,6 +45,10 @@
 //   choosing a company and PDFs.
 // - downloads/{name} serves the files of the downloads folder: latest.json is the update manifest
 //   (this build's version, so no update is offered).
+// - api/reports/* (registers, summaries, by customer/vendor, outstanding, party statement, tax
+//   summary, GSTR-1/3B, voucher journal, stock), api/report-center/day-book and hsn-summary,
+//   api/dashboard/charts and api/bi/data/status|refresh are worked out from the stored documents in
+//   Reports.cs.
 // - api/Dashboard/cycles counts what waits at each order-to-cash and procure-to-pay step.
 // - POST api/DocumentImport/analyze reads the file's text (DocumentReader.cs) into a draft matched to
 //   the stored parties and products; /recalculate, /create-missing and /convert work from the edited
@@ -2225,6 +2229,28 @@ ImportDraft WorkDraft(ImportDraft d, int company)
     DocumentReader.Work(d, Docs($"{company}:api/commercialmasters/products"), CompanyGstin(company));
     return d;
 }
+
+// ---- reports, dashboard figures and insights data: worked out from the stored documents (Reports.cs);
+// insights data keeps the counts read at its last refresh and says when the books have changed since ----
+foreach (var path in Reports.Paths)
+    app.MapGet("api/" + path, (HttpRequest req) =>
+    {
+        if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+        lock (gate)
+            return Ok(Reports.Answer(path, p => Docs($"{who.Company}:{p}"), Docs(Companies).FirstOrDefault(c => (int)c["id"]! == who.Company), req.Query));
+    });
+
+app.MapMethods("api/bi/data/{step:regex(^(status|refresh)$)}", ["GET", "POST"], (HttpRequest req, string step) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        var books = Reports.BiData(p => Docs($"{who.Company}:{p}"));
+        if (step == "refresh") singles[$"{who.Company}:api/bi/data"] = JsonSerializer.SerializeToNode(books with { LastRefreshedUtc = DateTime.UtcNow }, json);
+        var copied = singles.GetValueOrDefault($"{who.Company}:api/bi/data")?.Deserialize<GalvoTro.Accounting.Model.DTOs.Intelligence.BiDataStatus>(json);
+        return Ok(copied is null ? new() { BooksChangedSince = books.LiveRows > 0 } : copied with { BooksChangedSince = !copied.Kinds.SequenceEqual(books.Kinds) });
+    }
+});
 
 // ---- the work cycles (Work Center, dashboard "waiting", hub badges): what waits at each step, counted
 // from the stored documents; steps the stand-in keeps nothing for are left out ----
