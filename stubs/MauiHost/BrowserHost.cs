@@ -27,8 +27,8 @@ namespace MauiHost;
 
 public static class BrowserHost
 {
-    /// <summary>Runs the app until the process is stopped.</summary>
-    public static async Task RunAsync(Func<MauiApp> createMauiApp, string[] args)
+    /// <summary>Runs the app until the process is stopped (or <paramref name="stop"/> is cancelled).</summary>
+    public static async Task RunAsync(Func<MauiApp> createMauiApp, string[] args, CancellationToken stop = default)
     {
         var settings = new ConfigurationBuilder().AddEnvironmentVariables().AddCommandLine(args).Build();
         string name = Assembly.GetEntryAssembly()?.GetName().Name ?? "MauiHost";
@@ -79,7 +79,9 @@ public static class BrowserHost
                 await manager.Dispatcher.InvokeAsync(() => manager.AddRootComponentAsync(root.ComponentType!, root.Selector!,
                     ParameterView.FromDictionary(root.Parameters ?? new Dictionary<string, object?>())));
             view.OnInitialized(new BlazorWebViewInitializedEventArgs { WebView = manager.WebView });
-            await manager.RunAsync(context.RequestAborted);
+            // Ends when the page goes away or the program stops (Kestrel would wait for it otherwise).
+            using var ended = CancellationTokenSource.CreateLinkedTokenSource(context.RequestAborted, web.Lifetime.ApplicationStopping);
+            await manager.RunAsync(ended.Token);
         });
         web.Use(async (context, next) =>
         {
@@ -110,6 +112,6 @@ public static class BrowserHost
         await web.StartAsync();
         foreach (var address in web.Urls)
             web.Logger.LogInformation("{Page} is served at {Address}", hostPage, address);
-        await web.WaitForShutdownAsync();
+        await web.WaitForShutdownAsync(stop);
     }
 }
