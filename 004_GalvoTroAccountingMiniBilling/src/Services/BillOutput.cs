@@ -208,7 +208,8 @@ public sealed class BillOutput(OrderService orders, SettingsService settingsServ
         // returns 0 and is not used.
         double rollHeight = await SizePageAsync(paper);
 
-        bool wrote = await MainThread.InvokeOnMainThreadAsync(async () =>
+        // The window's dispatcher runs it on the UI thread (MainThread works only on a device platform).
+        bool wrote = await Application.Current!.Dispatcher.DispatchAsync(async () =>
         {
             // With no WebView nothing is written, and the result is reported as an IOException
             // below.
@@ -242,8 +243,8 @@ public sealed class BillOutput(OrderService orders, SettingsService settingsServ
     // to be dragged into the chat.
     private async Task SendWhatsAppAsync(string path, string number, string text)
     {
-        // Select the file for its drag.
-        Diagnostics.Process.Start("explorer.exe", $"/select,\"{path}\"");
+        // Select the file for its drag (in Explorer on Windows; elsewhere it goes to the share window).
+        await AppPlatform.RevealAsync(path);
 
         // OpenAsync returns false when nothing can open the link.
         bool opened = await Launcher.Default.OpenAsync(new Uri(
@@ -266,7 +267,7 @@ public sealed class BillOutput(OrderService orders, SettingsService settingsServ
         catch (Exception)
         {
             // Any failure of the share window falls back to highlighting the file in Explorer.
-            Diagnostics.Process.Start("explorer.exe", $"/select,\"{path}\"");
+            await AppPlatform.RevealAsync(path);
             ui.Show("The share window is not available here. The PDF is highlighted in its folder.");
         }
     }
@@ -304,7 +305,7 @@ public sealed class BillOutput(OrderService orders, SettingsService settingsServ
     // A WebView2 cannot enlarge a fixed @page from inside the print preview,
     // so the size is fixed up front.
     private static Task<double> SizePageAsync(PrintPaper? roll)
-        => MainThread.InvokeOnMainThreadAsync(async () =>
+        => Application.Current!.Dispatcher.DispatchAsync(async () =>
         {
             if (WebView?.CoreWebView2 is not { } core)
                 return 0;
