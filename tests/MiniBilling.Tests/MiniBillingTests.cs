@@ -1,6 +1,11 @@
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 using GalvoTro.Accounting.MiniBilling.Core;
+using GalvoTro.Accounting.MiniBilling.Services;
 using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
 
@@ -252,6 +257,38 @@ public sealed class MiniBillingTests : IDisposable
         string text = Encoding.UTF8.GetString(File.ReadAllBytes(summary.Path));
         Assert.StartsWith("DPMMIG1", text);
         Assert.DoesNotContain("Ravi", text);
+    }
+
+    [Fact]
+    public async Task RollBillPdf_IsOnePage()
+    {
+        var s = await _shop.SeedAsync();
+        await _shop.Get<SettingsService>().SetValueAsync("settings", JsonSerializer.Serialize(new ShopSettings { Paper = "80", PdfFolder = Path.Combine(_shop.Root, "pdf") }));
+        var free = new TcpListener(IPAddress.Loopback, 0);
+        free.Start();
+        string address = $"http://127.0.0.1:{((IPEndPoint)free.LocalEndpoint).Port}/";
+        free.Stop();
+        using var stop = new CancellationTokenSource(TimeSpan.FromSeconds(90));
+        // The app on its host, with headless Chromium as its web view (the page that prints the PDF).
+        var host = MauiHost.BrowserHost.RunAsync(() => _shop.App, ["--urls=" + address, $"--HOST_DATA={_shop.Root}/host",
+            "--applicationName=GalvoTro.Accounting.MiniBilling"], stop.Token);
+        using var http = new HttpClient();
+        while (!(await http.GetAsync(address, stop.Token).ContinueWith(t => t.IsCompletedSuccessfully))) await Task.Delay(100, stop.Token);
+        using var browser = Process.Start("/usr/bin/chromium", ["--headless", "--no-sandbox", "--remote-debugging-port=0", $"--user-data-dir={_shop.Root}/browser", address])!;
+        try
+        {
+            // Until the page is up (past "Loading…" and "Getting your shop ready…").
+            while (BillOutput.WebView is not { } view || await view.CoreWebView2.ExecuteScriptAsync("!document.querySelector('.loading')") != "true")
+                await Task.Delay(100, stop.Token);
+            string pdf = File.ReadAllText(await _shop.Get<BillOutput>().SavePdfAsync(s.CreditBill), Encoding.Latin1);
+            Assert.Single(Regex.Matches(pdf, @"/Type\s*/Page\b"));
+        }
+        finally
+        {
+            browser.Kill(true);
+            stop.Cancel();
+            await host;
+        }
     }
 
     [Fact]

@@ -12,6 +12,7 @@ public sealed class Shop : IDisposable
 {
     static readonly object Gate = new();
     public readonly string Root = Path.Combine(Path.GetTempPath(), "minibilling-test-" + Guid.NewGuid().ToString("N"));
+    public readonly Microsoft.Maui.Hosting.MauiApp App;
     public readonly IServiceProvider Services;
 
     public Shop()
@@ -19,7 +20,8 @@ public sealed class Shop : IDisposable
         lock (Gate)
         {
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Root);
-            Services = MauiProgram.CreateMauiApp().Services;
+            App = MauiProgram.CreateMauiApp();
+            Services = App.Services;
         }
     }
 
