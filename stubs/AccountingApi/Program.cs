@@ -705,6 +705,7 @@ app.MapGet("downloads/{name}", (string name) =>
 var counterCfg = cfg.GetSection("PosCounters").Get<List<PosCounterDto>>() ?? [];
 var sessions = new List<(int Company, PosSessionDto Session)>();
 var bills = new List<(int Company, int SessionId, string? RequestId, PosBillResponse Bill)>();
+var shiftEntries = new List<(int Company, int SessionId, string? RequestId, PosShiftEntryDto Entry)>();   // cash in / out, dues received
 
 decimal TaxRate(int company, int? taxCodeId) => taxCodeId is { } t
     ? Docs($"{company}:api/taxmasters/tax-rates").LastOrDefault(r => (int?)r["taxCodeId"] == t)?["ratePercentage"]?.GetValue<decimal>() ?? 0
@@ -737,6 +738,8 @@ PosSessionSummaryDto Summary(int company, PosSessionDto s)
     var pays = sold.SelectMany(b => b.Payments).ToList();
     var cash = pays.Where(p => p.Mode == "Cash").Sum(p => p.Amount);
     var returned = mine.Sum(b => b.Status == "Voided" ? 0 : b.ReturnedAmount);
+    var entries = shiftEntries.Where(e => e.Company == company && e.SessionId == s.Id).Select(e => e.Entry).ToList();
+    decimal Total(string type, bool? inCash = null) => entries.Where(e => e.EntryType == type && (inCash is null || inCash == (e.Mode == "Cash"))).Sum(e => e.Amount);
     return new PosSessionSummaryDto
     {
         Session = s, BillCount = sold.Count, VoidCount = mine.Count - sold.Count, VoidAmount = mine.Where(b => b.Status == "Voided").Sum(b => b.GrandTotal),
@@ -745,7 +748,9 @@ PosSessionSummaryDto Summary(int company, PosSessionDto s)
         LastBillNo = mine.LastOrDefault()?.BillNo, OpeningCash = s.OpeningCash, CashSales = cash,
         ByMode = pays.GroupBy(p => p.Mode).Select(g => new PosPaymentModeTotal { Mode = g.Key, Count = g.Count(), Amount = g.Sum(p => p.Amount) }).ToList(),
         ReturnCount = mine.Count(b => b.ReturnedAmount > 0 && b.Status != "Voided"), ReturnAmount = returned, CashRefunds = returned,
-        ExpectedCash = s.OpeningCash + cash - returned,
+        DueCash = Total("Due", true), DueOther = Total("Due", false), CashIn = Total("CashIn"), CashOut = Total("CashOut"),
+        Entries = entries.Select(e => new PosShiftLine { EntryType = e.EntryType, Mode = e.Mode, Amount = e.Amount, Description = e.Description }).ToList(),
+        ExpectedCash = s.OpeningCash + cash - returned + Total("Due", true) + Total("CashIn") - Total("CashOut"),
     };
 }
 
@@ -756,11 +761,14 @@ app.MapGet("api/pos/counters", (HttpRequest req) =>
         return Ok(counterCfg.Select(c => c with { HasOpenSession = sessions.Any(s => s.Company == who.Company && s.Session.CounterId == c.Id && s.Session.ClosedOn is null) }));
 });
 
+PosSessionDto? OpenSession(int company, User u) =>
+    sessions.LastOrDefault(s => s.Company == company && s.Session.CashierUserId == u.Username && s.Session.ClosedOn is null).Session;
+
 app.MapGet("api/pos/session/current", (HttpRequest req) =>
 {
     if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
     lock (gate)
-        return Ok(sessions.LastOrDefault(s => s.Company == who.Company && s.Session.CashierUserId == who.User.Username && s.Session.ClosedOn is null).Session);
+        return Ok(OpenSession(who.Company, who.User));
 });
 
 app.MapPost("api/pos/session/open", async (HttpRequest req) =>
@@ -899,15 +907,29 @@ app.MapPost("api/pos/bills", async (HttpRequest req) =>
         var no = $"{s.CounterCode}-{bills.Count(x => x.Company == who.Company) + 1:D4}";
         var company = Docs(Companies).FirstOrDefault(c => (int)c["id"]! == who.Company);
         var bill = cart.BuildProvisional(no, s.CounterCode, s.CashierName, (string?)company?["companyName"] ?? "", s.PricesIncludeTax, b.Payments);
+        // The sales invoice is filed posted, with the bill's lines and totals; what is on credit stays its balance.
         var invoice = new JsonObject
         {
-            ["id"] = ++lastId, ["documentNo"] = no, ["documentDate"] = DateTime.Today, ["customerId"] = b.CustomerId,
-            ["customerName"] = bill.CustomerName, ["grandTotal"] = bill.GrandTotal, ["status"] = "Posted", ["source"] = "POS",
+            ["id"] = ++lastId, ["documentNo"] = no, ["documentDate"] = DateTime.Today.ToString("yyyy-MM-dd"), ["customerId"] = b.CustomerId ?? 0,
+            ["customerName"] = bill.CustomerName, ["partyName"] = bill.CustomerName, ["source"] = "POS", ["isIntraState"] = true,
+            ["lines"] = new JsonArray(bill.Lines.Select(l => (JsonNode)new JsonObject
+            {
+                ["id"] = ++lastId, ["sortOrder"] = l.LineNo, ["productId"] = l.ProductId, ["productName"] = l.Name, ["quantity"] = l.Quantity,
+                ["rate"] = l.Rate, ["grossAmount"] = l.Taxable + l.Discount, ["discountAmount"] = l.Discount, ["taxableAmount"] = l.Taxable,
+                ["taxPercentage"] = l.TaxPercent, ["cgstAmount"] = Math.Round(l.Tax / 2, 2), ["sgstAmount"] = l.Tax - Math.Round(l.Tax / 2, 2),
+                ["totalTaxAmount"] = l.Tax, ["netAmount"] = l.Net, ["isActive"] = true,
+            }).ToArray()),
+            ["subTotal"] = bill.SubTotal, ["discountAmount"] = bill.Discount, ["taxableAmount"] = bill.Taxable, ["totalCgst"] = bill.Cgst,
+            ["totalSgst"] = bill.Sgst, ["totalIgst"] = bill.Igst, ["totalTaxAmount"] = bill.TotalTax, ["roundOff"] = bill.RoundOff,
+            ["grandTotal"] = bill.GrandTotal, ["paidAmount"] = bill.PaidAmount, ["balanceAmount"] = bill.GrandTotal - bill.PaidAmount,
+            ["postingStatus"] = "Posted", ["documentStatus"] = "Posted", ["workflowStatus"] = "Posted", ["approvalStatus"] = "NotRequired",
+            ["status"] = "Posted", ["companyId"] = who.Company, ["isActive"] = true,
         };
+        Settle(invoice);
         Docs($"{who.Company}:api/sales/invoices").Add(invoice);
         bill = bill with
         {
-            PosBillId = ++lastId, SalesInvoiceId = lastId - 1, Status = "Posted", CustomerId = b.CustomerId ?? 0,
+            PosBillId = ++lastId, SalesInvoiceId = (int)invoice["id"]!, Status = "Posted", CustomerId = b.CustomerId ?? 0,
             UpiId = s.UpiId, UpiName = s.UpiName, CompanyState = (string?)company?["state"],
         };
         bills.Add((who.Company, s.Id, b.ClientRequestId, bill));
@@ -986,6 +1008,8 @@ app.MapPost("api/pos/bills/{id:int}/{step:regex(^(return|void)$)}", async (HttpR
             Status = isVoid ? "Voided" : lines.All(l => l.ReturnedQuantity >= l.Quantity) ? "Returned" : "PartReturned",
         };
         bills[i] = bills[i] with { Bill = bill };
+        if (isVoid && Docs($"{who.Company}:api/sales/invoices").FirstOrDefault(x => (int)x["id"]! == bill.SalesInvoiceId) is { } voided)
+            DocumentAction(voided, "cancel", null, who.Company);
         var refund = isVoid ? bill.PaidAmount : Math.Min(amount, bill.PaidAmount);
         return Ok(new PosReturnResponse
         {
@@ -1000,6 +1024,127 @@ app.MapPost("api/pos/bills/{id:int}/{step:regex(^(return|void)$)}", async (HttpR
     }
 });
 
+// ---- POS cash in / out and customer dues: the heads are the company's ledgers under income and expense
+// groups; each entry (a ClientRequestId sent again answers the one made) is kept on the cashier's open
+// session, which the shift summary counts. A customer's dues are its posted sales invoices with a balance;
+// money received against them settles the oldest first ----
+List<PosLookupItem> Heads(int company, string nature)
+{
+    var groups = Docs($"{company}:api/accounting/account-groups");
+    string? Nature(int? id)   // a group without a nature of its own takes its parent's
+    {
+        for (var depth = 0; depth < 10; depth++)
+        {
+            if (groups.FirstOrDefault(g => (int)g["id"]! == id) is not { } group) return null;
+            if ((string?)group["natureOfGroup"] is { Length: > 0 } n) return n;
+            id = (int?)group["parentGroupId"];
+        }
+        return null;
+    }
+    return Docs($"{company}:api/accounting/ledgers")
+        .Where(l => Nature((int?)l["accountGroupId"])?.StartsWith(nature, StringComparison.OrdinalIgnoreCase) == true)
+        .Select(l => new PosLookupItem { Id = (int)l["id"]!, Name = (string?)l["accountName"] ?? "" }).ToList();
+}
+
+List<JsonObject> Dues(int company, int customerId) => Docs($"{company}:api/sales/invoices")
+    .Where(i => (int?)i["customerId"] == customerId && (string?)i["postingStatus"] == "Posted" && (string?)i["documentStatus"] != "Cancelled"
+                && Amount(i["balanceAmount"]) > 0)
+    .OrderBy(i => (string?)i["documentDate"]).ThenBy(i => (int)i["id"]!).ToList();
+
+PosShiftEntryDto? EntryAgain(int company, string? requestId) =>
+    string.IsNullOrEmpty(requestId) ? null : shiftEntries.FirstOrDefault(e => e.Company == company && e.RequestId == requestId).Entry;
+
+PosShiftEntryDto Keep(int company, PosSessionDto s, string? requestId, PosShiftEntryDto entry)
+{
+    var co = Docs(Companies).FirstOrDefault(c => (int)c["id"]! == company);
+    entry = entry with
+    {
+        Id = ++lastId, CreatedOn = DateTime.Now, CompanyName = (string?)co?["companyName"], CompanyPhone = (string?)co?["phone"], CounterCode = s.CounterCode,
+    };
+    shiftEntries.Add((company, s.Id, requestId, entry));
+    return entry;
+}
+
+app.MapGet("api/pos/cash/options", (HttpRequest req) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+        return Ok(new PosCashOptions
+        {
+            ExpenseHeads = Heads(who.Company, "Expense"), IncomeHeads = Heads(who.Company, "Income"),
+            HasBank = Docs($"{who.Company}:api/banking/bank-accounts").Count > 0 || Docs($"{who.Company}:api/accounting/ledgers").Any(l => Flag(l, "isBankAccount")),
+        });
+});
+
+app.MapPost("api/pos/cash", async (HttpRequest req) =>
+{
+    var r = (await Body(req))?.Deserialize<PosCashRequest>(json);
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    if (r is null || r.Amount <= 0) return Fail(400, "Type the amount.");
+    lock (gate)
+    {
+        if (EntryAgain(who.Company, r.ClientRequestId) is { } again) return Ok(again, "Already saved.");
+        if (OpenSession(who.Company, who.User) is not { } s) return Fail(400, "Open a session first.");
+        var bank = r.Kind == "Bank";
+        var head = Docs($"{who.Company}:api/accounting/ledgers").FirstOrDefault(l => (int)l["id"]! == r.HeadId);
+        if (!bank && head is null) return Fail(400, r.Direction == "In" ? "Choose what it was received for." : "Choose what it was spent on.");
+        var what = bank ? (r.Direction == "In" ? "Brought from bank" : "Deposited in bank") : (string?)head!["accountName"];
+        return Ok(Keep(who.Company, s, r.ClientRequestId, new PosShiftEntryDto
+        {
+            EntryType = r.Direction == "In" ? "CashIn" : "CashOut", Kind = "Direct", Mode = bank ? "Bank" : "Cash", Amount = r.Amount,
+            Description = string.IsNullOrWhiteSpace(r.Note) ? what : $"{what}: {r.Note.Trim()}",
+        }), "Saved.");
+    }
+});
+
+app.MapGet("api/pos/customers/{id:int}/dues", (HttpRequest req, int id) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        if (Docs($"{who.Company}:api/customer").FirstOrDefault(c => (int)c["id"]! == id) is not { } c) return Fail(404, "Customer not found.");
+        var dues = Dues(who.Company, id);
+        return Ok(new PosCustomerDuesDto
+        {
+            CustomerId = id, Name = PosCustomer(c).Name, Phone = (string?)c["phone"], Outstanding = dues.Sum(i => Amount(i["balanceAmount"])),
+            CreditLimit = c["creditLimit"] is null ? null : Amount(c["creditLimit"]),
+            Bills = dues.Select(i => new PosDueBill
+            {
+                SalesInvoiceId = (int)i["id"]!, DocumentNo = (string?)i["documentNo"] ?? "", Balance = Amount(i["balanceAmount"]),
+                DocumentDate = DateTime.TryParse((string?)i["documentDate"], out var d) ? DateOnly.FromDateTime(d) : default,
+            }).ToList(),
+        });
+    }
+});
+
+app.MapPost("api/pos/dues", async (HttpRequest req) =>
+{
+    var r = (await Body(req))?.Deserialize<PosDueRequest>(json);
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    if (r is null || r.Amount <= 0) return Fail(400, "Type the amount received.");
+    lock (gate)
+    {
+        if (EntryAgain(who.Company, r.ClientRequestId) is { } again) return Ok(again, "Already saved.");
+        if (OpenSession(who.Company, who.User) is not { } s) return Fail(400, "Open a session first.");
+        if (Docs($"{who.Company}:api/customer").FirstOrDefault(c => (int)c["id"]! == r.CustomerId) is not { } c) return Fail(404, "Customer not found.");
+        var left = r.Amount;
+        foreach (var inv in Dues(who.Company, r.CustomerId))
+        {
+            var pay = Math.Min(left, Amount(inv["balanceAmount"]));
+            inv["paidAmount"] = Amount(inv["paidAmount"]) + pay;
+            Settle(inv);
+            if ((left -= pay) <= 0) break;
+        }
+        var name = PosCustomer(c).Name;
+        return Ok(Keep(who.Company, s, r.ClientRequestId, new PosShiftEntryDto
+        {
+            EntryType = "Due", Kind = "S2", Mode = r.Mode, Amount = r.Amount, CustomerName = name, CustomerPhone = (string?)c["phone"],
+            Description = $"Received from {name}" + (string.IsNullOrWhiteSpace(r.ReferenceNo) ? "" : $" ({r.ReferenceNo.Trim()})"),
+            BalanceAfter = Dues(who.Company, r.CustomerId).Sum(i => Amount(i["balanceAmount"])),
+        }), "Payment received.");
+    }
+});
+
 // ---- document import: no document reader stands in here, so the draft comes back empty, of the
 // type asked for, for the user to fill in ----
 app.MapPost("api/DocumentImport/analyze", async (HttpRequest req) =>
@@ -1010,16 +1155,16 @@ app.MapPost("api/DocumentImport/analyze", async (HttpRequest req) =>
 });
 
 // ---- the work cycles (Work Center, dashboard "waiting", hub badges): what waits at each step, counted
-// from the stored documents; steps the stand-in keeps nothing for are left out ----
+// from the stored documents, with the route of its list; steps the stand-in keeps nothing for are left out ----
 app.MapGet("api/Dashboard/cycles", (HttpRequest req) =>
 {
     if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
     bool Open(JsonObject d) => (string?)d["documentStatus"] != "Cancelled";
     bool Posted(JsonObject d) => (string?)d["postingStatus"] == "Posted";
-    CycleStep Step(string key, string title, string hint, string path, Func<JsonObject, bool> waits, bool amount = false)
+    CycleStep Step(string key, string title, string hint, string path, string route, Func<JsonObject, bool> waits, bool amount = false)
     {
         var docs = Docs($"{who.Company}:{path}").Where(d => Open(d) && waits(d)).ToList();
-        return new CycleStep { Key = key, Title = title, Hint = hint, Count = docs.Count, Amount = amount ? docs.Sum(d => Amount(d["balanceAmount"])) : null };
+        return new CycleStep { Key = key, Title = title, Hint = hint, Route = route, Count = docs.Count, Amount = amount ? docs.Sum(d => Amount(d["balanceAmount"])) : null };
     }
     lock (gate)
         return Ok(new CyclesResponse
@@ -1028,15 +1173,15 @@ app.MapGet("api/Dashboard/cycles", (HttpRequest req) =>
             [
                 new Cycle { Key = "order-to-cash", Title = "Order to cash", Steps =
                 [
-                    Step("order", "Orders to deliver and bill", "Confirmed sales orders", "api/sales/orders", d => (string?)d["documentStatus"] == "Confirmed"),
-                    Step("invoice", "Invoices to post", "Sales invoices not yet posted", "api/sales/invoices", d => !Posted(d)),
-                    Step("collect", "Money to collect", "Posted invoices with a balance", "api/sales/invoices", d => Posted(d) && Amount(d["balanceAmount"]) > 0, true),
+                    Step("order", "Orders to deliver and bill", "Confirmed sales orders", "api/sales/orders", "/sales/orders", d => (string?)d["documentStatus"] == "Confirmed"),
+                    Step("invoice", "Invoices to post", "Sales invoices not yet posted", "api/sales/invoices", "/sales/invoices", d => !Posted(d)),
+                    Step("collect", "Money to collect", "Posted invoices with a balance", "api/sales/invoices", "/customer-receipts", d => Posted(d) && Amount(d["balanceAmount"]) > 0, true),
                 ] },
                 new Cycle { Key = "procure-to-pay", Title = "Procure to pay", Steps =
                 [
-                    Step("po", "Goods to receive", "Confirmed purchase orders", "api/purchase/orders", d => (string?)d["documentStatus"] == "Confirmed"),
-                    Step("bill", "Bills to post", "Purchase bills not yet posted", "api/purchase/invoices", d => !Posted(d)),
-                    Step("pay", "Bills to pay", "Posted bills with a balance", "api/purchase/invoices", d => Posted(d) && Amount(d["balanceAmount"]) > 0, true),
+                    Step("po", "Goods to receive", "Confirmed purchase orders", "api/purchase/orders", "/purchases/orders", d => (string?)d["documentStatus"] == "Confirmed"),
+                    Step("bill", "Bills to post", "Purchase bills not yet posted", "api/purchase/invoices", "/purchases/invoices", d => !Posted(d)),
+                    Step("pay", "Bills to pay", "Posted bills with a balance", "api/purchase/invoices", "/vendor-payments", d => Posted(d) && Amount(d["balanceAmount"]) > 0, true),
                 ] },
             ],
         });
@@ -1065,7 +1210,8 @@ app.Map("{**path}", async (HttpRequest req, string? path) =>
         var doc = k < 0 ? null : Docs($"{scope}:{string.Join('/', seg[..k])}").FirstOrDefault(d => (int)d["id"]! == int.Parse(seg[k]));
         if (seg[^1] == "pdf")
             return (rest == "pdf" ? doc : body as JsonObject) is { } src
-                ? Results.File(Pdf(src, q["paper"]), "application/pdf")
+                ? Results.File(Pdf(src, q["paper"], k < 0 ? null : string.Join(' ', seg[1..k]),
+                    (string?)Docs(Companies).FirstOrDefault(c => (int)c["id"]! == scope)?["companyName"]), "application/pdf")
                 : Fail(404, "Not found.");
 
         var paging = reserved.Take(4).Any(q.ContainsKey);
@@ -1104,12 +1250,13 @@ app.Map("{**path}", async (HttpRequest req, string? path) =>
             case "PUT" or "POST" when rest == "":
                 foreach (var (name, value) in body as JsonObject ?? new JsonObject())
                     if (name != "id") doc[name] = value?.DeepClone();
+                Settle(doc);
                 return Ok(doc, "Updated.");
             case "PUT" or "POST":
                 if (doc["actions"] is not JsonArray actions) doc["actions"] = actions = new JsonArray();
                 actions.Add(new JsonObject { ["action"] = rest, ["atUtc"] = DateTime.UtcNow, ["request"] = body?.DeepClone() });
                 doc["lastAction"] = rest;
-                DocumentAction(doc, rest, body);
+                DocumentAction(doc, rest, body, scope);
                 return Ok(doc, "Done.");
             default: return Fail(405, "Not allowed here.");
         }
@@ -1157,7 +1304,7 @@ void NewDocument(JsonObject d, int company, string key)
             if (Docs($"{company}:api/{side}/invoices").FirstOrDefault(x => (int)x["id"]! == (int?)a["invoiceId"]) is { } inv)
             {
                 inv["paidAmount"] = Amount(inv["paidAmount"]) + amount;
-                inv["balanceAmount"] = Amount(inv["balanceAmount"]) - amount;
+                Settle(inv);
             }
             Docs($"{key}/{d["id"]}/allocations").Add(new JsonObject
             {
@@ -1185,10 +1332,43 @@ void NewDocument(JsonObject d, int company, string key)
             ["receivedQuantity"] = l["quantity"]?.DeepClone(), ["acceptedQuantity"] = l["quantity"]?.DeepClone(), ["rejectedQuantity"] = 0,
         }).ToArray());
     if ((string?)d["quotationType"] == "Purchase") d["status"] ??= "Received";   // a vendor's quotation comes in received
+    if (d["quotationType"] is { } kind) d["type"] ??= kind.DeepClone();   // a quotation list asks ?type=Sales|Purchase
+    // An invoice raised from an order leaves the order invoiced, no longer waiting to be billed.
+    if (key.EndsWith("/invoices") && Docs(key[..^"/invoices".Length] + "/orders")
+            .FirstOrDefault(o => (int)o["id"]! == ((int?)d["salesOrderId"] ?? (int?)d["purchaseOrderId"])) is { } order)
+    {
+        order["documentStatus"] = "Invoiced";
+        order["workflowStatus"] = "Invoiced";
+    }
     d["documentStatus"] ??= "Draft";
     d["workflowStatus"] ??= "Draft";
     d["approvalStatus"] ??= "NotRequired";
     if (d["grandTotal"] is not null) { d["paidAmount"] ??= 0; d["balanceAmount"] ??= d["grandTotal"]!.DeepClone(); }
+}
+
+// What is left to pay on a document (grand total less paid) and, once it is posted, how far it is settled.
+static void Settle(JsonObject d)
+{
+    if (d["balanceAmount"] is null) return;
+    var paid = Amount(d["paidAmount"]);
+    var balance = Amount(d["grandTotal"]) - paid;
+    d["balanceAmount"] = balance;
+    if ((string?)d["postingStatus"] == "Posted")
+        d["settlementStatus"] = balance <= 0 ? "Paid" : paid > 0 ? "PartiallyPaid" : "Unpaid";
+}
+
+// Same state when the document's lines carry CGST/SGST rather than IGST; with no tax on them, when the
+// company's and the party's GSTINs (where both have one) start with the same state code.
+bool IntraState(int company, JsonObject d)
+{
+    var lines = (d["lines"] as JsonArray ?? []).OfType<JsonObject>().ToList();
+    if (lines.Any(l => Amount(l["igstAmount"]) > 0)) return false;
+    if (lines.Any(l => Amount(l["cgstAmount"]) > 0)) return true;
+    string? State(JsonObject? o) => (string?)o?["gstin"] is { Length: >= 2 } g ? g[..2] : null;
+    var party = d["customerId"] is not null ? ("api/customer", d["customerId"]) : ("api/vendor", d["vendorId"]);
+    var ours = State(Docs(Companies).FirstOrDefault(c => (int)c["id"]! == company));
+    var theirs = State(Docs($"{company}:{party.Item1}").FirstOrDefault(x => (int)x["id"]! == (int?)party.Item2));
+    return ours is null || theirs is null || ours == theirs;
 }
 
 // A party is named by its trade name, else its legal name.
@@ -1197,15 +1377,23 @@ static string? PartyName(JsonObject? party) => (string?)(party?["tradeName"] ?? 
 static decimal Amount(JsonNode? n) =>
     decimal.TryParse(n?.ToJsonString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var v) ? v : 0m;
 
-void DocumentAction(JsonObject d, string action, JsonNode? body)
+void DocumentAction(JsonObject d, string action, JsonNode? body, int company)
 {
     switch (action)
     {
-        case "post": d["postingStatus"] = "Posted"; break;
+        case "post":
+            d["postingStatus"] = "Posted";
+            d["documentStatus"] = "Posted";
+            d["workflowStatus"] = "Posted";
+            Settle(d);
+            break;
         case "confirm" or "cancel":
             d["documentStatus"] = action == "confirm" ? "Confirmed" : "Cancelled";
             d["workflowStatus"] = action == "confirm" ? "Confirmed" : "Cancelled";
+            if (action == "cancel") d.Remove("settlementStatus");
             break;
+        // The invoice drafted from an order keeps the order's supply type.
+        case "convert-to-invoice": d["isIntraState"] ??= IntraState(company, d); break;
         case "status": d["status"] = body?["status"]?.DeepClone(); break;
         case "mark-converted": d["status"] = "Converted"; break;
     }
@@ -1235,25 +1423,86 @@ IResult Listing(List<JsonObject> docs, IQueryCollection q, bool paged)
     });
 }
 
-// One A4 (or ?paper=letter) page listing the document's fields, in Helvetica.
-static byte[] Pdf(JsonObject doc, string? paper)
+// One A4 (or ?paper=letter) page in Helvetica: a document's company, kind (from its path) and number, date and
+// party, a table of its lines and its totals. Anything else (no lines, no grand total) lists its fields.
+static byte[] Pdf(JsonObject doc, string? paper, string? path, string? company)
 {
     var (w, h) = paper == "letter" ? (612, 792) : (595, 842);
-    var text = new StringBuilder($"BT /F1 10 Tf 40 {h - 50} Td 14 TL\n");
-    foreach (var (name, value) in doc.Take(50))
+    var (text, rules, y, r) = (new StringBuilder("BT\n"), new StringBuilder("0.5 w\n"), h - 50, w - 40);
+    string Clean(string s) => new string(s.Take(100).Select(c => c is < ' ' or > '~' ? '?' : c).ToArray()).Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)");
+    // Helvetica's widths (per 1000), near enough to right-align figures.
+    double Width(string s, int size) => s.Sum(c => char.IsDigit(c) ? 556 : c is '.' or ',' or ' ' ? 278 : c == '-' ? 333 : 600) * size / 1000.0;
+    void Put(double x, string s, int size = 10, bool bold = false, bool right = false) =>
+        text.Append(FormattableString.Invariant($"/{(bold ? "F2" : "F1")} {size} Tf 1 0 0 1 {(right ? x - Width(s, size) : x):0.##} {y} Tm ({Clean(s)}) Tj\n"));
+    void Rule() => rules.Append($"40 {y + 10} m {r} {y + 10} l S\n");
+    string Text(JsonObject o, params string[] names) =>
+        names.Select(n => o[n] is JsonValue v ? v.ToString() : null).FirstOrDefault(v => !string.IsNullOrEmpty(v)) ?? "";
+    string Money(JsonNode? n) => Amount(n).ToString("#,##0.00", System.Globalization.CultureInfo.InvariantCulture);
+    var lines = (doc["lines"] ?? doc["lineItems"]) as JsonArray;
+    if (lines is null && doc["grandTotal"] is null)
+        foreach (var (name, value) in doc.Take(50))
+        {
+            Put(40, $"{name}: {(value is JsonValue ? value.ToString() : value?.ToJsonString())}");
+            y -= 14;
+        }
+    else
     {
-        var line = $"{name}: {(value is JsonValue ? value.ToString() : value?.ToJsonString())}";
-        line = new string(line.Take(100).Select(c => c is < ' ' or > '~' ? '?' : c).ToArray());
-        text.Append('(').Append(line.Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)")).Append(") Tj T*\n");
+        var words = (path ?? "document").Replace('-', ' ');
+        if (words.EndsWith('s')) words = words[..^1];
+        var kind = doc["quotationType"] is JsonValue side ? $"{side} {words}" : char.ToUpperInvariant(words[0]) + words[1..];
+        if (company is { Length: > 0 }) { Put(40, company, 14, true); y -= 22; }
+        Put(40, $"{kind} {Text(doc, "documentNo", "voucherNo", "paymentNo")}", 12, true);
+        Put(r, "Date: " + new string(Text(doc, "documentDate", "voucherDate", "paymentDate").Take(10).ToArray()), right: true);
+        y -= 16;
+        Put(40, $"{(doc["vendorId"] is null ? "Customer" : "Vendor")}: {Text(doc, "customerName", "vendorName", "partyName")}");
+        y -= 28;
+        (string Head, int Right, Func<JsonObject, string> Cell)[] columns =
+        [
+            ("Qty", r - 285, l => Amount(l["quantity"]).ToString("0.###", System.Globalization.CultureInfo.InvariantCulture)),
+            ("Rate", r - 230, l => Money(l["rate"])), ("Discount", r - 180, l => Money(l["discountAmount"])),
+            ("Taxable", r - 125, l => Money(l["taxableAmount"])),
+            ("GST %", r - 90, l => Amount(l["taxPercentage"]).ToString("0.##", System.Globalization.CultureInfo.InvariantCulture)),
+            ("Tax", r - 45, l => Money(l["totalTaxAmount"])), ("Amount", r, l => Money(l["netAmount"])),
+        ];
+        Put(40, "#", 9, true);
+        Put(56, "Item", 9, true);
+        foreach (var c in columns) Put(c.Right, c.Head, 9, true, true);
+        Rule();
+        y -= 16;
+        var rows = (lines ?? []).OfType<JsonObject>().ToList();
+        foreach (var (l, i) in rows.Select((l, i) => (l, i)))
+        {
+            if (y < 230) { Put(56, $"... and {rows.Count - i} more lines", 9); y -= 14; break; }
+            Put(40, $"{i + 1}", 9);
+            Put(56, new string(Text(l, "productName", "description", "name").Take(34).ToArray()), 9);
+            foreach (var c in columns) Put(c.Right, c.Cell(l), 9, right: true);
+            y -= 14;
+        }
+        Rule();
+        y -= 10;
+        foreach (var (label, field, always) in new[]
+        {
+            ("Sub total", "subTotal", true), ("Discount", "discountAmount", false), ("Taxable", "taxableAmount", true),
+            ("CGST", "totalCgst", false), ("SGST", "totalSgst", false), ("IGST", "totalIgst", false), ("Total tax", "totalTaxAmount", true),
+            ("Round off", "roundOff", false), ("Grand total", "grandTotal", true), ("Paid", "paidAmount", false), ("Balance", "balanceAmount", false),
+        })
+        {
+            if (doc[field] is null || !always && Amount(doc[field]) == 0 && field != "balanceAmount") continue;
+            Put(r - 170, label, 10, field == "grandTotal");
+            Put(r, Money(doc[field]), 10, field == "grandTotal", true);
+            y -= 14;
+        }
+        if (Text(doc, "notes") is { Length: > 0 } notes) { y -= 10; Put(40, "Notes: " + notes, 9); }
     }
-    text.Append("ET");
+    text.Append("ET\n").Append(rules);
     string[] objects =
     [
         "<< /Type /Catalog /Pages 2 0 R >>",
         "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
-        $"<< /Type /Page /Parent 2 0 R /MediaBox [0 0 {w} {h}] /Resources << /Font << /F1 4 0 R >> >> /Contents 5 0 R >>",
+        $"<< /Type /Page /Parent 2 0 R /MediaBox [0 0 {w} {h}] /Resources << /Font << /F1 4 0 R /F2 6 0 R >> >> /Contents 5 0 R >>",
         "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>",
         $"<< /Length {text.Length} >>\nstream\n{text}\nendstream",
+        "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica-Bold >>",
     ];
     var pdf = new StringBuilder("%PDF-1.4\n");
     var offsets = new List<int>();
