@@ -1767,19 +1767,62 @@ app.MapGet("api/trade/trace", (HttpRequest req, string? number) =>
         }).ToList());
 });
 
+List<VariantStockDto> VariantStock(int company) =>
+    PostedLines(company, "purchase").Select(x => (x.Line, In: true)).Concat(PostedLines(company, "sales").Select(x => (x.Line, In: false)))
+        .Where(x => (int?)x.Line["productVariantId"] is > 0)
+        .GroupBy(x => ((int?)x.Line["productId"] ?? 0, (int)x.Line["productVariantId"]!))
+        .Select(g => new VariantStockDto
+        {
+            ProductId = g.Key.Item1, ProductName = ProductName(company, g.Key.Item1) ?? "", VariantId = g.Key.Item2,
+            VariantName = (string?)Record(company, "api/commercialmasters/product-variants", g.Key.Item2)?["variantName"] ?? "",
+            Bought = g.Where(x => x.In).Sum(x => Amount(x.Line["quantity"])), Sold = g.Where(x => !x.In).Sum(x => Amount(x.Line["quantity"])),
+        }).ToList();
+
 app.MapGet("api/trade/variant-stock", (HttpRequest req) =>
 {
     if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
     lock (gate)
-        return Ok(PostedLines(who.Company, "purchase").Select(x => (x.Line, In: true)).Concat(PostedLines(who.Company, "sales").Select(x => (x.Line, In: false)))
-            .Where(x => (int?)x.Line["productVariantId"] is > 0)
-            .GroupBy(x => ((int?)x.Line["productId"] ?? 0, (int)x.Line["productVariantId"]!))
-            .Select(g => new VariantStockDto
+        return Ok(VariantStock(who.Company));
+});
+
+// ---- line options (a document line's "Unit, variant, lot" panel, and the GST slab a line takes): a
+// product's packs, its active variants with their stock, the lots and serials in stock (in the line's
+// warehouse where the lot names one), its warranty, its scheme in force today, its GST slab and its
+// default tax code, each code with its rate ----
+app.MapGet("api/trade/line-options", (HttpRequest req, int productId, int? warehouseId) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    var today = DateOnly.FromDateTime(DateTime.Today);
+    lock (gate)
+    {
+        if (Record(who.Company, "api/commercialmasters/products", productId) is not { } p) return Fail(404, "Product not found.");
+        var warehouse = (string?)Record(who.Company, "api/commercialmasters/warehouses", warehouseId)?["warehouseName"];
+        var lots = Lots(who.Company).Where(l => l.ProductId == productId && l.Quantity > 0 && (warehouse is null || l.Warehouse is "" || l.Warehouse == warehouse))
+            .OrderBy(l => l.ExpiryDate ?? DateOnly.MaxValue).ToList();
+        var stock = VariantStock(who.Company);
+        var scheme = Docs($"{who.Company}:api/trade/schemes").Select(s => s.Deserialize<SchemeDto>(json)!)
+            .LastOrDefault(s => s.ProductId == productId && s.BuyQty > 0 && (s.FromDate is null || s.FromDate <= today) && (s.ToDate is null || s.ToDate >= today));
+        int? above = (int?)p["gstAboveTaxCodeId"], tax = (int?)p["defaultTaxCodeId"];
+        return Ok(new LineOptionsDto
+        {
+            ProductId = productId, ProductName = (string?)p["productName"] ?? "", Unit = (string?)p["uomName"] ?? "",
+            Packs = Docs($"{who.Company}:api/pos/packs").Where(k => (int?)k["productId"] == productId).Select(k => new PackChoice
             {
-                ProductId = g.Key.Item1, ProductName = ProductName(who.Company, g.Key.Item1) ?? "", VariantId = g.Key.Item2,
-                VariantName = (string?)Record(who.Company, "api/commercialmasters/product-variants", g.Key.Item2)?["variantName"] ?? "",
-                Bought = g.Where(x => x.In).Sum(x => Amount(x.Line["quantity"])), Sold = g.Where(x => !x.In).Sum(x => Amount(x.Line["quantity"])),
-            }).ToList());
+                Id = (int)k["id"]!, Name = (string?)k["packName"] ?? "", Factor = Amount(k["factor"]), Price = Amount(k["sellingPrice"]), Barcode = (string?)k["barcode"],
+            }).ToList(),
+            Variants = Docs($"{who.Company}:api/commercialmasters/product-variants").Where(v => (int?)v["productId"] == productId && (v["isActive"] is null || Flag(v, "isActive")))
+                .Select(v => new VariantChoice
+                {
+                    Id = (int)v["id"]!, Name = (string?)v["variantName"] ?? "", AdditionalPrice = (decimal?)v["additionalPrice"],
+                    Stock = stock.Where(s => s.VariantId == (int)v["id"]!).Sum(s => s.Stock),
+                }).ToList(),
+            Batches = lots.Where(l => l.BatchNo is { Length: > 0 }).Select(l => new BatchChoice { BatchNo = l.BatchNo, ExpiryDate = l.ExpiryDate, Quantity = l.Quantity }).ToList(),
+            Serials = lots.Where(l => l.SerialNo is { Length: > 0 }).Select(l => l.SerialNo).ToList(),
+            WarrantyMonths = (int?)p["warrantyMonths"], SchemeBuy = scheme?.BuyQty, SchemeFree = scheme?.FreeQty,
+            GstSlabPrice = (decimal?)p["gstSlabPrice"], GstAboveTaxCodeId = above, GstAbovePercent = above is null ? null : TaxRate(who.Company, above),
+            DefaultTaxCodeId = tax, DefaultTaxPercent = tax is null ? null : TaxRate(who.Company, tax),
+        });
+    }
 });
 
 // ---- the update server: the files in downloads/ (latest.json is the manifest the app checks) ----
