@@ -31,6 +31,9 @@
 //   rates, agents and statements, field orders as sales orders, lots/trace/variant stock from posted
 //   bills), api/Pos/packs, and api/Credit/check, dues, interest, approvals, reminders from the
 //   customers' limits, open invoices and the saved credit rule.
+// - api/trade/line-options: a product's packs, active variants with their stock, the lots and serials
+//   in stock (in the line's warehouse where the lot names one), warranty, the scheme in force today,
+//   and its GST slab and default tax code, each with its rate.
 // - Stock: posting a purchase or sales invoice or a goods receipt, and approve -> post of a stock
 //   adjustment, records api/inventory/stock-transactions and moves stock-balances per product and
 //   warehouse (the first warehouse when none is named). A confirmed sales order reserves
