@@ -74,14 +74,23 @@ public static class BrowserHost
             // One web view for each page that connects.
             using WebSocket socket = await context.WebSockets.AcceptWebSocketAsync();
             var baseUri = new Uri($"{context.Request.Scheme}://{context.Request.Host}/");
-            await using var manager = new SocketWebViewManager(mauiApp.Services, baseUri, files, page, socket);
-            foreach (var root in view.RootComponents)
-                await manager.Dispatcher.InvokeAsync(() => manager.AddRootComponentAsync(root.ComponentType!, root.Selector!,
-                    ParameterView.FromDictionary(root.Parameters ?? new Dictionary<string, object?>())));
-            view.OnInitialized(new BlazorWebViewInitializedEventArgs { WebView = manager.WebView });
-            // Ends when the page goes away or the program stops (Kestrel would wait for it otherwise).
-            using var ended = CancellationTokenSource.CreateLinkedTokenSource(context.RequestAborted, web.Lifetime.ApplicationStopping);
-            await manager.RunAsync(ended.Token);
+            var manager = new SocketWebViewManager(mauiApp.Services, baseUri, files, page, socket);
+            try
+            {
+                foreach (var root in view.RootComponents)
+                    await manager.Dispatcher.InvokeAsync(() => manager.AddRootComponentAsync(root.ComponentType!, root.Selector!,
+                        ParameterView.FromDictionary(root.Parameters ?? new Dictionary<string, object?>())));
+                view.OnInitialized(new BlazorWebViewInitializedEventArgs { WebView = manager.WebView });
+                // Ends when the page goes away or the program stops (Kestrel would wait for it otherwise).
+                using var ended = CancellationTokenSource.CreateLinkedTokenSource(context.RequestAborted, web.Lifetime.ApplicationStopping);
+                await manager.RunAsync(ended.Token);
+            }
+            finally
+            {
+                // A page that is gone answers no script call, so a component whose disposal waits on one
+                // (BusinessApp's shortcut host) would hold this request and the program's stop: let it go.
+                await Task.WhenAny(manager.DisposeAsync().AsTask(), Task.Delay(2000));
+            }
         });
         web.Use(async (context, next) =>
         {
