@@ -456,6 +456,8 @@ static class Reports
     {
         var customers = docs("api/customer");
         var vendors = docs("api/vendor");
+        var allocated = docs("api/payments").SelectMany(p => p["invoiceAllocations"] as JsonArray ?? []).OfType<JsonObject>()
+            .ToLookup(a => Id(a["invoiceId"]), a => Amount(a["amount"]));
         return docs("api/payments").Where(p => Open(p) && Day(p["documentDate"]) is not null).Select(p =>
         {
             var inward = Text(p, "paymentDirection") != "Outward";
@@ -464,7 +466,11 @@ static class Reports
             return new Pay(Id(p["id"]), Text(p, "documentNo") ?? "", Day(p["documentDate"])!.Value, inward, id,
                 Text(p, "partyName", "customerName", "vendorName") ?? Text(party, "tradeName", "legalName") ?? "",
                 Amount(p["amount"]), Text(p, "paymentType"), Text(p, "notes"));
-        }).OrderBy(p => p.Date).ToList();
+        }).Concat(WithBill("api/sales/invoices", true)).Concat(WithBill("api/purchase/invoices", false)).OrderBy(p => p.Date).ToList();
+        // What was paid with a bill itself (a POS bill paid at the counter), not by a stored payment, is paid on the bill's date.
+        IEnumerable<Pay> WithBill(string path, bool sales) => Read(docs, path, sales, null)
+            .Select(d => (d, Paid: d.Paid - allocated[d.Id].Sum())).Where(x => x.Paid > 0)
+            .Select(x => new Pay(x.d.Id, x.d.No, x.d.Date, sales, x.d.PartyId, x.d.Party, x.Paid, "Paid with the bill", null));
     }
 
     // One page of the rows whose text holds the search, in the page envelope the app reads.
