@@ -1265,7 +1265,7 @@ JsonObject FileOrder(int company, bool purchase, JsonObject party, IEnumerable<(
     decimal Sum(string field) => rows.Sum(l => (decimal)l![field]!);
     var order = new JsonObject
     {
-        ["id"] = ++lastId, ["documentNo"] = $"{(purchase ? "PO" : "SO")}-{Docs(key).Count + 1:D4}", ["documentDate"] = DateTime.Today.ToString("yyyy-MM-dd"),
+        ["id"] = ++lastId, ["documentNo"] = NextNo(company, $"api/{(purchase ? "purchase" : "sales")}/next-doc-no", purchase ? "PO" : "SO"), ["documentDate"] = DateTime.Today.ToString("yyyy-MM-dd"),
         [purchase ? "vendorId" : "customerId"] = (int)party["id"]!, [purchase ? "vendorName" : "customerName"] = QuickParty(party)["name"]!.DeepClone(),
         ["lines"] = rows, ["subTotal"] = Sum("grossAmount"), ["discountAmount"] = Sum("discountAmount"), ["taxableAmount"] = Sum("taxableAmount"),
         ["totalTaxAmount"] = Sum("totalTaxAmount"), ["grandTotal"] = Sum("netAmount"), ["companyId"] = company,
@@ -1421,7 +1421,7 @@ app.MapGet("api/credit/interest", (HttpRequest req, DateOnly from, DateOnly to, 
 });
 
 // ---- the trade pages (the Trade UI's /trade screens): what they read is worked out from the stored
-// masters and documents; a product's stock from its stored stock balances, else from posted bills ----
+// masters and documents; a product's stock from its opening stock and stored stock balances ----
 JsonObject? Record(int company, string path, JsonNode? id) => Docs($"{company}:{path}").FirstOrDefault(x => (int)x["id"]! == (int?)id);
 bool Holds(JsonObject d, string term) => d.Any(kv => kv.Value is JsonValue v && v.ToString().Contains(term, StringComparison.OrdinalIgnoreCase));
 
@@ -1430,16 +1430,16 @@ List<(JsonObject Doc, JsonObject Line)> PostedLines(int company, string side) =>
     Docs($"{company}:api/{side}/invoices").Where(d => (string?)d["postingStatus"] == "Posted" && (string?)d["documentStatus"] != "Cancelled")
         .SelectMany(d => (d["lines"] as JsonArray ?? []).OfType<JsonObject>().Select(l => (d, l))).ToList();
 
-// A product's stock: its stock balances if any are stored, else its opening stock and what posted bills
-// brought in less what posted invoices sold.
+// A product's stock: its opening stock, what posted documents moved into its stock balances, and what
+// posted bills that moved no stock (a POS bill) brought in less what such invoices sold.
 decimal Stock(int company, int productId)
 {
     bool Mine(JsonObject o) => (int?)o["productId"] == productId;
-    var balances = Docs($"{company}:api/inventory/stock-balances").Where(Mine).ToList();
-    return balances.Count > 0 ? balances.Sum(b => Amount(b["currentQuantity"]))
-        : Amount(Record(company, "api/commercialmasters/products", productId)?["openingStock"])
-          + PostedLines(company, "purchase").Where(x => Mine(x.Line)).Sum(x => Amount(x.Line["quantity"]))
-          - PostedLines(company, "sales").Where(x => Mine(x.Line)).Sum(x => Amount(x.Line["quantity"]));
+    bool Unmoved((JsonObject Doc, JsonObject Line) x) => Mine(x.Line) && !Flag(x.Doc, "stockPosted");
+    return Amount(Record(company, "api/commercialmasters/products", productId)?["openingStock"])
+        + Docs($"{company}:api/inventory/stock-balances").Where(Mine).Sum(b => Amount(b["currentQuantity"]))
+        + PostedLines(company, "purchase").Where(Unmoved).Sum(x => Amount(x.Line["quantity"]))
+        - PostedLines(company, "sales").Where(Unmoved).Sum(x => Amount(x.Line["quantity"]));
 }
 
 static DateOnly Day(JsonNode? n) =>
