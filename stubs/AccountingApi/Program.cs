@@ -966,17 +966,25 @@ app.Use(async (ctx, next) =>
 // order reserves its quantities until it is cancelled or its invoice is posted ----
 JsonObject? ById(int company, string path, JsonNode? id) => Docs($"{company}:{path}").FirstOrDefault(x => (int?)x["id"] == (int?)id);
 
-// The balance of a product in a warehouse (the company's first when none is named), made at 0 when new.
+// The balance of a product in a warehouse (the company's first when none is named, which also takes a
+// balance kept before the company had one), made new with the product's opening stock in the first warehouse.
 JsonObject StockBalance(int company, int product, int? warehouse)
 {
-    warehouse ??= (int?)Docs($"{company}:api/commercialmasters/warehouses").FirstOrDefault()?["id"];
+    var first = (int?)Docs($"{company}:api/commercialmasters/warehouses").FirstOrDefault()?["id"];
+    warehouse ??= first;
     var list = Docs($"{company}:api/inventory/stock-balances");
-    if (list.FirstOrDefault(b => (int?)b["productId"] == product && (int?)b["warehouseId"] == warehouse) is { } found) return found;
+    if (list.FirstOrDefault(b => (int?)b["productId"] == product && ((int?)b["warehouseId"] == warehouse || warehouse == first && b["warehouseId"] is null)) is { } found)
+    {
+        found["warehouseId"] ??= warehouse;
+        found["warehouseName"] ??= ById(company, "api/commercialmasters/warehouses", warehouse)?["warehouseName"]?.DeepClone();
+        return found;
+    }
+    var opening = warehouse == first ? Amount(ById(company, "api/commercialmasters/products", product)?["openingStock"]) : 0m;
     var bal = new JsonObject
     {
         ["id"] = ++lastId, ["productId"] = product, ["productName"] = ById(company, "api/commercialmasters/products", product)?["productName"]?.DeepClone(),
         ["warehouseId"] = warehouse, ["warehouseName"] = ById(company, "api/commercialmasters/warehouses", warehouse)?["warehouseName"]?.DeepClone(),
-        ["currentQuantity"] = 0m, ["reservedQuantity"] = 0m, ["availableQuantity"] = 0m, ["isActive"] = true,
+        ["currentQuantity"] = opening, ["reservedQuantity"] = 0m, ["availableQuantity"] = opening, ["isActive"] = true,
     };
     list.Add(bal);
     return bal;
