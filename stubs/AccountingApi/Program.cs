@@ -2596,6 +2596,8 @@ void NewDocument(JsonObject d, int company, string key)
         var type = Docs($"{company}:api/vouchers/types").FirstOrDefault(t => (int)t["id"]! == typeId);
         d["voucherTypeName"] = (string?)type?["typeName"];
         d["voucherNo"] ??= $"{(string?)type?["typeCode"] ?? "V"}-{d["id"]}";
+        // Saved from the voucher form, a voucher goes into the books at once.
+        if (key.EndsWith(":api/vouchers")) { d["documentStatus"] ??= "Posted"; d["postingStatus"] ??= "Posted"; d["approvalStatus"] ??= "NotRequired"; }
         foreach (var line in (d["lines"] as JsonArray ?? []).OfType<JsonObject>())
             line["ledgerAccountName"] = (string?)Docs($"{company}:api/accounting/ledgers")
                 .FirstOrDefault(l => (int)l["id"]! == (int?)line["ledgerAccountId"])?["accountName"];
