@@ -690,9 +690,22 @@ JsonObject? QuotedLine(JsonObject quote, JsonObject rfqLine) => (quote["lines"] 
 string? ProductName(int company, JsonNode? id) =>
     (string?)Docs($"{company}:api/commercialmasters/products").FirstOrDefault(p => (int)p["id"]! == (int?)id)?["productName"];
 
-// The next number of a series the app also draws from (GET .../next-doc-no?prefix= or next-no?type=).
+// The next number of a series the app also draws from (GET .../next-doc-no?prefix= or next-no?type=, a
+// quotation type's series prefix from "SeriesPrefixes").
 string NextNo(int company, string series, string prefix) =>
     $"{prefix}-{counters[$"{company}:{series}:{prefix}"] = counters.GetValueOrDefault($"{company}:{series}:{prefix}") + 1:D4}";
+
+// ---- quotation to order: the order drafted from a quotation is the quotation with the next number of the order series ----
+app.MapGet("api/quotation/{id:int}/to-{side}-order", (HttpRequest req, int id, string side) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        if (Docs($"{who.Company}:api/quotation").FirstOrDefault(x => (int?)x["id"] == id)?.DeepClone() is not JsonObject draft) return Fail(404, "Not found.");
+        draft["documentNo"] = side == "sales" ? NextNo(who.Company, "api/sales/next-doc-no", "SO") : NextNo(who.Company, "api/purchase/next-doc-no", "PO");
+        return Ok(draft);
+    }
+});
 
 // Cash and bank accounts in one list, as the server derives it from both masters (fund transfers
 // pick from it), with any added directly.
@@ -2377,7 +2390,7 @@ app.MapPost("api/DocumentImport/convert", async (HttpRequest req) =>
     if (d is null) return Fail(400, "No draft was sent.");
     (string Path, string Series, string Prefix)? kind = d.DocumentType switch
     {
-        ImportDocumentTypes.PurchaseQuotation => ("api/quotation", "api/quotation/next-no", "Purchase"),
+        ImportDocumentTypes.PurchaseQuotation => ("api/quotation", "api/quotation/next-no", "VQ"),
         ImportDocumentTypes.PurchaseOrder => ("api/purchase/orders", "api/purchase/next-doc-no", "PO"),
         ImportDocumentTypes.PurchaseInvoice => ("api/purchase/invoices", "api/purchase/next-doc-no", "PINV"),
         ImportDocumentTypes.PurchaseCreditNote => ("api/purchase/credit-notes", "api/purchase/next-doc-no", "PCN"),
@@ -2503,7 +2516,7 @@ app.Map("{**path}", async (HttpRequest req, string? path) =>
     {
         if (p.EndsWith("/next-doc-no") || p.EndsWith("/next-no"))
         {
-            var prefix = $"{q["prefix"]}{q["type"]}";
+            var prefix = $"{q["prefix"]}{(string?)seeds["SeriesPrefixes"]![$"{q["type"]}"] ?? q["type"]}";
             var n = counters[$"{scope}:{p}:{prefix}"] = counters.GetValueOrDefault($"{scope}:{p}:{prefix}") + 1;
             return Ok($"{prefix}-{n:D4}");
         }
