@@ -108,7 +108,8 @@ static class Reports
                 }).OrderByDescending(r => r.GrandTotal), q, r => r.VendorName);
             case "reports/receivable-outstanding" or "reports/payable-outstanding":
                 var today = DateOnly.FromDateTime(DateTime.Today);
-                return Page((path.Contains("receivable") ? salesIn : billsIn).Where(d => d.Balance > 0).Select(d =>
+                // Outstanding as on the period's end: every document dated up to it, not only those inside the period.
+                return Page((path.Contains("receivable") ? sales : bills).Where(d => d.Date <= to && d.Balance > 0).Select(d =>
                 {
                     var late = Math.Max(0, today.DayNumber - (d.Due ?? d.Date).DayNumber);
                     return new OutstandingReportItem
