@@ -311,7 +311,7 @@ public class ReportBody : ComponentBase
             JsonValueKind.Number => Money(col, v.GetDecimal()),
             JsonValueKind.True => "Yes",
             JsonValueKind.False => "No",
-            JsonValueKind.String => v.GetString() is { Length: 10 } d && d[4] == '-' && d[7] == '-' && DateOnly.TryParse(d, CultureInfo.InvariantCulture, DateTimeStyles.None, out var dt) ? Fmt.Date(dt) : v.GetString() ?? "",
+            JsonValueKind.String => v.GetString() is { Length: 10 or 19 } d && d[4] == '-' && d[7] == '-' && DateOnly.TryParse(d[..10], CultureInfo.InvariantCulture, DateTimeStyles.None, out var dt) ? Fmt.Date(dt) : v.GetString() ?? "",
             _ => ""
         };
     }
