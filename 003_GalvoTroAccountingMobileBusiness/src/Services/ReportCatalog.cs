@@ -203,12 +203,12 @@ public sealed class ReportCatalog
     private static ReportResult Fail(string m) => new(false, string.IsNullOrWhiteSpace(m) ? "Could not load the report." : m, default);
     private static ReportResult Ok(JsonElement e) => new(true, null, e);
     /// <summary>
-    /// The result becomes an object {total, data}, where total is the server's full count and data
-    /// holds at most the one page requested by F. For example, 340 matches give total 340 and 100
+    /// The result becomes an object {totalCount, data}, where totalCount is the server's full count and data
+    /// holds at most the one page requested by F. For example, 340 matches give totalCount 340 and 100
     /// rows.
     /// </summary>
     private static ReportResult Paged<T>(PagedResult<T> r) => r.Success
-        ? Ok(J.ToEl(new { total = r.TotalCount, data = r.Data })) : Fail(r.Message);
+        ? Ok(J.ToEl(new { totalCount = r.TotalCount, data = r.Data })) : Fail(r.Message);
     /// <summary>
     /// A success with null data is treated as a failure, so callers never get an Ok without a
     /// payload.
