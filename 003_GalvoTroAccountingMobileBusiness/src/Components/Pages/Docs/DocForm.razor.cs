@@ -45,6 +45,7 @@ public class DocForm : ComponentBase
     [Inject] private IProductHttpService ProductSvc { get; set; } = default!;
     [Inject] private ICommercialHttpService Commercial { get; set; } = default!;
     [Inject] private DocRegistry Docs { get; set; } = default!;
+    [Inject] private LookupService Lookups { get; set; } = default!;
 
     private bool IsEdit => Id is not null;
 
@@ -120,6 +121,8 @@ public class DocForm : ComponentBase
                 var r = await _def.FromOrder(orderId);
                 if (!r.Success) { _error = J.Error(r, "Could not pre-fill from the order."); return; }
                 Fill(r.Data);
+                // A sales order's invoice draft names its customer by id only; the review shows the name.
+                _partyName ??= _partyId is { } party ? (await Lookups.ResolveAsync(_def.PartyLookup, party))?.Name : null;
                 _docNo = await Docs.NextNoAsync(_def) ?? _docNo;
                 // Remembered so SaveAsync links the new document back to the order, under the
                 // field for its side of the trade.
