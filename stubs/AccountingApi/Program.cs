@@ -690,9 +690,22 @@ JsonObject? QuotedLine(JsonObject quote, JsonObject rfqLine) => (quote["lines"] 
 string? ProductName(int company, JsonNode? id) =>
     (string?)Docs($"{company}:api/commercialmasters/products").FirstOrDefault(p => (int)p["id"]! == (int?)id)?["productName"];
 
-// The next number of a series the app also draws from (GET .../next-doc-no?prefix= or next-no?type=).
+// The next number of a series the app also draws from (GET .../next-doc-no?prefix= or next-no?type=, a
+// quotation type's series prefix from "SeriesPrefixes").
 string NextNo(int company, string series, string prefix) =>
     $"{prefix}-{counters[$"{company}:{series}:{prefix}"] = counters.GetValueOrDefault($"{company}:{series}:{prefix}") + 1:D4}";
+
+// ---- quotation to order: the order drafted from a quotation is the quotation with the next number of the order series ----
+app.MapGet("api/quotation/{id:int}/to-{side}-order", (HttpRequest req, int id, string side) =>
+{
+    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
+    lock (gate)
+    {
+        if (Docs($"{who.Company}:api/quotation").FirstOrDefault(x => (int?)x["id"] == id)?.DeepClone() is not JsonObject draft) return Fail(404, "Not found.");
+        draft["documentNo"] = side == "sales" ? NextNo(who.Company, "api/sales/next-doc-no", "SO") : NextNo(who.Company, "api/purchase/next-doc-no", "PO");
+        return Ok(draft);
+    }
+});
 
 // Cash and bank accounts in one list, as the server derives it from both masters (fund transfers
 // pick from it), with any added directly.
@@ -966,17 +979,25 @@ app.Use(async (ctx, next) =>
 // order reserves its quantities until it is cancelled or its invoice is posted ----
 JsonObject? ById(int company, string path, JsonNode? id) => Docs($"{company}:{path}").FirstOrDefault(x => (int?)x["id"] == (int?)id);
 
-// The balance of a product in a warehouse (the company's first when none is named), made at 0 when new.
+// The balance of a product in a warehouse (the company's first when none is named, which also takes a
+// balance kept before the company had one), made new with the product's opening stock in the first warehouse.
 JsonObject StockBalance(int company, int product, int? warehouse)
 {
-    warehouse ??= (int?)Docs($"{company}:api/commercialmasters/warehouses").FirstOrDefault()?["id"];
+    var first = (int?)Docs($"{company}:api/commercialmasters/warehouses").FirstOrDefault()?["id"];
+    warehouse ??= first;
     var list = Docs($"{company}:api/inventory/stock-balances");
-    if (list.FirstOrDefault(b => (int?)b["productId"] == product && (int?)b["warehouseId"] == warehouse) is { } found) return found;
+    if (list.FirstOrDefault(b => (int?)b["productId"] == product && ((int?)b["warehouseId"] == warehouse || warehouse == first && b["warehouseId"] is null)) is { } found)
+    {
+        found["warehouseId"] ??= warehouse;
+        found["warehouseName"] ??= ById(company, "api/commercialmasters/warehouses", warehouse)?["warehouseName"]?.DeepClone();
+        return found;
+    }
+    var opening = warehouse == first ? Amount(ById(company, "api/commercialmasters/products", product)?["openingStock"]) : 0m;
     var bal = new JsonObject
     {
         ["id"] = ++lastId, ["productId"] = product, ["productName"] = ById(company, "api/commercialmasters/products", product)?["productName"]?.DeepClone(),
         ["warehouseId"] = warehouse, ["warehouseName"] = ById(company, "api/commercialmasters/warehouses", warehouse)?["warehouseName"]?.DeepClone(),
-        ["currentQuantity"] = 0m, ["reservedQuantity"] = 0m, ["availableQuantity"] = 0m, ["isActive"] = true,
+        ["currentQuantity"] = opening, ["reservedQuantity"] = 0m, ["availableQuantity"] = opening, ["isActive"] = true,
     };
     list.Add(bal);
     return bal;
@@ -2369,7 +2390,7 @@ app.MapPost("api/DocumentImport/convert", async (HttpRequest req) =>
     if (d is null) return Fail(400, "No draft was sent.");
     (string Path, string Series, string Prefix)? kind = d.DocumentType switch
     {
-        ImportDocumentTypes.PurchaseQuotation => ("api/quotation", "api/quotation/next-no", "Purchase"),
+        ImportDocumentTypes.PurchaseQuotation => ("api/quotation", "api/quotation/next-no", "VQ"),
         ImportDocumentTypes.PurchaseOrder => ("api/purchase/orders", "api/purchase/next-doc-no", "PO"),
         ImportDocumentTypes.PurchaseInvoice => ("api/purchase/invoices", "api/purchase/next-doc-no", "PINV"),
         ImportDocumentTypes.PurchaseCreditNote => ("api/purchase/credit-notes", "api/purchase/next-doc-no", "PCN"),
@@ -2495,7 +2516,7 @@ app.Map("{**path}", async (HttpRequest req, string? path) =>
     {
         if (p.EndsWith("/next-doc-no") || p.EndsWith("/next-no"))
         {
-            var prefix = $"{q["prefix"]}{q["type"]}";
+            var prefix = $"{q["prefix"]}{(string?)seeds["SeriesPrefixes"]![$"{q["type"]}"] ?? q["type"]}";
             var n = counters[$"{scope}:{p}:{prefix}"] = counters.GetValueOrDefault($"{scope}:{p}:{prefix}") + 1;
             return Ok($"{prefix}-{n:D4}");
         }
@@ -2588,6 +2609,8 @@ void NewDocument(JsonObject d, int company, string key)
         var type = Docs($"{company}:api/vouchers/types").FirstOrDefault(t => (int)t["id"]! == typeId);
         d["voucherTypeName"] = (string?)type?["typeName"];
         d["voucherNo"] ??= $"{(string?)type?["typeCode"] ?? "V"}-{d["id"]}";
+        // Saved from the voucher form, a voucher goes into the books at once.
+        if (key.EndsWith(":api/vouchers")) { d["documentStatus"] ??= "Posted"; d["postingStatus"] ??= "Posted"; d["approvalStatus"] ??= "NotRequired"; }
         foreach (var line in (d["lines"] as JsonArray ?? []).OfType<JsonObject>())
             line["ledgerAccountName"] = (string?)Docs($"{company}:api/accounting/ledgers")
                 .FirstOrDefault(l => (int)l["id"]! == (int?)line["ledgerAccountId"])?["accountName"];
