@@ -68,6 +68,8 @@
 // - Documents: posting sets the statuses and the settlement, an update works the balance out again,
 //   an invoice from an order leaves it Invoiced, convert-to-invoice keeps the supply type; .../pdf
 //   lists the document's number, party, lines and totals.
+// - api/quotation/{id}/to-sales-order and to-purchase-order answer the quotation with the next SO or
+//   PO number; next-no?type= takes the series prefix from "SeriesPrefixes".
 // - Test-only paths, which the app never calls: POST /test/billing/paid makes the entitlements
 //   paid (both modules Active), POST /test/billing/unpaid makes them unpaid again;
 //   GET /test/passwords/reset-token?user=NAME gives the last reset token made for that user.
@@ -1460,8 +1462,12 @@ decimal Stock(int company, int productId)
 {
     bool Mine(JsonObject o) => (int?)o["productId"] == productId;
     bool Unmoved((JsonObject Doc, JsonObject Line) x) => Mine(x.Line) && !Flag(x.Doc, "stockPosted");
-    return Amount(Record(company, "api/commercialmasters/products", productId)?["openingStock"])
-        + Docs($"{company}:api/inventory/stock-balances").Where(Mine).Sum(b => Amount(b["currentQuantity"]))
+    var balances = Docs($"{company}:api/inventory/stock-balances").Where(Mine).ToList();
+    var first = (int?)Docs($"{company}:api/commercialmasters/warehouses").FirstOrDefault()?["id"];
+    // The opening stock stands in the first warehouse's balance once that is kept (StockBalance).
+    var opening = balances.Any(b => (int?)b["warehouseId"] is null || (int?)b["warehouseId"] == first) ? 0m
+        : Amount(Record(company, "api/commercialmasters/products", productId)?["openingStock"]);
+    return opening + balances.Sum(b => Amount(b["currentQuantity"]))
         + PostedLines(company, "purchase").Where(Unmoved).Sum(x => Amount(x.Line["quantity"]))
         - PostedLines(company, "sales").Where(Unmoved).Sum(x => Amount(x.Line["quantity"]));
 }
