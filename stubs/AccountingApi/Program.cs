@@ -1295,7 +1295,7 @@ JsonObject FileOrder(int company, bool purchase, JsonObject party, IEnumerable<(
         [purchase ? "vendorId" : "customerId"] = (int)party["id"]!, [purchase ? "vendorName" : "customerName"] = QuickParty(party)["name"]!.DeepClone(),
         ["lines"] = rows, ["subTotal"] = Sum("grossAmount"), ["discountAmount"] = Sum("discountAmount"), ["taxableAmount"] = Sum("taxableAmount"),
         ["totalTaxAmount"] = Sum("totalTaxAmount"), ["grandTotal"] = Sum("netAmount"), ["companyId"] = company,
-        ["documentStatus"] = "Draft", ["workflowStatus"] = "Draft", ["approvalStatus"] = "Pending", ["isActive"] = true,
+        ["documentStatus"] = "Draft", ["workflowStatus"] = "Draft", ["approvalStatus"] = "NotRequired", ["isActive"] = true,
     };
     Docs(key).Add(order);
     return order;

@@ -107,11 +107,12 @@ static class Reports
                     TaxableAmount = g.Sum(d => d.Taxable), TaxAmount = g.Sum(d => d.Tax), GrandTotal = g.Sum(d => d.Total),
                 }).OrderByDescending(r => r.GrandTotal), q, r => r.VendorName);
             case "reports/receivable-outstanding" or "reports/payable-outstanding":
-                var today = DateOnly.FromDateTime(DateTime.Today);
-                // Outstanding as on the period's end: every document dated up to it, not only those inside the period.
+                var asOn = DateOnly.FromDateTime(DateTime.Today);
+                if (to < asOn) asOn = to;
+                // Outstanding as on the period's end (days overdue too): every document dated up to it, not only those inside the period.
                 return Page((path.Contains("receivable") ? sales : bills).Where(d => d.Date <= to && d.Balance > 0).Select(d =>
                 {
-                    var late = Math.Max(0, today.DayNumber - (d.Due ?? d.Date).DayNumber);
+                    var late = Math.Max(0, asOn.DayNumber - (d.Due ?? d.Date).DayNumber);
                     return new OutstandingReportItem
                     {
                         PartyId = d.PartyId, PartyName = d.Party, DocumentType = d.Type, DocumentNo = d.No, DocumentDate = d.Date, DueDate = d.Due,

@@ -361,7 +361,7 @@ namespace GalvoTro.Accounting.Mobile.BusinessApp.Components.Shared
                 foreach (var a in _current.ItemActions)
                 {
                     b.OpenElement(16, "button");
-                    b.AddAttribute(17, "class", "btn");
+                    b.AddAttribute(17, "class", "write btn");
                     b.AddAttribute(18, "disabled", _saving);
                     b.AddAttribute(19, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => RunActionAsync(a)));
                     b.AddContent(20, a.Label);
@@ -370,7 +370,7 @@ namespace GalvoTro.Accounting.Mobile.BusinessApp.Components.Shared
                 if (_current.Delete != null)
                 {
                     b.OpenElement(21, "button");
-                    b.AddAttribute(22, "class", "btn danger");
+                    b.AddAttribute(22, "class", "write btn danger");
                     b.AddAttribute(23, "disabled", _saving);
                     b.AddAttribute(24, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, DeleteAsync));
                     b.AddContent(25, "Delete");
@@ -380,7 +380,7 @@ namespace GalvoTro.Accounting.Mobile.BusinessApp.Components.Shared
             if (_editId == null ? _current.Create != null : _current.Update != null)
             {
                 b.OpenElement(26, "button");
-                b.AddAttribute(27, "class", "btn btn-primary");
+                b.AddAttribute(27, "class", "write btn btn-primary");
                 b.AddAttribute(28, "disabled", _saving || _uploading);
                 b.AddAttribute(29, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, SaveAsync));
                 b.AddContent(30, _saving ? "Saving…" : "Save");
