@@ -689,8 +689,7 @@ JsonObject RfqView(JsonObject rfq, int company)
 JsonObject? QuotedLine(JsonObject quote, JsonObject rfqLine) => (quote["lines"] as JsonArray ?? []).OfType<JsonObject>()
     .OrderBy(x => (int?)x["rfqLineId"] == (int?)rfqLine["id"] ? 0 : 1).FirstOrDefault(x => (int?)x["rfqLineId"] == (int?)rfqLine["id"] || (int?)x["productId"] == (int?)rfqLine["productId"]);
 
-string? ProductName(int company, JsonNode? id) =>
-    (string?)Docs($"{company}:api/commercialmasters/products").FirstOrDefault(p => (int)p["id"]! == (int?)id)?["productName"];
+string? ProductName(int company, JsonNode? id) => (string?)Record(company, "api/commercialmasters/products", id)?["productName"];
 
 // The next number of a series the app also draws from (GET .../next-doc-no?prefix= or next-no?type=, a
 // quotation type's series prefix from "SeriesPrefixes").
@@ -739,19 +738,17 @@ app.MapGet("api/search", (HttpRequest req) =>
         ("purchase-invoice", "api/purchase/invoices", "/doc/purchase-invoice"),
         ("purchase-order", "api/purchase/orders", "/doc/purchase-order"), ("payment", "api/payments", "/payments"),
     ];
-    string? Text(JsonObject d, params string[] names) =>
-        names.Select(x => d[x] is JsonValue v ? v.ToString() : null).FirstOrDefault(x => !string.IsNullOrEmpty(x));
     lock (gate)
         return Ok(new
         {
             query = term,
             hits = term == "" ? [] : kinds.SelectMany(k => Docs($"{who.Company}:{k.Path}")
-                .Where(d => d.Any(kv => kv.Value is JsonValue v && v.ToString().Contains(term, StringComparison.OrdinalIgnoreCase)))
+                .Where(d => Holds(d, term))
                 .Take(per).Select(d => new
                 {
                     type = k.Type, id = (int)d["id"]!,
-                    title = Text(d, "tradeName", "legalName", "productName", "documentNo") ?? $"#{d["id"]}",
-                    subtitle = Text(d, "customerCode", "vendorCode", "productCode", "customerName", "vendorName", "partyName"),
+                    title = Reports.Text(d, "tradeName", "legalName", "productName", "documentNo") ?? $"#{d["id"]}",
+                    subtitle = Reports.Text(d, "customerCode", "vendorCode", "productCode", "customerName", "vendorName", "partyName"),
                     route = $"{k.Route}/{d["id"]}",
                 })).ToList(),
         });
@@ -830,11 +827,7 @@ app.MapPost("api/company-setup/{entity:regex(^(account-groups|ledgers|customers|
 
 // A product's variants: those saved (on product-variants) with its productId.
 app.MapGet("api/commercialmasters/products/{pid:int}/variants", (HttpRequest req, int pid) =>
-{
-    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
-    lock (gate)
-        return Ok(Docs($"{who.Company}:api/commercialmasters/product-variants").Where(d => (int?)d["productId"] == pid).ToList());
-});
+    Children(req, "api/commercialmasters/product-variants", "productId", pid));
 
 // Tax codes: the GST codes a company's default tax masters hold, each with its rate (on tax-rates),
 // saved on the first read, then listed from the store like any other master.
@@ -979,8 +972,6 @@ app.Use(async (ctx, next) =>
 // ---- stock: a posted purchase or sales invoice, goods receipt or stock adjustment records a stock
 // transaction per line and moves the balance of its product and warehouse (once); a confirmed sales
 // order reserves its quantities until it is cancelled or its invoice is posted ----
-JsonObject? ById(int company, string path, JsonNode? id) => Docs($"{company}:{path}").FirstOrDefault(x => (int?)x["id"] == (int?)id);
-
 // The balance of a product in a warehouse (the company's first when none is named, which also takes a
 // balance kept before the company had one), made new with the product's opening stock in the first warehouse.
 JsonObject StockBalance(int company, int product, int? warehouse)
@@ -991,14 +982,14 @@ JsonObject StockBalance(int company, int product, int? warehouse)
     if (list.FirstOrDefault(b => (int?)b["productId"] == product && ((int?)b["warehouseId"] == warehouse || warehouse == first && b["warehouseId"] is null)) is { } found)
     {
         found["warehouseId"] ??= warehouse;
-        found["warehouseName"] ??= ById(company, "api/commercialmasters/warehouses", warehouse)?["warehouseName"]?.DeepClone();
+        found["warehouseName"] ??= Record(company, "api/commercialmasters/warehouses", warehouse)?["warehouseName"]?.DeepClone();
         return found;
     }
-    var opening = warehouse == first ? Amount(ById(company, "api/commercialmasters/products", product)?["openingStock"]) : 0m;
+    var opening = warehouse == first ? Amount(Record(company, "api/commercialmasters/products", product)?["openingStock"]) : 0m;
     var bal = new JsonObject
     {
-        ["id"] = ++lastId, ["productId"] = product, ["productName"] = ById(company, "api/commercialmasters/products", product)?["productName"]?.DeepClone(),
-        ["warehouseId"] = warehouse, ["warehouseName"] = ById(company, "api/commercialmasters/warehouses", warehouse)?["warehouseName"]?.DeepClone(),
+        ["id"] = ++lastId, ["productId"] = product, ["productName"] = Record(company, "api/commercialmasters/products", product)?["productName"]?.DeepClone(),
+        ["warehouseId"] = warehouse, ["warehouseName"] = Record(company, "api/commercialmasters/warehouses", warehouse)?["warehouseName"]?.DeepClone(),
         ["currentQuantity"] = opening, ["reservedQuantity"] = 0m, ["availableQuantity"] = opening, ["isActive"] = true,
     };
     list.Add(bal);
@@ -1090,11 +1081,7 @@ void StockAction(JsonObject d, string action)
 }
 
 app.MapGet("api/inventory/stock-balances/by-product/{pid:int}", (HttpRequest req, int pid) =>
-{
-    if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
-    lock (gate)
-        return Ok(Docs($"{who.Company}:api/inventory/stock-balances").Where(b => (int?)b["productId"] == pid).ToList());
-});
+    Children(req, "api/inventory/stock-balances", "productId", pid));
 
 // A valuation refresh writes today's snapshot of each balance (of a product or warehouse if asked):
 // its quantity at the weighted average cost of what came in.
@@ -1155,7 +1142,7 @@ app.Use(async (ctx, next) =>
     if (ctx.Request.Method is not ("POST" or "PUT") || !ctx.Request.Path.StartsWithSegments("/api/banking/fund-transfers")
         || Caller(ctx.Request) is not { } who) return;
     JsonNode? Account(JsonNode? id) =>
-        (ById(who.Company, "api/banking/bank-accounts", id)?["bankName"] ?? ById(who.Company, "api/banking/cash-accounts", id)?["cashAccountName"])?.DeepClone();
+        (Record(who.Company, "api/banking/bank-accounts", id)?["bankName"] ?? Record(who.Company, "api/banking/cash-accounts", id)?["cashAccountName"])?.DeepClone();
     lock (gate)
         foreach (var t in Docs($"{who.Company}:api/banking/fund-transfers"))
         {
@@ -1163,7 +1150,7 @@ app.Use(async (ctx, next) =>
                 if (Account(t[side + "AccountId"]) is { } name) t[side + "AccountName"] = name;
             if (!"Posted".Equals((string?)t["status"], StringComparison.OrdinalIgnoreCase) || Flag(t, "bankPosted")) continue;
             foreach (var (side, type, other) in new[] { ("fromAccountId", "Debit", "toAccountName"), ("toAccountId", "Credit", "fromAccountName") })
-                if (ById(who.Company, "api/banking/bank-accounts", t[side]) is { } bank)
+                if (Record(who.Company, "api/banking/bank-accounts", t[side]) is { } bank)
                     Docs($"{who.Company}:api/banking/bank-transactions").Add(new JsonObject
                     {
                         ["id"] = ++lastId, ["bankAccountId"] = bank["id"]?.DeepClone(), ["bankName"] = bank["bankName"]?.DeepClone(),
@@ -1211,7 +1198,7 @@ app.MapGet("api/store-collections/{id:int?}", (HttpRequest req, int? id) =>
         var list = Docs($"{who.Company}:api/store-collections");
         foreach (var c in list) c["productCount"] = Docs($"{who.Company}:api/store-collections/{c["id"]}/items").Count;
         if (id is null) return Listing(list, req.Query, true);
-        return ById(who.Company, "api/store-collections", id) is { } one ? Ok(one) : Fail(404, "Not found.");
+        return Record(who.Company, "api/store-collections", id) is { } one ? Ok(one) : Fail(404, "Not found.");
     }
 });
 
@@ -1230,7 +1217,7 @@ app.MapGet("api/quick-order/{list:regex(^(parties|products)$)}", (HttpRequest re
 {
     if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
     var term = $"{req.Query["search"]}".Trim();
-    bool Match(JsonObject o) => term == "" || o.Any(kv => kv.Value is JsonValue v && v.ToString().Contains(term, StringComparison.OrdinalIgnoreCase));
+    bool Match(JsonObject o) => term == "" || Holds(o, term);
     lock (gate)
         return Ok(list == "parties"
             ? Docs($"{who.Company}:{QuickParties(req.Query["purchase"])}").Where(Match).Select(QuickParty).ToList()
@@ -1448,8 +1435,6 @@ app.MapGet("api/credit/interest", (HttpRequest req, DateOnly from, DateOnly to, 
 
 // ---- the trade pages (the Trade UI's /trade screens): what they read is worked out from the stored
 // masters and documents; a product's stock from its opening stock and stored stock balances ----
-JsonObject? Record(int company, string path, JsonNode? id) => Docs($"{company}:{path}").FirstOrDefault(x => (int)x["id"]! == (int?)id);
-bool Holds(JsonObject d, string term) => d.Any(kv => kv.Value is JsonValue v && v.ToString().Contains(term, StringComparison.OrdinalIgnoreCase));
 
 // The lines of posted purchase bills ("purchase") or sales invoices ("sales"), each with its document.
 List<(JsonObject Doc, JsonObject Line)> PostedLines(int company, string side) =>
@@ -2523,8 +2508,7 @@ app.Map("{**path}", async (HttpRequest req, string? path) =>
         if (p.EndsWith("/next-doc-no") || p.EndsWith("/next-no"))
         {
             var prefix = $"{q["prefix"]}{(string?)seeds["SeriesPrefixes"]![$"{q["type"]}"] ?? q["type"]}";
-            var n = counters[$"{scope}:{p}:{prefix}"] = counters.GetValueOrDefault($"{scope}:{p}:{prefix}") + 1;
-            return Ok($"{prefix}-{n:D4}");
+            return Ok(NextNo(scope, p, prefix));
         }
 
         var seg = p.Split('/');
@@ -2731,6 +2715,10 @@ void DocumentAction(JsonObject d, string action, JsonNode? body, int company)
     }
 }
 
+// A stored record by its id; whether any of a record's values holds a text (a search).
+JsonObject? Record(int company, string path, JsonNode? id) => Docs($"{company}:{path}").FirstOrDefault(x => (int)x["id"]! == (int?)id);
+bool Holds(JsonObject d, string term) => d.Any(kv => kv.Value is JsonValue v && v.ToString().Contains(term, StringComparison.OrdinalIgnoreCase));
+
 // A list, filtered by search/q and by any other query name the documents carry; a page (newest
 // first) or the plain array in stored order.
 IResult Listing(List<JsonObject> docs, IQueryCollection q, bool paged)
@@ -2738,7 +2726,7 @@ IResult Listing(List<JsonObject> docs, IQueryCollection q, bool paged)
     IEnumerable<JsonObject> items = docs;
     var term = $"{q["search"]}{q["q"]}".Trim();
     if (term != "")
-        items = items.Where(d => d.Any(kv => kv.Value is JsonValue v && v.ToString().Contains(term, StringComparison.OrdinalIgnoreCase)));
+        items = items.Where(d => Holds(d, term));
     foreach (var (name, value) in q)
         if (!reserved.Contains(name, StringComparer.OrdinalIgnoreCase) && value.ToString() != "")
             items = items.Where(d => d[name] is not JsonValue v || v.ToString().Equals(value.ToString(), StringComparison.OrdinalIgnoreCase));
@@ -2767,8 +2755,7 @@ static byte[] Pdf(JsonObject doc, string? paper, string? path, string? company)
     void Put(double x, string s, int size = 10, bool bold = false, bool right = false) =>
         text.Append(FormattableString.Invariant($"/{(bold ? "F2" : "F1")} {size} Tf 1 0 0 1 {(right ? x - Width(s, size) : x):0.##} {y} Tm ({Clean(s)}) Tj\n"));
     void Rule() => rules.Append($"40 {y + 10} m {r} {y + 10} l S\n");
-    string Text(JsonObject o, params string[] names) =>
-        names.Select(n => o[n] is JsonValue v ? v.ToString() : null).FirstOrDefault(v => !string.IsNullOrEmpty(v)) ?? "";
+    string Text(JsonObject o, params string[] names) => Reports.Text(o, names) ?? "";
     string Money(JsonNode? n) => Amount(n).ToString("#,##0.00", System.Globalization.CultureInfo.InvariantCulture);
     var lines = (doc["lines"] ?? doc["lineItems"]) as JsonArray;
     if (lines is null && doc["grandTotal"] is null)

@@ -499,7 +499,7 @@ static class Reports
 
     static bool Flag(JsonObject d, string name) => d[name]?.GetValueKind() == JsonValueKind.True;
 
-    static string? Text(JsonObject? d, params string[] names) =>
+    internal static string? Text(JsonObject? d, params string[] names) =>
         names.Select(n => d?[n] is JsonValue v ? v.ToString() : null).FirstOrDefault(s => !string.IsNullOrWhiteSpace(s));
 
     static int Id(JsonNode? n) => (int)Amount(n);
