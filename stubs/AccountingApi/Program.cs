@@ -105,7 +105,6 @@ var json = new JsonSerializerOptions(JsonSerializerDefaults.Web);
 var gate = new object();
 var store = new Dictionary<string, List<JsonObject>>();   // "company:path" -> documents
 var singles = new Dictionary<string, JsonNode?>();        // "company:path" -> document PUT there
-var counters = new Dictionary<string, int>();
 var refreshTokens = new Dictionary<string, string>();     // refresh token -> username
 var resetTokens = new Dictionary<string, string>();       // reset token -> username
 var lastReset = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
@@ -691,10 +690,17 @@ JsonObject? QuotedLine(JsonObject quote, JsonObject rfqLine) => (quote["lines"] 
 
 string? ProductName(int company, JsonNode? id) => (string?)Record(company, "api/commercialmasters/products", id)?["productName"];
 
-// The next number of a series the app also draws from (GET .../next-doc-no?prefix= or next-no?type=, a
-// quotation type's series prefix from "SeriesPrefixes").
-string NextNo(int company, string series, string prefix) =>
-    $"{prefix}-{counters[$"{company}:{series}:{prefix}"] = counters.GetValueOrDefault($"{company}:{series}:{prefix}") + 1:D4}";
+// The next unused number of a series the app also draws from (GET .../next-doc-no?prefix= or next-no?type=, a
+// quotation type's series prefix from "SeriesPrefixes"): one past the highest number of that prefix stored
+// under the series' path (api/sales/next-doc-no: the sales documents), so reading it uses none up.
+string NextNo(int company, string series, string prefix)
+{
+    var under = $"{company}:{series[..series.LastIndexOf('/')]}";
+    var used = store.Where(s => s.Key == under || s.Key.StartsWith(under + "/")).SelectMany(s => s.Value)
+        .Select(d => $"{d["documentNo"]}").Where(no => no.StartsWith(prefix + "-"))
+        .Select(no => int.TryParse(no[(prefix.Length + 1)..], out var n) ? n : 0);
+    return $"{prefix}-{used.DefaultIfEmpty().Max() + 1:D4}";
+}
 
 // ---- quotation to order: the order drafted from a quotation is the quotation with the next number of the order series ----
 app.MapGet("api/quotation/{id:int}/to-{side}-order", (HttpRequest req, int id, string side) =>
@@ -813,6 +819,7 @@ app.MapPost("api/company-setup/{entity:regex(^(account-groups|ledgers|customers|
                 rec["id"] = ++lastId;
                 rec["isActive"] = true;
                 docs.Add(rec);
+                if (entity == "items" && Amount(rec["openingStock"]) != 0) StockBalance(who.Company, (int)rec["id"]!, null);
             }
             else
                 foreach (var (name, value) in rec) found[name] = value?.DeepClone();
@@ -1436,13 +1443,14 @@ app.MapGet("api/credit/interest", (HttpRequest req, DateOnly from, DateOnly to, 
 // ---- the trade pages (the Trade UI's /trade screens): what they read is worked out from the stored
 // masters and documents; a product's stock from its opening stock and stored stock balances ----
 
-// The lines of posted purchase bills ("purchase") or sales invoices ("sales"), each with its document.
-List<(JsonObject Doc, JsonObject Line)> PostedLines(int company, string side) =>
-    Docs($"{company}:api/{side}/invoices").Where(d => (string?)d["postingStatus"] == "Posted" && (string?)d["documentStatus"] != "Cancelled")
+// The lines of posted purchase bills ("purchase") or sales invoices ("sales"), or of another kind of document, each with its document.
+List<(JsonObject Doc, JsonObject Line)> PostedLines(int company, string side, string kind = "invoices") =>
+    Docs($"{company}:api/{side}/{kind}").Where(d => (string?)d["postingStatus"] == "Posted" && (string?)d["documentStatus"] != "Cancelled")
         .SelectMany(d => (d["lines"] as JsonArray ?? []).OfType<JsonObject>().Select(l => (d, l))).ToList();
 
 // A product's stock: its opening stock, what posted documents moved into its stock balances, and what
-// posted bills that moved no stock (a POS bill) brought in less what such invoices sold.
+// posted bills that moved no stock (a POS bill) brought in less what such invoices sold and plus what
+// such sales credit notes (a POS return) took back.
 decimal Stock(int company, int productId)
 {
     bool Mine(JsonObject o) => (int?)o["productId"] == productId;
@@ -1454,7 +1462,8 @@ decimal Stock(int company, int productId)
         : Amount(Record(company, "api/commercialmasters/products", productId)?["openingStock"]);
     return opening + balances.Sum(b => Amount(b["currentQuantity"]))
         + PostedLines(company, "purchase").Where(Unmoved).Sum(x => Amount(x.Line["quantity"]))
-        - PostedLines(company, "sales").Where(Unmoved).Sum(x => Amount(x.Line["quantity"]));
+        - PostedLines(company, "sales").Where(Unmoved).Sum(x => Amount(x.Line["quantity"]))
+        + PostedLines(company, "sales", "credit-notes").Where(Unmoved).Sum(x => Amount(x.Line["quantity"]));
 }
 
 static DateOnly Day(JsonNode? n) =>
@@ -2074,13 +2083,7 @@ app.MapPost("api/pos/bills", async (HttpRequest req) =>
         {
             ["id"] = ++lastId, ["documentNo"] = no, ["documentDate"] = DateTime.Today.ToString("yyyy-MM-dd"), ["customerId"] = b.CustomerId ?? 0,
             ["customerName"] = bill.CustomerName, ["partyName"] = bill.CustomerName, ["source"] = "POS", ["isIntraState"] = true,
-            ["lines"] = new JsonArray(bill.Lines.Select(l => (JsonNode)new JsonObject
-            {
-                ["id"] = ++lastId, ["sortOrder"] = l.LineNo, ["productId"] = l.ProductId, ["productName"] = l.Name, ["quantity"] = l.Quantity,
-                ["rate"] = l.Rate, ["grossAmount"] = l.Taxable + l.Discount, ["discountAmount"] = l.Discount, ["taxableAmount"] = l.Taxable,
-                ["taxPercentage"] = l.TaxPercent, ["cgstAmount"] = Math.Round(l.Tax / 2, 2), ["sgstAmount"] = l.Tax - Math.Round(l.Tax / 2, 2),
-                ["totalTaxAmount"] = l.Tax, ["netAmount"] = l.Net, ["isActive"] = true,
-            }).ToArray()),
+            ["lines"] = PosLines(bill.Lines),
             ["subTotal"] = bill.SubTotal, ["discountAmount"] = bill.Discount, ["taxableAmount"] = bill.Taxable, ["totalCgst"] = bill.Cgst,
             ["totalSgst"] = bill.Sgst, ["totalIgst"] = bill.Igst, ["totalTaxAmount"] = bill.TotalTax, ["roundOff"] = bill.RoundOff,
             ["grandTotal"] = bill.GrandTotal, ["paidAmount"] = bill.PaidAmount, ["balanceAmount"] = bill.GrandTotal - bill.PaidAmount,
@@ -2098,6 +2101,15 @@ app.MapPost("api/pos/bills", async (HttpRequest req) =>
         return Ok(bill, "Bill saved.");
     }
 });
+
+// A POS bill's (or return's) lines as the lines of the sales invoice (or credit note) filed for it, GST split into CGST and SGST.
+JsonArray PosLines(IEnumerable<PosReceiptLine> lines) => new(lines.Select(l => (JsonNode)new JsonObject
+{
+    ["id"] = ++lastId, ["sortOrder"] = l.LineNo, ["productId"] = l.ProductId, ["productName"] = l.Name, ["quantity"] = l.Quantity,
+    ["rate"] = l.Rate, ["grossAmount"] = l.Taxable + l.Discount, ["discountAmount"] = l.Discount, ["taxableAmount"] = l.Taxable,
+    ["taxPercentage"] = l.TaxPercent, ["cgstAmount"] = Math.Round(l.Tax / 2, 2), ["sgstAmount"] = l.Tax - Math.Round(l.Tax / 2, 2),
+    ["totalTaxAmount"] = l.Tax, ["netAmount"] = l.Net, ["isActive"] = true,
+}).ToArray());
 
 app.MapGet("api/pos/bills/{key}", (HttpRequest req, string key) =>
 {
@@ -2137,8 +2149,9 @@ app.MapPost("api/pos/held", async (HttpRequest req) =>
     }
 });
 
-// A return takes back the given quantities of the bill's lines at their net price, refunded in the mode asked;
-// a void takes back the whole bill and refunds each payment in its own mode.
+// A return takes back the given quantities of the bill's lines at their net price, refunded in the mode asked,
+// and is filed as a posted sales credit note against the bill's invoice; a void takes back the whole bill,
+// refunds each payment in its own mode and cancels the invoice.
 app.MapPost("api/pos/bills/{id:int}/{step:regex(^(return|void)$)}", async (HttpRequest req, int id, string step) =>
 {
     var body = await Body(req);
@@ -2173,9 +2186,29 @@ app.MapPost("api/pos/bills/{id:int}/{step:regex(^(return|void)$)}", async (HttpR
         if (isVoid && Docs($"{who.Company}:api/sales/invoices").FirstOrDefault(x => (int)x["id"]! == bill.SalesInvoiceId) is { } voided)
             DocumentAction(voided, "cancel", null, who.Company);
         var refund = isVoid ? bill.PaidAmount : Math.Min(amount, bill.PaidAmount);
+        var returnId = ++lastId;
+        var returnNo = isVoid ? $"{bill.BillNo}-V" : $"{bill.BillNo}-R{returnId}";
+        if (!isVoid && Record(who.Company, "api/sales/invoices", bill.SalesInvoiceId) is { } sold)
+        {
+            var taken = PosLines(back);
+            decimal Sum(string field) => taken.Sum(l => Amount(l![field]));
+            var note = new JsonObject
+            {
+                ["id"] = returnId, ["documentNo"] = returnNo, ["documentDate"] = DateTime.Today.ToString("yyyy-MM-dd"), ["customerId"] = sold["customerId"]?.DeepClone(),
+                ["customerName"] = sold["customerName"]?.DeepClone(), ["partyName"] = sold["customerName"]?.DeepClone(), ["originalInvoiceId"] = bill.SalesInvoiceId,
+                ["originalInvoiceNo"] = bill.BillNo, ["originalInvoiceDate"] = sold["documentDate"]?.DeepClone(), ["reason"] = (string?)body?["reason"] ?? "POS return",
+                ["source"] = "POS", ["isIntraState"] = true, ["lines"] = taken, ["subTotal"] = Sum("grossAmount"), ["discountAmount"] = Sum("discountAmount"),
+                ["taxableAmount"] = Sum("taxableAmount"), ["totalCgst"] = Sum("cgstAmount"), ["totalSgst"] = Sum("sgstAmount"), ["totalIgst"] = 0,
+                ["totalTaxAmount"] = Sum("totalTaxAmount"), ["grandTotal"] = amount, ["paidAmount"] = refund, ["balanceAmount"] = amount - refund,
+                ["postingStatus"] = "Posted", ["documentStatus"] = "Posted", ["workflowStatus"] = "Posted", ["approvalStatus"] = "NotRequired",
+                ["companyId"] = who.Company, ["isActive"] = true,
+            };
+            Settle(note);
+            Docs($"{who.Company}:api/sales/credit-notes").Add(note);
+        }
         return Ok(new PosReturnResponse
         {
-            ReturnId = ++lastId, ReturnNo = isVoid ? $"{bill.BillNo}-V" : $"{bill.BillNo}-R{lastId}", PosBillId = id, BillNo = bill.BillNo,
+            ReturnId = returnId, ReturnNo = returnNo, PosBillId = id, BillNo = bill.BillNo,
             BillStatus = bill.Status, IsVoid = isVoid, Reason = (string?)body?["reason"], ReturnDate = DateTime.Now, CompanyName = bill.CompanyName ?? "",
             CounterCode = bill.CounterCode ?? "", CashierName = bill.CashierName, CustomerName = bill.CustomerName ?? "", Lines = back,
             Taxable = back.Sum(l => l.Taxable), Tax = back.Sum(l => l.Tax), Amount = amount, RefundAmount = refund,
@@ -2447,7 +2480,7 @@ foreach (var path in Reports.Paths)
     {
         if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
         lock (gate)
-            return Ok(Reports.Answer(path, p => Docs($"{who.Company}:{p}"), Docs(Companies).FirstOrDefault(c => (int)c["id"]! == who.Company), req.Query));
+            return Ok(Reports.Answer(path, p => At(who.Company, p), Docs(Companies).FirstOrDefault(c => (int)c["id"]! == who.Company), req.Query));
     });
 
 app.MapMethods("api/bi/data/{step:regex(^(status|refresh)$)}", ["GET", "POST"], (HttpRequest req, string step) =>
@@ -2462,17 +2495,23 @@ app.MapMethods("api/bi/data/{step:regex(^(status|refresh)$)}", ["GET", "POST"], 
     }
 });
 
-// ---- the work cycles (Work Center, dashboard "waiting", hub badges): what waits at each step, counted
-// from the stored documents, with the route of its list; steps the stand-in keeps nothing for are left out ----
+// ---- the work cycles (Work Center, dashboard "waiting", hub badges, month-end close): what waits at each
+// step, counted from the stored documents, with the route of its list ----
 app.MapGet("api/Dashboard/cycles", (HttpRequest req) =>
 {
     if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
     bool Open(JsonObject d) => (string?)d["documentStatus"] != "Cancelled";
     bool Posted(JsonObject d) => (string?)d["postingStatus"] == "Posted";
+    bool Quote(JsonObject d, string side, params string[] status) => (string?)d["quotationType"] == side && status.Contains((string?)d["status"]);
+    bool Unallocated(JsonObject d, string direction) => (string?)d["paymentDirection"] == direction && Amount(d["amount"]) - Amount(d["allocatedAmount"]) > 0;
     CycleStep Step(string key, string title, string hint, string path, string route, Func<JsonObject, bool> waits, bool amount = false)
     {
         var docs = Docs($"{who.Company}:{path}").Where(d => Open(d) && waits(d)).ToList();
-        return new CycleStep { Key = key, Title = title, Hint = hint, Route = route, Count = docs.Count, Amount = amount ? docs.Sum(d => Amount(d["balanceAmount"])) : null };
+        return new CycleStep
+        {
+            Key = key, Title = title, Hint = hint, Route = route, Count = docs.Count, Amount = amount ? docs.Sum(d => Amount(d["balanceAmount"])) : null,
+            ShouldBeZero = key.StartsWith("m-"),   // a month-end check is clear at zero
+        };
     }
     lock (gate)
         return Ok(new CyclesResponse
@@ -2481,15 +2520,29 @@ app.MapGet("api/Dashboard/cycles", (HttpRequest req) =>
             [
                 new Cycle { Key = "order-to-cash", Title = "Order to cash", Steps =
                 [
+                    Step("quote", "Quotations to follow up", "Sent, not yet answered", "api/quotation", "/sales/quotations", d => Quote(d, "Sales", "Sent")),
+                    Step("accepted", "Accepted quotations", "Not yet made into orders", "api/quotation", "/sales/quotations", d => Quote(d, "Sales", "Accepted")),
                     Step("order", "Orders to deliver and bill", "Confirmed sales orders", "api/sales/orders", "/sales/orders", d => (string?)d["documentStatus"] == "Confirmed"),
                     Step("invoice", "Invoices to post", "Sales invoices not yet posted", "api/sales/invoices", "/sales/invoices", d => !Posted(d)),
                     Step("collect", "Money to collect", "Posted invoices with a balance", "api/sales/invoices", "/customer-receipts", d => Posted(d) && Amount(d["balanceAmount"]) > 0, true),
+                    Step("allocate", "Receipts to match", "Receipts with an amount not matched to invoices", "api/payments", "/payments", d => Unallocated(d, "Inward")),
                 ] },
                 new Cycle { Key = "procure-to-pay", Title = "Procure to pay", Steps =
                 [
+                    Step("rfq", "Vendor enquiries", "RFQs not yet awarded", "api/rfq", "/purchases/rfqs", d => (string?)d["status"] is "Draft" or "Open"),
+                    Step("compare", "Vendor quotes to decide", "Received, not yet accepted or rejected", "api/quotation", "/purchases/quotations", d => Quote(d, "Purchase", "Received")),
                     Step("po", "Goods to receive", "Confirmed purchase orders", "api/purchase/orders", "/purchases/orders", d => (string?)d["documentStatus"] == "Confirmed"),
                     Step("bill", "Bills to post", "Purchase bills not yet posted", "api/purchase/invoices", "/purchases/invoices", d => !Posted(d)),
                     Step("pay", "Bills to pay", "Posted bills with a balance", "api/purchase/invoices", "/vendor-payments", d => Posted(d) && Amount(d["balanceAmount"]) > 0, true),
+                    Step("allocate", "Payments to match", "Payments with an amount not matched to bills", "api/payments", "/payments", d => Unallocated(d, "Outward")),
+                ] },
+                new Cycle { Key = "month-end", Title = "Month-end close", Steps =
+                [
+                    Step("m-sales", "Sales to post", "Sales invoices not yet posted", "api/sales/invoices", "/sales/invoices", d => !Posted(d)),
+                    Step("m-bills", "Bills to post", "Purchase bills not yet posted", "api/purchase/invoices", "/purchases/invoices", d => !Posted(d)),
+                    Step("m-pay", "Money to post", "Receipts and payments not yet posted", "api/payments", "/payments", d => !Posted(d)),
+                    Step("m-vch", "Vouchers to post", "Vouchers not yet posted", "api/vouchers", "/vouchers", d => !Posted(d)),
+                    Step("m-bank", "Bank entries to match", "Bank transactions not reconciled", "api/banking/bank-transactions", "/banking/reconciliation", d => !Flag(d, "isReconciled")),
                 ] },
             ],
         });
@@ -2516,10 +2569,11 @@ app.Map("{**path}", async (HttpRequest req, string? path) =>
         var rest = k < 0 ? "" : string.Join('/', seg[(k + 1)..]);
         var doc = k < 0 ? null : Docs($"{scope}:{string.Join('/', seg[..k])}").FirstOrDefault(d => (int)d["id"]! == int.Parse(seg[k]));
         if (seg[^1] == "pdf")
-            return (rest == "pdf" ? doc : body as JsonObject) is { } src
-                ? Results.File(Pdf(src, q["paper"], k < 0 ? null : string.Join(' ', seg[1..k]),
-                    (string?)Docs(Companies).FirstOrDefault(c => (int)c["id"]! == scope)?["companyName"]), "application/pdf")
-                : Fail(404, "Not found.");
+        {
+            var company = (string?)Docs(Companies).FirstOrDefault(c => (int)c["id"]! == scope)?["companyName"];
+            return (rest == "pdf" ? doc : body as JsonObject) is not { } src ? Fail(404, "Not found.")
+                : Results.File(k < 0 && src["title"] is JsonValue ? ReportPdf(src, company) : Pdf(src, q["paper"], k < 0 ? null : string.Join(' ', seg[1..k]), company), "application/pdf");
+        }
 
         var paging = reserved.Take(4).Any(q.ContainsKey);
         var list = k < 0 ? p
@@ -2543,6 +2597,11 @@ app.Map("{**path}", async (HttpRequest req, string? path) =>
                     NewDocument(created, scope, key);
                     Refs(created, scope, key);
                     Docs(key).Add(created);
+                    // A product's opening stock stands in the first warehouse's balance from the start.
+                    if (list == "api/commercialmasters/products" && Amount(created["openingStock"]) != 0) StockBalance(scope, (int)created["id"]!, null);
+                    // The company's first warehouse takes the balances kept before it had one.
+                    if (list == "api/commercialmasters/warehouses" && Docs(key).Count == 1)
+                        foreach (var kept in Docs($"{scope}:api/inventory/stock-balances").Where(b => b["warehouseId"] is null).ToList()) StockBalance(scope, (int)kept["productId"]!, null);
                     return boolReplies.Contains(list) ? Ok(true) : idReplies.Contains(list) ? Ok(lastId) : Ok(created, "Created.");
                 default: return Fail(405, "Not allowed here.");
             }
@@ -2814,14 +2873,102 @@ static byte[] Pdf(JsonObject doc, string? paper, string? path, string? company)
         if (Text(doc, "notes") is { Length: > 0 } notes) { y -= 10; Put(40, "Notes: " + notes, 9); }
     }
     text.Append("ET\n").Append(rules);
+    return PdfFile(w, h, [text.ToString()]);
+}
+
+// A report shared as PDF ({ title, subtitle, data }): the company, title and subtitle, the data's plain
+// figures as a summary (those of an object inside it under its name), then each list of rows in it as a
+// table, columns as the app's report view shows them; a table too wide for A4 upright turns the page.
+static byte[] ReportPdf(JsonObject doc, string? company)
+{
+    var data = doc["data"] is JsonArray rowsOnly ? new JsonObject { ["rows"] = rowsOnly.DeepClone() } : doc["data"] as JsonObject ?? [];
+    static bool Plain(JsonNode? n) => n is null or JsonValue;
+    static string Words(string name) => string.Join(' ', Regex.Split(name, "(?<=[a-z0-9])(?=[A-Z])")) is var s && s.Length > 0 ? char.ToUpperInvariant(s[0]) + s[1..] : s;
+    static bool Shown(string name, JsonNode? v) => name != "id" && !(name.EndsWith("Id") && v is JsonValue n && n.GetValueKind() == JsonValueKind.Number);
+    static string Cell(string name, JsonNode? v) => v is not JsonValue value ? "" : value.GetValueKind() switch
+    {
+        JsonValueKind.Number when Regex.IsMatch(name, "(?i)count|qty|quantity|days|pct|percent|rate$") => Amount(v).ToString("0.###", System.Globalization.CultureInfo.InvariantCulture),
+        JsonValueKind.Number => Amount(v).ToString("#,##0.00", System.Globalization.CultureInfo.InvariantCulture),
+        JsonValueKind.True => "Yes",
+        JsonValueKind.False => "No",
+        _ => value.ToString() is { Length: 10 or >= 19 } d && Regex.IsMatch(d, @"^\d{4}-\d\d-\d\dT?") ? d[..10] : value.ToString(),
+    };
+    var tables = data.Where(kv => kv.Value is JsonArray a && a.Count > 0 && a[0] is JsonObject)
+        .Select(kv => (Name: kv.Key is "rows" or "data" ? "Details" : Words(kv.Key), Rows: kv.Value!.AsArray().OfType<JsonObject>().ToList()))
+        .Select(t => (t.Name, t.Rows, Columns: t.Rows[0].Where(c => Plain(c.Value) && Shown(c.Key, c.Value)).Select(c => c.Key).Take(14).ToList())).ToList();
+    var (w, h) = tables.Any(t => t.Columns.Count > 7) ? (842, 595) : (595, 842);
+    var pages = new List<string>();
+    var (text, rules, y, r) = (new StringBuilder("BT\n"), new StringBuilder("0.5 w\n"), h - 50, w - 40);
+    string Clean(string s) => new string(s.Select(c => c is < ' ' or > '~' ? '?' : c).ToArray()).Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)");
+    double Width(string s, int size) => s.Sum(c => char.IsDigit(c) ? 556 : c is '.' or ',' or ' ' ? 278 : c == '-' ? 333 : 600) * size / 1000.0;
+    void Put(double x, string s, int size = 10, bool bold = false, bool right = false) =>
+        text.Append(FormattableString.Invariant($"/{(bold ? "F2" : "F1")} {size} Tf 1 0 0 1 {(right ? x - Width(s, size) : x):0.##} {y} Tm ({Clean(s)}) Tj\n"));
+    void Down(int by)
+    {
+        if ((y -= by) >= 40) return;
+        pages.Add(text.Append("ET\n").Append(rules).ToString());
+        (text, rules, y) = (new StringBuilder("BT\n"), new StringBuilder("0.5 w\n"), h - 50);
+    }
+    if (company is { Length: > 0 }) { Put(40, company, 14, true); Down(22); }
+    Put(40, Reports.Text(doc, "title") ?? "Report", 12, true);
+    Down(16);
+    if (Reports.Text(doc, "subtitle", "reportNo") is { } subtitle) { Put(40, subtitle); Down(16); }
+    foreach (var (heading, figures) in new[] { ("", data) }.Concat(data.Where(kv => kv.Value is JsonObject).Select(kv => (Words(kv.Key), kv.Value!.AsObject()))))
+    {
+        var shown = figures.Where(kv => Plain(kv.Value) && Shown(kv.Key, kv.Value) && kv.Key is not ("page" or "pageSize" or "currentPage" or "totalPages")).ToList();
+        if (shown.Count == 0) continue;
+        Down(8);
+        if (heading != "") { Put(40, heading, 10, true); Down(14); }
+        foreach (var (name, value) in shown)
+        {
+            Put(40, Words(name), 9);
+            Put(220, Cell(name, value), 9, right: true);
+            Down(13);
+        }
+    }
+    foreach (var (name, rows, columns) in tables)
+    {
+        var size = columns.Count > 10 ? 7 : 8;
+        var width = (r - 40.0) / columns.Count;
+        var numeric = columns.Select(c => rows.Take(5).Select(x => x[c]).OfType<JsonValue>().FirstOrDefault()?.GetValueKind() == JsonValueKind.Number).ToList();
+        string Fit(string s) => s.Length <= width / size * 1.9 ? s : s[..(int)(width / size * 1.9)];
+        void Head()
+        {
+            for (var i = 0; i < columns.Count; i++)
+                Put(numeric[i] ? 40 + width * (i + 1) - 4 : 40 + width * i, Fit(Words(columns[i])), size, true, numeric[i]);
+            rules.Append(FormattableString.Invariant($"40 {y - 4} m {r} {y - 4} l S\n"));
+            Down(size + 8);
+        }
+        Down(12);
+        Put(40, $"{name} ({rows.Count} rows)", 10, true);
+        Down(16);
+        Head();
+        foreach (var row in rows)
+        {
+            for (var i = 0; i < columns.Count; i++)
+                Put(numeric[i] ? 40 + width * (i + 1) - 4 : 40 + width * i, Fit(Cell(columns[i], row[columns[i]])), size, right: numeric[i]);
+            Down(size + 5);
+            if (y == h - 50 && row != rows[^1]) Head();
+        }
+    }
+    pages.Add(text.Append("ET\n").Append(rules).ToString());
+    return PdfFile(w, h, pages);
+}
+
+// The PDF file of pages of the given size, each drawn by its content stream in Helvetica (F1) and Helvetica-Bold (F2).
+static byte[] PdfFile(int w, int h, List<string> pages)
+{
     string[] objects =
     [
         "<< /Type /Catalog /Pages 2 0 R >>",
-        "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
-        $"<< /Type /Page /Parent 2 0 R /MediaBox [0 0 {w} {h}] /Resources << /Font << /F1 4 0 R /F2 6 0 R >> >> /Contents 5 0 R >>",
+        $"<< /Type /Pages /Kids [{string.Join(' ', pages.Select((_, i) => $"{5 + 2 * i} 0 R"))}] /Count {pages.Count} >>",
         "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>",
-        $"<< /Length {text.Length} >>\nstream\n{text}\nendstream",
         "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica-Bold >>",
+        .. pages.SelectMany((content, i) => new[]
+        {
+            $"<< /Type /Page /Parent 2 0 R /MediaBox [0 0 {w} {h}] /Resources << /Font << /F1 3 0 R /F2 4 0 R >> >> /Contents {6 + 2 * i} 0 R >>",
+            $"<< /Length {content.Length} >>\nstream\n{content}\nendstream",
+        }),
     ];
     var pdf = new StringBuilder("%PDF-1.4\n");
     var offsets = new List<int>();

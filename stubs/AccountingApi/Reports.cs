@@ -2,10 +2,12 @@
 // from the documents the stand-in stores; Program.cs maps each of Reports.Paths under api/ and the
 // insights-data status. What it answers:
 // - api/reports: sales and purchase registers and summaries, sales by customer, purchases by vendor,
-//   receivable and payable outstanding (days overdue, ageing bucket), party statement (invoices and
-//   payments with a running balance), tax summary, GSTR-1, GSTR-3B, voucher journal, and live stock,
-//   stock summary, stock movements, stock alerts and out of stock (opening stock plus purchase less
-//   sales line quantities);
+//   receivable and payable outstanding as on the period's end (days overdue, ageing bucket), party
+//   statement (invoices and payments with a running balance), tax summary, GSTR-1 (place of supply: the
+//   document's, else the party's state or its GSTIN's), GSTR-3B, the ITC register (posted bills' tax) and
+//   RCM register (bills under reverse charge, or from a vendor it applies to), voucher journal, and live
+//   stock and stock summary by warehouse, stock movements, stock alerts and out of stock (opening stock
+//   plus purchase less sales line quantities, sales credit notes' lines back in);
 // - api/report-center: the day book and the HSN summary; api/dashboard/charts: the dashboard's
 //   business figures; api/bi/data: the count of stored sales and purchase lines of each kind.
 // Each takes the dates, search and paging the app sends. Cancelled or voided documents are left out.
@@ -16,11 +18,12 @@
 // productId, description, hsnSacId or hsnCode, warehouseId, quantity, rate, discountAmount,
 // taxableAmount, taxPercentage, cgstAmount, sgstAmount, igstAmount, cessAmount, totalTaxAmount,
 // netAmount); payments (documentNo, documentDate, paymentDirection, paymentType, customerId/vendorId,
-// amount, notes); vouchers (voucherNo, voucherDate, voucherTypeName, narration, totalDebit,
+// amount, notes, invoiceAllocations); vouchers (voucherNo, voucherDate, voucherTypeName, narration, totalDebit,
 // totalCredit, lines' debitAmount/creditAmount, documentStatus, postingStatus); products
 // (productName, productCode, uomName, hsnSacId, openingStock, reorderLevel, minStockLevel, isService,
-// stockTracked); customers and vendors (tradeName, legalName, customerCode/vendorCode, gstin); the
-// HSN/SAC (hsnSacCode, description) and warehouse (warehouseName) masters; the company's stateName.
+// stockTracked); customers and vendors (tradeName, legalName, customerCode/vendorCode, gstin, stateName,
+// reverseChargeApplicability); the HSN/SAC (hsnSacCode, description), warehouse (warehouseName) and state
+// (stateName, gstStateCode) masters; the company's stateName.
 // Where a header total is missing it is the sum of the lines; a tax given only as a total is split
 // into CGST+SGST (same state) or IGST.
 using System.Globalization;
@@ -36,7 +39,8 @@ static class Reports
     [
         "reports/sales-register", "reports/purchase-register", "reports/sales-summary", "reports/sales-by-customer",
         "reports/purchase-summary", "reports/purchase-by-vendor", "reports/receivable-outstanding", "reports/payable-outstanding",
-        "reports/party-statement", "reports/tax-summary", "reports/gst/gstr1", "reports/gst/gstr3b", "reports/voucher-journal",
+        "reports/party-statement", "reports/tax-summary", "reports/gst/gstr1", "reports/gst/gstr3b", "reports/gst/itc-register",
+        "reports/gst/rcm-register", "reports/voucher-journal",
         "reports/products/live-stock", "reports/stock-summary", "reports/stock-movements", "reports/products/stock-alerts",
         "reports/products/out-of-stock", "report-center/day-book", "report-center/hsn-summary", "dashboard/charts",
     ];
@@ -109,14 +113,17 @@ static class Reports
             case "reports/receivable-outstanding" or "reports/payable-outstanding":
                 var asOn = DateOnly.FromDateTime(DateTime.Today);
                 if (to < asOn) asOn = to;
+                // What payments dated after the period's end settled was still outstanding on it.
+                var later = docs("api/payments").Where(p => Open(p) && Day(p["documentDate"]) > to).SelectMany(p => p["invoiceAllocations"] as JsonArray ?? [])
+                    .OfType<JsonObject>().ToLookup(a => Id(a["invoiceId"]), a => Amount(a["amount"]));
                 // Outstanding as on the period's end (days overdue too): every document dated up to it, not only those inside the period.
-                return Page((path.Contains("receivable") ? sales : bills).Where(d => d.Date <= to && d.Balance > 0).Select(d =>
+                return Page((path.Contains("receivable") ? sales : bills).Where(d => d.Date <= to && d.Balance + later[d.Id].Sum() > 0).Select(d =>
                 {
                     var late = Math.Max(0, asOn.DayNumber - (d.Due ?? d.Date).DayNumber);
                     return new OutstandingReportItem
                     {
                         PartyId = d.PartyId, PartyName = d.Party, DocumentType = d.Type, DocumentNo = d.No, DocumentDate = d.Date, DueDate = d.Due,
-                        DocumentAmount = d.Total, PaidAmount = d.Paid, OutstandingAmount = d.Balance, DaysOverdue = late,
+                        DocumentAmount = d.Total, PaidAmount = d.Paid - later[d.Id].Sum(), OutstandingAmount = d.Balance + later[d.Id].Sum(), DaysOverdue = late,
                         AgeingBucket = late == 0 ? "Not due" : late <= 30 ? "1-30 days" : late <= 60 ? "31-60 days" : late <= 90 ? "61-90 days" : "Over 90 days",
                     };
                 }), q, r => $"{r.DocumentNo} {r.PartyName}");
@@ -153,6 +160,18 @@ static class Reports
                     OutwardCreditNoteTax = NoteTax("api/sales/credit-notes", true), OutwardDebitNoteTax = NoteTax("api/sales/debit-notes", true),
                     ItcCreditNotes = NoteTax("api/purchase/credit-notes", false), ItcDebitNotes = NoteTax("api/purchase/debit-notes", false),
                 };
+            case "reports/gst/itc-register":
+                return Page(billsIn.Where(d => d.Status == "Posted").Select(d => new ItcRegisterItem
+                {
+                    Id = d.Id, InvoiceNo = d.No, InvoiceDate = d.Date, VendorName = d.Party, VendorGstin = d.Gstin ?? "", TaxableAmount = d.Taxable,
+                    TotalTaxAmount = d.Tax, IsItcEligible = true, ItcClaimAmount = d.Tax, NetItcAvailable = d.Tax,
+                }), q, r => $"{r.InvoiceNo} {r.VendorName} {r.VendorGstin}");
+            case "reports/gst/rcm-register":
+                return Page(billsIn.Where(d => d.Rcm).Select(d => new RcmRegisterItem
+                {
+                    Id = d.Id, InvoiceNo = d.No, InvoiceDate = d.Date, VendorName = d.Party, VendorGstin = d.Gstin ?? "", TaxableAmount = d.Taxable,
+                    IgstAmount = d.Igst, CgstAmount = d.Cgst, SgstAmount = d.Sgst, CessAmount = d.Cess, TotalTaxAmount = d.Tax,
+                }), q, r => $"{r.InvoiceNo} {r.VendorName} {r.VendorGstin}");
             case "reports/voucher-journal":
                 return Page(docs("api/vouchers").Where(v => Day(v["voucherDate"]) is { } d && In(d)).OrderBy(v => Day(v["voucherDate"])).Select(v =>
                 {
@@ -207,15 +226,21 @@ static class Reports
             case "dashboard/charts":
                 return Dashboard(docs, q, sales, bills, Day(q, "from"), Day(q, "to"));
             default:
-                return Stock(path, docs, q, sales.Where(d => d.Date <= to), bills.Where(d => d.Date <= to));
+                // A sales return (credit note) puts its lines back in stock: a sale of the quantities taken back.
+                var returns = Read(docs, "api/sales/credit-notes", true, company).Select(d => d with { Lines = d.Lines.Select(l => l with { Qty = -l.Qty }).ToList() });
+                return Stock(path, docs, q, sales.Concat(returns).Where(d => d.Date <= to), bills.Where(d => d.Date <= to));
         }
     }
 
-    // The stock of each stocked product as on the last date asked: opening stock plus purchased less sold quantities.
+    // The stock of each stocked product as on the last date asked: opening stock plus purchased less sold quantities;
+    // live stock and the stock summary by warehouse (the opening stock and lines naming none in the first warehouse).
     static object Stock(string path, Func<string, List<JsonObject>> docs, IQueryCollection q, IEnumerable<Doc> sales, IEnumerable<Doc> bills)
     {
         var sold = sales.SelectMany(d => d.Lines.Select(l => (d.Date, l))).ToLookup(x => x.l.ProductId);
         var bought = bills.SelectMany(d => d.Lines.Select(l => (d.Date, l))).ToLookup(x => x.l.ProductId);
+        var warehouses = docs("api/commercialmasters/warehouses");
+        var first = warehouses.Select(w => Id(w["id"])).FirstOrDefault();
+        string? WarehouseName(int id) => Text(warehouses.FirstOrDefault(w => Id(w["id"]) == id), "warehouseName");
         var stock = docs("api/commercialmasters/products")
             .Where(p => !Flag(p, "isService") && p["stockTracked"]?.GetValueKind() != JsonValueKind.False)
             .Select(p =>
@@ -225,19 +250,23 @@ static class Reports
                 return (P: p, Id: id, Name: Text(p, "productName") ?? "", Code: Text(p, "productCode"),
                     Qty: Amount(p["openingStock"]) + bought[id].Sum(x => x.l.Qty) - sold[id].Sum(x => x.l.Qty),
                     Rate: bought[id].OrderBy(x => x.Date).Select(x => x.l.Rate).LastOrDefault(),
-                    Last: moves.Count > 0 ? moves.Max(x => x.Date) : (DateOnly?)null);
+                    Last: moves.Count > 0 ? moves.Max(x => x.Date) : (DateOnly?)null,
+                    Places: bought[id].Select(x => (x.l.WarehouseId, x.l.Qty)).Concat(sold[id].Select(x => (x.l.WarehouseId, -x.l.Qty)))
+                        .Select(x => (Warehouse: x.WarehouseId > 0 ? x.WarehouseId : first, Qty: x.Item2)).Prepend((Warehouse: first, Qty: Amount(p["openingStock"])))
+                        .GroupBy(x => x.Warehouse).Select(g => (Warehouse: g.Key, Qty: g.Sum(x => x.Qty))).ToList());
             }).ToList();
         return path switch
         {
-            "reports/products/live-stock" => Page(stock.Select(s => new LiveStockReportItem
+            "reports/products/live-stock" => Page(stock.SelectMany(s => s.Places.Select(w => new LiveStockReportItem
             {
-                ProductId = s.Id, ProductCode = s.Code, ProductName = s.Name, UomName = Text(s.P, "uomName"),
-                CurrentQuantity = s.Qty, AvailableQuantity = s.Qty, StockValue = Math.Round(s.Qty * s.Rate, 2),
-            }), q, r => $"{r.ProductName} {r.ProductCode}"),
-            "reports/stock-summary" => Page(stock.Select(s => new StockSummaryReportItem
+                ProductId = s.Id, ProductCode = s.Code, ProductName = s.Name, WarehouseId = w.Warehouse, WarehouseName = WarehouseName(w.Warehouse),
+                UomName = Text(s.P, "uomName"), CurrentQuantity = w.Qty, AvailableQuantity = w.Qty, StockValue = Math.Round(w.Qty * s.Rate, 2),
+            })), q, r => $"{r.ProductName} {r.ProductCode} {r.WarehouseName}"),
+            "reports/stock-summary" => Page(stock.SelectMany(s => s.Places.Select(w => new StockSummaryReportItem
             {
-                ProductId = s.Id, ProductName = s.Name, CurrentQuantity = s.Qty, AvailableQuantity = s.Qty,
-            }), q, r => r.ProductName),
+                ProductId = s.Id, ProductName = s.Name, WarehouseId = w.Warehouse, WarehouseName = WarehouseName(w.Warehouse),
+                CurrentQuantity = w.Qty, AvailableQuantity = w.Qty,
+            })), q, r => $"{r.ProductName} {r.WarehouseName}"),
             "reports/products/stock-alerts" => Page(stock.Where(s => Amount(s.P["reorderLevel"]) > 0 && s.Qty <= Amount(s.P["reorderLevel"]) || s.Qty <= 0)
                 .Select(s => new StockAlertReportItem
                 {
@@ -417,6 +446,7 @@ static class Reports
         var parties = docs(sales ? "api/customer" : "api/vendor");
         var products = docs("api/commercialmasters/products");
         var hsn = docs("api/taxmasters/hsn-sac");
+        var states = docs("api/organization/states");
         var side = sales ? "customer" : "vendor";
         return docs(path).Where(d => Open(d) && Day(d["documentDate"]) is not null).Select(d =>
         {
@@ -430,7 +460,7 @@ static class Reports
                 var cess = Amount(l["cessAmount"]);
                 var (c, s, i) = Split(Amount(l["cgstAmount"]), Amount(l["sgstAmount"]), Amount(l["igstAmount"]), Amount(l["totalTaxAmount"]) - cess, intra);
                 return new Line(Id(l["productId"]), Text(product, "productName") ?? Text(l, "productName", "description") ?? "",
-                    Text(l, "hsnCode") ?? Text(code, "hsnSacCode") ?? "", Text(code, "description"), Text(product, "uomName"), Id(l["warehouseId"]),
+                    Text(l, "hsnCode") ?? Text(code, "hsnSacCode") ?? "", Text(code, "description"), Text(product, "uomName"), Id(l["warehouseId"] ?? d["warehouseId"]),
                     qty, Amount(l["rate"]), taxable,
                     l["taxPercentage"] is { } pct ? Amount(pct) : taxable == 0 ? 0 : Math.Round((c + s + i) / taxable * 100, 2),
                     c, s, i, cess, l["netAmount"] is { } net ? Amount(net) : taxable + c + s + i + cess);
@@ -441,13 +471,17 @@ static class Reports
             var cess = Head("totalCess", l => l.Cess);
             var (c, s, i) = Split(Head("totalCgst", l => l.Cgst), Head("totalSgst", l => l.Sgst), Head("totalIgst", l => l.Igst), tax - cess, intra);
             var party = parties.FirstOrDefault(p => Id(p["id"]) == Id(d[side + "Id"]));
+            var gstin = Text(d, "billingGstin", side + "Gstin") ?? Text(party, "gstin");
             return new Doc(
                 Text(d, "documentType") ?? (Text(d, "source") == "POS" ? "POS Bill" : sales ? "Sales Invoice" : "Purchase Invoice"),
                 Id(d["id"]), Text(d, "documentNo") ?? "", Day(d["documentDate"])!.Value, Day(d["dueDate"]), Id(d[side + "Id"]),
                 Text(d, side + "Name", "partyName") ?? Text(party, "tradeName", "legalName") ?? (sales ? "Walk-in customer" : ""),
-                Text(d, "billingGstin", side + "Gstin") ?? Text(party, "gstin"),
-                Text(d, "placeOfSupply", "placeOfSupplyName") ?? (intra ? Text(company, "stateName", "state") ?? "Same state" : "Other state"),
-                intra, Flag(d, "isReverseCharge"),
+                gstin,
+                // Where the document names no place of supply: the party's state, else the state of its GSTIN.
+                Text(d, "placeOfSupply", "placeOfSupplyName") ?? Text(party, "stateName")
+                ?? Text(states.FirstOrDefault(st => Text(st, "gstStateCode") is { } code && gstin?.StartsWith(code) == true), "stateName")
+                ?? (intra ? Text(company, "stateName", "state") ?? "Same state" : "Other state"),
+                intra, Flag(d, "isReverseCharge") || Flag(party ?? [], "reverseChargeApplicability"),
                 d["taxableAmount"] is { } t ? Amount(t) : lines.Count > 0 ? lines.Sum(l => l.Taxable) : total - tax,
                 c, s, i, cess, total, Amount(d["paidAmount"]), d["balanceAmount"] is { } b ? Amount(b) : total - Amount(d["paidAmount"]),
                 Text(d, "documentStatus", "status") ?? "Draft", lines);
