@@ -2808,11 +2808,7 @@ static byte[] Pdf(JsonObject doc, string? paper, string? path, string? company)
 {
     var (w, h) = paper == "letter" ? (612, 792) : (595, 842);
     var (text, rules, y, r) = (new StringBuilder("BT\n"), new StringBuilder("0.5 w\n"), h - 50, w - 40);
-    string Clean(string s) => new string(s.Take(100).Select(c => c is < ' ' or > '~' ? '?' : c).ToArray()).Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)");
-    // Helvetica's widths (per 1000), near enough to right-align figures.
-    double Width(string s, int size) => s.Sum(c => char.IsDigit(c) ? 556 : c is '.' or ',' or ' ' ? 278 : c == '-' ? 333 : 600) * size / 1000.0;
-    void Put(double x, string s, int size = 10, bool bold = false, bool right = false) =>
-        text.Append(FormattableString.Invariant($"/{(bold ? "F2" : "F1")} {size} Tf 1 0 0 1 {(right ? x - Width(s, size) : x):0.##} {y} Tm ({Clean(s)}) Tj\n"));
+    void Put(double x, string s, int size = 10, bool bold = false, bool right = false) => text.Append(PdfText(x, y, s.Length > 100 ? s[..100] : s, size, bold, right));
     void Rule() => rules.Append($"40 {y + 10} m {r} {y + 10} l S\n");
     string Text(JsonObject o, params string[] names) => Reports.Text(o, names) ?? "";
     string Money(JsonNode? n) => Amount(n).ToString("#,##0.00", System.Globalization.CultureInfo.InvariantCulture);
@@ -2899,10 +2895,7 @@ static byte[] ReportPdf(JsonObject doc, string? company)
     var (w, h) = tables.Any(t => t.Columns.Count > 7) ? (842, 595) : (595, 842);
     var pages = new List<string>();
     var (text, rules, y, r) = (new StringBuilder("BT\n"), new StringBuilder("0.5 w\n"), h - 50, w - 40);
-    string Clean(string s) => new string(s.Select(c => c is < ' ' or > '~' ? '?' : c).ToArray()).Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)");
-    double Width(string s, int size) => s.Sum(c => char.IsDigit(c) ? 556 : c is '.' or ',' or ' ' ? 278 : c == '-' ? 333 : 600) * size / 1000.0;
-    void Put(double x, string s, int size = 10, bool bold = false, bool right = false) =>
-        text.Append(FormattableString.Invariant($"/{(bold ? "F2" : "F1")} {size} Tf 1 0 0 1 {(right ? x - Width(s, size) : x):0.##} {y} Tm ({Clean(s)}) Tj\n"));
+    void Put(double x, string s, int size = 10, bool bold = false, bool right = false) => text.Append(PdfText(x, y, s, size, bold, right));
     void Down(int by)
     {
         if ((y -= by) >= 40) return;
@@ -2953,6 +2946,16 @@ static byte[] ReportPdf(JsonObject doc, string? company)
     }
     pages.Add(text.Append("ET\n").Append(rules).ToString());
     return PdfFile(w, h, pages);
+}
+
+// One line of text at (x, y) in Helvetica (F1) or Helvetica-Bold (F2), or ending at x if right-aligned; a
+// character outside plain ASCII shows as "?".
+static string PdfText(double x, int y, string s, int size, bool bold, bool right)
+{
+    // Helvetica's widths (per 1000), near enough to right-align figures.
+    var width = s.Sum(c => char.IsDigit(c) ? 556 : c is '.' or ',' or ' ' ? 278 : c == '-' ? 333 : 600) * size / 1000.0;
+    var clean = new string(s.Select(c => c is < ' ' or > '~' ? '?' : c).ToArray()).Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)");
+    return FormattableString.Invariant($"/{(bold ? "F2" : "F1")} {size} Tf 1 0 0 1 {(right ? x - width : x):0.##} {y} Tm ({clean}) Tj\n");
 }
 
 // The PDF file of pages of the given size, each drawn by its content stream in Helvetica (F1) and Helvetica-Bold (F2).

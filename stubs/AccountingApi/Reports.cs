@@ -114,8 +114,7 @@ static class Reports
                 var asOn = DateOnly.FromDateTime(DateTime.Today);
                 if (to < asOn) asOn = to;
                 // What payments dated after the period's end settled was still outstanding on it.
-                var later = docs("api/payments").Where(p => Open(p) && Day(p["documentDate"]) > to).SelectMany(p => p["invoiceAllocations"] as JsonArray ?? [])
-                    .OfType<JsonObject>().ToLookup(a => Id(a["invoiceId"]), a => Amount(a["amount"]));
+                var later = Allocated(docs("api/payments").Where(p => Open(p) && Day(p["documentDate"]) > to));
                 // Outstanding as on the period's end (days overdue too): every document dated up to it, not only those inside the period.
                 return Page((path.Contains("receivable") ? sales : bills).Where(d => d.Date <= to && d.Balance + later[d.Id].Sum() > 0).Select(d =>
                 {
@@ -247,13 +246,12 @@ static class Reports
             {
                 var id = Id(p["id"]);
                 var moves = sold[id].Concat(bought[id]).ToList();
-                return (P: p, Id: id, Name: Text(p, "productName") ?? "", Code: Text(p, "productCode"),
-                    Qty: Amount(p["openingStock"]) + bought[id].Sum(x => x.l.Qty) - sold[id].Sum(x => x.l.Qty),
+                var places = bought[id].Select(x => (x.l.WarehouseId, x.l.Qty)).Concat(sold[id].Select(x => (x.l.WarehouseId, -x.l.Qty)))
+                    .Select(x => (Warehouse: x.WarehouseId > 0 ? x.WarehouseId : first, Qty: x.Item2)).Prepend((Warehouse: first, Qty: Amount(p["openingStock"])))
+                    .GroupBy(x => x.Warehouse).Select(g => (Warehouse: g.Key, Qty: g.Sum(x => x.Qty))).ToList();
+                return (P: p, Id: id, Name: Text(p, "productName") ?? "", Code: Text(p, "productCode"), Qty: places.Sum(x => x.Qty),
                     Rate: bought[id].OrderBy(x => x.Date).Select(x => x.l.Rate).LastOrDefault(),
-                    Last: moves.Count > 0 ? moves.Max(x => x.Date) : (DateOnly?)null,
-                    Places: bought[id].Select(x => (x.l.WarehouseId, x.l.Qty)).Concat(sold[id].Select(x => (x.l.WarehouseId, -x.l.Qty)))
-                        .Select(x => (Warehouse: x.WarehouseId > 0 ? x.WarehouseId : first, Qty: x.Item2)).Prepend((Warehouse: first, Qty: Amount(p["openingStock"])))
-                        .GroupBy(x => x.Warehouse).Select(g => (Warehouse: g.Key, Qty: g.Sum(x => x.Qty))).ToList());
+                    Last: moves.Count > 0 ? moves.Max(x => x.Date) : (DateOnly?)null, Places: places);
             }).ToList();
         return path switch
         {
@@ -492,8 +490,7 @@ static class Reports
     {
         var customers = docs("api/customer");
         var vendors = docs("api/vendor");
-        var allocated = docs("api/payments").SelectMany(p => p["invoiceAllocations"] as JsonArray ?? []).OfType<JsonObject>()
-            .ToLookup(a => Id(a["invoiceId"]), a => Amount(a["amount"]));
+        var allocated = Allocated(docs("api/payments"));
         return docs("api/payments").Where(p => Open(p) && Day(p["documentDate"]) is not null).Select(p =>
         {
             var inward = Text(p, "paymentDirection") != "Outward";
@@ -508,6 +505,10 @@ static class Reports
             .Select(d => (d, Paid: d.Paid - allocated[d.Id].Sum())).Where(x => x.Paid > 0)
             .Select(x => new Pay(x.d.Id, x.d.No, x.d.Date, sales, x.d.PartyId, x.d.Party, x.Paid, "Paid with the bill", null));
     }
+
+    // The amounts the given payments allocated to each invoice, by the invoice's id.
+    static ILookup<int, decimal> Allocated(IEnumerable<JsonObject> payments) =>
+        payments.SelectMany(p => p["invoiceAllocations"] as JsonArray ?? []).OfType<JsonObject>().ToLookup(a => Id(a["invoiceId"]), a => Amount(a["amount"]));
 
     // One page of the rows whose text holds the search, in the page envelope the app reads.
     static object Page<T>(IEnumerable<T> rows, IQueryCollection q, Func<T, string?> text)
