@@ -34,9 +34,10 @@
 // - api/trade/line-options: a product's packs, active variants with their stock, the lots and serials
 //   in stock (in the line's warehouse where the lot names one), warranty, the scheme in force today,
 //   and its GST slab and default tax code, each with its rate.
-// - Stock: posting a purchase or sales invoice or a goods receipt, and approve -> post of a stock
-//   adjustment, records api/inventory/stock-transactions and moves stock-balances per product and
-//   warehouse (the first warehouse when none is named). A confirmed sales order reserves
+// - Stock: posting a purchase or sales invoice, a sales credit note or a goods receipt, a POS bill or
+//   return, and approve -> post of a stock adjustment, records api/inventory/stock-transactions and moves
+//   stock-balances per product and warehouse (the first warehouse when none is named); cancelling (a POS
+//   void too) moves it back. Every stock screen reads these. A confirmed sales order reserves
 //   (stock-reservations) until it is cancelled or its invoice posted. stock-balances/by-product/{id}
 //   lists a product's balances; stock-valuation-snapshots/refresh writes today's snapshot of each
 //   balance at the weighted average cost of what came in.
@@ -692,12 +693,13 @@ string? ProductName(int company, JsonNode? id) => (string?)Record(company, "api/
 
 // The next unused number of a series the app also draws from (GET .../next-doc-no?prefix= or next-no?type=, a
 // quotation type's series prefix from "SeriesPrefixes"): one past the highest number of that prefix stored
-// under the series' path (api/sales/next-doc-no: the sales documents), so reading it uses none up.
-string NextNo(int company, string series, string prefix)
+// under the series' path (api/sales/next-doc-no: the sales documents), so reading it uses none up. A master's
+// code left blank is drawn the same way from the codes (field) of its list.
+string NextNo(int company, string series, string prefix, string field = "documentNo")
 {
     var under = $"{company}:{series[..series.LastIndexOf('/')]}";
     var used = store.Where(s => s.Key == under || s.Key.StartsWith(under + "/")).SelectMany(s => s.Value)
-        .Select(d => $"{d["documentNo"]}").Where(no => no.StartsWith(prefix + "-"))
+        .Select(d => $"{d[field]}").Where(no => no.StartsWith(prefix + "-"))
         .Select(no => int.TryParse(no[(prefix.Length + 1)..], out var n) ? n : 0);
     return $"{prefix}-{used.DefaultIfEmpty().Max() + 1:D4}";
 }
@@ -766,14 +768,14 @@ app.MapPost("api/company-setup/{entity:regex(^(account-groups|ledgers|customers|
 {
     var body = await Body(req) as JsonObject ?? new JsonObject();
     if (Caller(req) is not { } who) return Fail(401, "Please sign in.");
-    (string Path, string Name, string Code, Dictionary<string, string> Names) target = entity.ToLowerInvariant() switch
+    (string Path, string Name, string Code, string Prefix, Dictionary<string, string> Names) target = entity.ToLowerInvariant() switch
     {
-        "customers" => ("api/customer", "legalName", "customerCode", new() { ["Code"] = "customerCode", ["PartyType"] = "customerType" }),
-        "vendors" => ("api/vendor", "legalName", "vendorCode", new() { ["Code"] = "vendorCode", ["PartyType"] = "vendorType" }),
-        "account-groups" => ("api/accounting/account-groups", "groupName", "groupCode", new() { ["Nature"] = "natureOfGroup", ["ParentGroup"] = "parentGroupName" }),
-        "ledgers" => ("api/accounting/ledgers", "accountName", "accountCode", new() { ["LedgerName"] = "accountName", ["LedgerCode"] = "accountCode", ["Group"] = "accountGroupName", ["IsBank"] = "isBankAccount", ["IsCash"] = "isCashAccount" }),
-        "items" => ("api/commercialmasters/products", "productName", "productCode", new() { ["Category"] = "categoryName", ["Uom"] = "uomName", ["Quantity"] = "openingStock", ["Rate"] = "openingRate" }),
-        var other => ($"api/company-setup/{other}", "", "", new()),
+        "customers" => ("api/customer", "legalName", "customerCode", "CUS", new() { ["Code"] = "customerCode", ["PartyType"] = "customerType" }),
+        "vendors" => ("api/vendor", "legalName", "vendorCode", "VEN", new() { ["Code"] = "vendorCode", ["PartyType"] = "vendorType" }),
+        "account-groups" => ("api/accounting/account-groups", "groupName", "groupCode", "GRP", new() { ["Nature"] = "natureOfGroup", ["ParentGroup"] = "parentGroupName" }),
+        "ledgers" => ("api/accounting/ledgers", "accountName", "accountCode", "LED", new() { ["LedgerName"] = "accountName", ["LedgerCode"] = "accountCode", ["Group"] = "accountGroupName", ["IsBank"] = "isBankAccount", ["IsCash"] = "isCashAccount" }),
+        "items" => ("api/commercialmasters/products", "productName", "productCode", "PRD", new() { ["Category"] = "categoryName", ["Uom"] = "uomName", ["Quantity"] = "openingStock", ["Rate"] = "openingRate" }),
+        var other => ($"api/company-setup/{other}", "", "", "", new()),
     };
     string[] numbers = ["CreditLimit", "CreditDays", "SortOrder", "ReorderLevel", "SalesPrice", "CostPrice", "Mrp", "Quantity", "Rate", "Debit", "Credit", "Amount"];
     string[] flags = ["IsBank", "IsCash", "IsService", "StockTracked"];
@@ -818,6 +820,8 @@ app.MapPost("api/company-setup/{entity:regex(^(account-groups|ledgers|customers|
             {
                 rec["id"] = ++lastId;
                 rec["isActive"] = true;
+                // A master's code left unmapped (or blank) is the next of its kind.
+                if (target.Code != "" && string.IsNullOrWhiteSpace((string?)rec[target.Code])) rec[target.Code] = NextNo(who.Company, $"{target.Path}/code", target.Prefix, target.Code);
                 docs.Add(rec);
                 if (entity == "items" && Amount(rec["openingStock"]) != 0) StockBalance(who.Company, (int)rec["id"]!, null);
             }
@@ -976,9 +980,9 @@ app.Use(async (ctx, next) =>
     await next();
 });
 
-// ---- stock: a posted purchase or sales invoice, goods receipt or stock adjustment records a stock
-// transaction per line and moves the balance of its product and warehouse (once); a confirmed sales
-// order reserves its quantities until it is cancelled or its invoice is posted ----
+// ---- stock: a posted purchase or sales invoice, sales credit note, goods receipt or stock adjustment records
+// a stock transaction per line and moves the balance of its product and warehouse (once), and back when it is
+// cancelled; a confirmed sales order reserves its quantities until it is cancelled or its invoice is posted ----
 // The balance of a product in a warehouse (the company's first when none is named, which also takes a
 // balance kept before the company had one), made new with the product's opening stock in the first warehouse.
 JsonObject StockBalance(int company, int product, int? warehouse)
@@ -1057,9 +1061,9 @@ void StockAction(JsonObject d, string action)
             d["documentStatus"] = "Posted";
             d["stockPosted"] = true;
             break;
-        case ("api/purchase/invoices" or "api/purchase/receipts" or "api/sales/invoices", "post" or "post-inventory") when !Flag(d, "stockPosted"):
+        case ("api/purchase/invoices" or "api/purchase/receipts" or "api/sales/invoices" or "api/sales/credit-notes", "post" or "post-inventory") when !Flag(d, "stockPosted"):
             var sales = path == "api/sales/invoices";
-            var type = sales ? "SalesInvoice" : path.EndsWith("receipts") ? "GoodsReceipt" : "PurchaseInvoice";
+            var type = sales ? "SalesInvoice" : path.EndsWith("credit-notes") ? "SalesReturn" : path.EndsWith("receipts") ? "GoodsReceipt" : "PurchaseInvoice";
             foreach (var l in lines)
                 MoveStock(company, d, type, l["productId"], l["warehouseId"] ?? d["warehouseId"],
                     (sales ? -1 : 1) * Amount(l["acceptedQuantity"] ?? l["quantity"]), Amount(l["rate"]));
@@ -1083,6 +1087,11 @@ void StockAction(JsonObject d, string action)
             break;
         case ("api/sales/orders", "cancel"):
             Release(company, d["id"], "Released");
+            break;
+        case (_, "cancel") when Flag(d, "stockPosted"):
+            foreach (var t in Docs($"{company}:api/inventory/stock-transactions").Where(t => (int?)t["referenceDocumentId"] == (int?)d["id"]).ToList())
+                MoveStock(company, d, "Cancelled", t["productId"], t["warehouseId"], ((string?)t["transactionType"] == "IN" ? -1 : 1) * Amount(t["quantity"]), Amount(t["rate"]));
+            d["stockPosted"] = false;
             break;
     }
 }
@@ -1443,27 +1452,18 @@ app.MapGet("api/credit/interest", (HttpRequest req, DateOnly from, DateOnly to, 
 // ---- the trade pages (the Trade UI's /trade screens): what they read is worked out from the stored
 // masters and documents; a product's stock from its opening stock and stored stock balances ----
 
-// The lines of posted purchase bills ("purchase") or sales invoices ("sales"), or of another kind of document, each with its document.
-List<(JsonObject Doc, JsonObject Line)> PostedLines(int company, string side, string kind = "invoices") =>
-    Docs($"{company}:api/{side}/{kind}").Where(d => (string?)d["postingStatus"] == "Posted" && (string?)d["documentStatus"] != "Cancelled")
+// The lines of posted purchase bills ("purchase") or sales invoices ("sales"), each with its document.
+List<(JsonObject Doc, JsonObject Line)> PostedLines(int company, string side) =>
+    Docs($"{company}:api/{side}/invoices").Where(d => (string?)d["postingStatus"] == "Posted" && (string?)d["documentStatus"] != "Cancelled")
         .SelectMany(d => (d["lines"] as JsonArray ?? []).OfType<JsonObject>().Select(l => (d, l))).ToList();
 
-// A product's stock: its opening stock, what posted documents moved into its stock balances, and what
-// posted bills that moved no stock (a POS bill) brought in less what such invoices sold and plus what
-// such sales credit notes (a POS return) took back.
+// A product's stock: what its stock balances hold (the opening stock and what posted documents moved, as
+// the stock reports read them), else its opening stock.
 decimal Stock(int company, int productId)
 {
-    bool Mine(JsonObject o) => (int?)o["productId"] == productId;
-    bool Unmoved((JsonObject Doc, JsonObject Line) x) => Mine(x.Line) && !Flag(x.Doc, "stockPosted");
-    var balances = Docs($"{company}:api/inventory/stock-balances").Where(Mine).ToList();
-    var first = (int?)Docs($"{company}:api/commercialmasters/warehouses").FirstOrDefault()?["id"];
-    // The opening stock stands in the first warehouse's balance once that is kept (StockBalance).
-    var opening = balances.Any(b => (int?)b["warehouseId"] is null || (int?)b["warehouseId"] == first) ? 0m
+    var balances = Docs($"{company}:api/inventory/stock-balances").Where(b => (int?)b["productId"] == productId).ToList();
+    return balances.Count > 0 ? balances.Sum(b => Amount(b["currentQuantity"]))
         : Amount(Record(company, "api/commercialmasters/products", productId)?["openingStock"]);
-    return opening + balances.Sum(b => Amount(b["currentQuantity"]))
-        + PostedLines(company, "purchase").Where(Unmoved).Sum(x => Amount(x.Line["quantity"]))
-        - PostedLines(company, "sales").Where(Unmoved).Sum(x => Amount(x.Line["quantity"]))
-        + PostedLines(company, "sales", "credit-notes").Where(Unmoved).Sum(x => Amount(x.Line["quantity"]));
 }
 
 static DateOnly Day(JsonNode? n) =>
@@ -2092,6 +2092,7 @@ app.MapPost("api/pos/bills", async (HttpRequest req) =>
         };
         Settle(invoice);
         Docs($"{who.Company}:api/sales/invoices").Add(invoice);
+        StockAction(invoice, "post");
         bill = bill with
         {
             PosBillId = ++lastId, SalesInvoiceId = (int)invoice["id"]!, Status = "Posted", CustomerId = b.CustomerId ?? 0,
@@ -2205,6 +2206,7 @@ app.MapPost("api/pos/bills/{id:int}/{step:regex(^(return|void)$)}", async (HttpR
             };
             Settle(note);
             Docs($"{who.Company}:api/sales/credit-notes").Add(note);
+            StockAction(note, "post");
         }
         return Ok(new PosReturnResponse
         {
@@ -2594,6 +2596,9 @@ app.Map("{**path}", async (HttpRequest req, string? path) =>
                     var created = body as JsonObject ?? new JsonObject();
                     created["id"] = ++lastId;
                     created["isActive"] ??= true; // the server's default for a new record
+                    // A product saved with its code left blank gets the next one.
+                    if (list == "api/commercialmasters/products" && string.IsNullOrWhiteSpace((string?)created["productCode"]))
+                        created["productCode"] = NextNo(scope, $"{list}/code", "PRD", "productCode");
                     NewDocument(created, scope, key);
                     Refs(created, scope, key);
                     Docs(key).Add(created);

@@ -5,24 +5,27 @@
 //   receivable and payable outstanding as on the period's end (days overdue, ageing bucket), party
 //   statement (invoices and payments with a running balance), tax summary, GSTR-1 (place of supply: the
 //   document's, else the party's state or its GSTIN's), GSTR-3B, the ITC register (posted bills' tax) and
-//   RCM register (bills under reverse charge, or from a vendor it applies to), voucher journal, and live
-//   stock and stock summary by warehouse, stock movements, stock alerts and out of stock (opening stock
-//   plus purchase less sales line quantities, sales credit notes' lines back in);
+//   RCM register (bills under reverse charge, or from a vendor it applies to; GSTR-3B's reverse-charge ITC
+//   too), voucher journal, and live stock and stock summary by warehouse, stock movements, stock alerts and
+//   out of stock (the stock balances and transactions that posted documents keep, as Program.cs moves them);
 // - api/report-center: the day book and the HSN summary; api/dashboard/charts: the dashboard's
 //   business figures; api/bi/data: the count of stored sales and purchase lines of each kind.
-// Each takes the dates, search and paging the app sends. Cancelled or voided documents are left out.
+// Each takes the dates, search and paging the app sends. Invoices and notes count once posted; drafts and
+// cancelled or voided documents are left out.
 // Fields read: sales and purchase invoices and notes (documentNo, documentDate, dueDate, documentType,
 // source, customerId/vendorId with customerName/vendorName/partyName, billingGstin, placeOfSupply,
 // isIntraState, isReverseCharge, taxableAmount, totalCgst, totalSgst, totalIgst, totalCess,
-// totalTaxAmount, grandTotal, paidAmount, balanceAmount, documentStatus/status, and lines or lineItems:
-// productId, description, hsnSacId or hsnCode, warehouseId, quantity, rate, discountAmount,
+// totalTaxAmount, grandTotal, paidAmount, balanceAmount, postingStatus, documentStatus/status, and lines or
+// lineItems: productId, description, hsnSacId or hsnCode, quantity, rate, discountAmount,
 // taxableAmount, taxPercentage, cgstAmount, sgstAmount, igstAmount, cessAmount, totalTaxAmount,
 // netAmount); payments (documentNo, documentDate, paymentDirection, paymentType, customerId/vendorId,
 // amount, notes, invoiceAllocations); vouchers (voucherNo, voucherDate, voucherTypeName, narration, totalDebit,
 // totalCredit, lines' debitAmount/creditAmount, documentStatus, postingStatus); products
 // (productName, productCode, uomName, hsnSacId, openingStock, reorderLevel, minStockLevel, isService,
-// stockTracked); customers and vendors (tradeName, legalName, customerCode/vendorCode, gstin, stateName,
-// reverseChargeApplicability); the HSN/SAC (hsnSacCode, description), warehouse (warehouseName) and state
+// stockTracked); stock balances (productId, warehouseId, currentQuantity, reservedQuantity) and transactions
+// (productId, productName, warehouseId, warehouseName, transactionDate, transactionType, quantity, rate, amount,
+// referenceDocumentType, referenceDocumentNo); customers and vendors (tradeName, legalName, customerCode/vendorCode,
+// gstin, stateName, reverseChargeApplicability); the HSN/SAC (hsnSacCode, description), warehouse (warehouseName) and state
 // (stateName, gstStateCode) masters; the company's stateName.
 // Where a header total is missing it is the sum of the lines; a tax given only as a total is split
 // into CGST+SGST (same state) or IGST.
@@ -45,7 +48,7 @@ static class Reports
         "reports/products/out-of-stock", "report-center/day-book", "report-center/hsn-summary", "dashboard/charts",
     ];
 
-    sealed record Line(int ProductId, string Name, string Hsn, string? HsnText, string? Unit, int WarehouseId, decimal Qty, decimal Rate,
+    sealed record Line(int ProductId, string Name, string Hsn, string? HsnText, string? Unit, decimal Qty, decimal Rate,
         decimal Taxable, decimal TaxPct, decimal Cgst, decimal Sgst, decimal Igst, decimal Cess, decimal Net)
     {
         public decimal Tax => Cgst + Sgst + Igst + Cess;
@@ -58,7 +61,7 @@ static class Reports
         public decimal Tax => Cgst + Sgst + Igst + Cess;
         // A document kept without lines counts as one line of its header totals.
         public List<Line> Taxed => Lines.Count > 0 ? Lines
-            : [new Line(0, "", "", null, null, 0, 0, 0, Taxable, Taxable == 0 ? 0 : Math.Round(Tax / Taxable * 100, 2), Cgst, Sgst, Igst, Cess, Total)];
+            : [new Line(0, "", "", null, null, 0, 0, Taxable, Taxable == 0 ? 0 : Math.Round(Tax / Taxable * 100, 2), Cgst, Sgst, Igst, Cess, Total)];
     }
 
     sealed record Pay(int Id, string No, DateOnly Date, bool Inward, int PartyId, string Party, decimal Amount, string? Mode, string? Notes);
@@ -154,13 +157,13 @@ static class Reports
                     OutwardTaxableSupplies = Part(Taxed(salesIn).Where(l => l.Tax != 0)),
                     OutwardNilExemptValue = Taxed(salesIn).Where(l => l.Tax == 0).Sum(l => l.Taxable),
                     InwardReverseChargeSupplies = Part(Taxed(billsIn.Where(d => d.Rcm))),
-                    ItcAvailable = new Gstr3bItcAvailable { AllOtherItc = billsIn.Where(d => !d.Rcm).Sum(d => d.Tax) },
+                    ItcAvailable = new Gstr3bItcAvailable { InwardReverseCharge = billsIn.Where(d => d.Rcm).Sum(d => d.Tax), AllOtherItc = billsIn.Where(d => !d.Rcm).Sum(d => d.Tax) },
                     InwardNilExemptValue = Taxed(billsIn).Where(l => l.Tax == 0).Sum(l => l.Taxable),
                     OutwardCreditNoteTax = NoteTax("api/sales/credit-notes", true), OutwardDebitNoteTax = NoteTax("api/sales/debit-notes", true),
                     ItcCreditNotes = NoteTax("api/purchase/credit-notes", false), ItcDebitNotes = NoteTax("api/purchase/debit-notes", false),
                 };
             case "reports/gst/itc-register":
-                return Page(billsIn.Where(d => d.Status == "Posted").Select(d => new ItcRegisterItem
+                return Page(billsIn.Select(d => new ItcRegisterItem
                 {
                     Id = d.Id, InvoiceNo = d.No, InvoiceDate = d.Date, VendorName = d.Party, VendorGstin = d.Gstin ?? "", TaxableAmount = d.Taxable,
                     TotalTaxAmount = d.Tax, IsItcEligible = true, ItcClaimAmount = d.Tax, NetItcAvailable = d.Tax,
@@ -185,16 +188,13 @@ static class Reports
                     };
                 }), q, r => $"{r.VoucherNo} {r.VoucherTypeName} {r.Narration}");
             case "reports/stock-movements":
-                var warehouses = docs("api/commercialmasters/warehouses");
-                var moves = billsIn.SelectMany(d => d.Lines.Select(l => (d, l, Sign: 1m, Type: "Purchase")))
-                    .Concat(salesIn.SelectMany(d => d.Lines.Select(l => (d, l, Sign: -1m, Type: "Sale"))))
-                    .Where(m => m.l.ProductId > 0).OrderBy(m => m.d.Date).ThenBy(m => m.d.Id).ToList();
-                return Page(moves.Select((m, i) => new StockMovementReportItem
-                {
-                    Id = i + 1, TransactionDate = m.d.Date.ToDateTime(TimeOnly.MinValue), TransactionType = m.Type, ProductName = m.l.Name,
-                    WarehouseName = Text(warehouses.FirstOrDefault(w => Id(w["id"]) == m.l.WarehouseId), "warehouseName"),
-                    ReferenceDocumentNo = m.d.No, Quantity = m.Sign * m.l.Qty, Rate = m.l.Rate, Amount = m.l.Taxable,
-                }), q, r => $"{r.ProductName} {r.ReferenceDocumentNo}");
+                return Page(docs("api/inventory/stock-transactions").Where(t => Day(t["transactionDate"]) is { } d && In(d)).OrderBy(t => Day(t["transactionDate"]))
+                    .Select(t => new StockMovementReportItem
+                    {
+                        Id = Id(t["id"]), TransactionDate = Day(t["transactionDate"])!.Value.ToDateTime(TimeOnly.MinValue), TransactionType = Text(t, "referenceDocumentType"),
+                        ProductName = Text(t, "productName"), WarehouseName = Text(t, "warehouseName"), ReferenceDocumentNo = Text(t, "referenceDocumentNo"),
+                        Quantity = (Text(t, "transactionType") == "IN" ? 1 : -1) * Amount(t["quantity"]), Rate = Amount(t["rate"]), Amount = Amount(t["amount"]),
+                    }), q, r => $"{r.ProductName} {r.ReferenceDocumentNo}");
             case "report-center/day-book":
                 var rows = salesIn.Select(d => (Date: d.Date, Type: d.Type, No: d.No, Party: d.Party, Debit: d.Total, Credit: 0m))
                     .Concat(billsIn.Select(d => (d.Date, Type: "Purchase Invoice", d.No, d.Party, Debit: 0m, Credit: d.Total)))
@@ -225,45 +225,49 @@ static class Reports
             case "dashboard/charts":
                 return Dashboard(docs, q, sales, bills, Day(q, "from"), Day(q, "to"));
             default:
-                // A sales return (credit note) puts its lines back in stock: a sale of the quantities taken back.
-                var returns = Read(docs, "api/sales/credit-notes", true, company).Select(d => d with { Lines = d.Lines.Select(l => l with { Qty = -l.Qty }).ToList() });
-                return Stock(path, docs, q, sales.Concat(returns).Where(d => d.Date <= to), bills.Where(d => d.Date <= to));
+                return Stock(path, docs, q, to);
         }
     }
 
-    // The stock of each stocked product as on the last date asked: opening stock plus purchased less sold quantities;
-    // live stock and the stock summary by warehouse (the opening stock and lines naming none in the first warehouse).
-    static object Stock(string path, Func<string, List<JsonObject>> docs, IQueryCollection q, IEnumerable<Doc> sales, IEnumerable<Doc> bills)
+    // The stock of each stocked product by warehouse as on the last date asked: its stock balances (kept by the
+    // stock transactions posted documents record, the opening stock in the first warehouse's) less the transactions
+    // dated after it, valued at the last rate bought at; a product with no balance yet has its opening stock in the
+    // first warehouse.
+    static object Stock(string path, Func<string, List<JsonObject>> docs, IQueryCollection q, DateOnly to)
     {
-        var sold = sales.SelectMany(d => d.Lines.Select(l => (d.Date, l))).ToLookup(x => x.l.ProductId);
-        var bought = bills.SelectMany(d => d.Lines.Select(l => (d.Date, l))).ToLookup(x => x.l.ProductId);
         var warehouses = docs("api/commercialmasters/warehouses");
         var first = warehouses.Select(w => Id(w["id"])).FirstOrDefault();
         string? WarehouseName(int id) => Text(warehouses.FirstOrDefault(w => Id(w["id"]) == id), "warehouseName");
+        int Place(JsonNode? warehouse) => Id(warehouse) is var w && w > 0 ? w : first;
+        var moves = docs("api/inventory/stock-transactions").Select(t => (Product: Id(t["productId"]), Warehouse: Place(t["warehouseId"]),
+            Date: Day(t["transactionDate"]) ?? DateOnly.MinValue, Qty: (Text(t, "transactionType") == "IN" ? 1 : -1) * Amount(t["quantity"]),
+            Rate: Text(t, "referenceDocumentType") is "PurchaseInvoice" or "GoodsReceipt" ? Amount(t["rate"]) : 0))
+            .ToLookup(m => m.Product);
+        var balances = docs("api/inventory/stock-balances").ToLookup(b => Id(b["productId"]));
         var stock = docs("api/commercialmasters/products")
             .Where(p => !Flag(p, "isService") && p["stockTracked"]?.GetValueKind() != JsonValueKind.False)
             .Select(p =>
             {
                 var id = Id(p["id"]);
-                var moves = sold[id].Concat(bought[id]).ToList();
-                var places = bought[id].Select(x => (x.l.WarehouseId, x.l.Qty)).Concat(sold[id].Select(x => (x.l.WarehouseId, -x.l.Qty)))
-                    .Select(x => (Warehouse: x.WarehouseId > 0 ? x.WarehouseId : first, Qty: x.Item2)).Prepend((Warehouse: first, Qty: Amount(p["openingStock"])))
-                    .GroupBy(x => x.Warehouse).Select(g => (Warehouse: g.Key, Qty: g.Sum(x => x.Qty))).ToList();
+                var past = moves[id].Where(m => m.Date <= to).ToList();
+                var places = balances[id].Select(b => (Warehouse: Place(b["warehouseId"]), Qty: Amount(b["currentQuantity"]), Reserved: Amount(b["reservedQuantity"])))
+                    .DefaultIfEmpty((Warehouse: first, Qty: Amount(p["openingStock"]), Reserved: 0m))
+                    .Select(w => w with { Qty = w.Qty - moves[id].Where(m => m.Warehouse == w.Warehouse && m.Date > to).Sum(m => m.Qty) }).ToList();
                 return (P: p, Id: id, Name: Text(p, "productName") ?? "", Code: Text(p, "productCode"), Qty: places.Sum(x => x.Qty),
-                    Rate: bought[id].OrderBy(x => x.Date).Select(x => x.l.Rate).LastOrDefault(),
-                    Last: moves.Count > 0 ? moves.Max(x => x.Date) : (DateOnly?)null, Places: places);
+                    Rate: past.Where(m => m.Rate > 0).OrderBy(m => m.Date).Select(m => m.Rate).LastOrDefault(),
+                    Last: past.Select(m => (DateOnly?)m.Date).Max(), Places: places);
             }).ToList();
         return path switch
         {
             "reports/products/live-stock" => Page(stock.SelectMany(s => s.Places.Select(w => new LiveStockReportItem
             {
                 ProductId = s.Id, ProductCode = s.Code, ProductName = s.Name, WarehouseId = w.Warehouse, WarehouseName = WarehouseName(w.Warehouse),
-                UomName = Text(s.P, "uomName"), CurrentQuantity = w.Qty, AvailableQuantity = w.Qty, StockValue = Math.Round(w.Qty * s.Rate, 2),
+                UomName = Text(s.P, "uomName"), CurrentQuantity = w.Qty, AvailableQuantity = w.Qty - w.Reserved, StockValue = Math.Round(w.Qty * s.Rate, 2),
             })), q, r => $"{r.ProductName} {r.ProductCode} {r.WarehouseName}"),
             "reports/stock-summary" => Page(stock.SelectMany(s => s.Places.Select(w => new StockSummaryReportItem
             {
                 ProductId = s.Id, ProductName = s.Name, WarehouseId = w.Warehouse, WarehouseName = WarehouseName(w.Warehouse),
-                CurrentQuantity = w.Qty, AvailableQuantity = w.Qty,
+                CurrentQuantity = w.Qty, AvailableQuantity = w.Qty - w.Reserved,
             })), q, r => $"{r.ProductName} {r.WarehouseName}"),
             "reports/products/stock-alerts" => Page(stock.Where(s => Amount(s.P["reorderLevel"]) > 0 && s.Qty <= Amount(s.P["reorderLevel"]) || s.Qty <= 0)
                 .Select(s => new StockAlertReportItem
@@ -446,7 +450,7 @@ static class Reports
         var hsn = docs("api/taxmasters/hsn-sac");
         var states = docs("api/organization/states");
         var side = sales ? "customer" : "vendor";
-        return docs(path).Where(d => Open(d) && Day(d["documentDate"]) is not null).Select(d =>
+        return docs(path).Where(d => Open(d) && Text(d, "postingStatus", "documentStatus") == "Posted" && Day(d["documentDate"]) is not null).Select(d =>
         {
             var intra = d["isIntraState"]?.GetValueKind() != JsonValueKind.False;
             var lines = LinesOf(d).Select(l =>
@@ -458,8 +462,7 @@ static class Reports
                 var cess = Amount(l["cessAmount"]);
                 var (c, s, i) = Split(Amount(l["cgstAmount"]), Amount(l["sgstAmount"]), Amount(l["igstAmount"]), Amount(l["totalTaxAmount"]) - cess, intra);
                 return new Line(Id(l["productId"]), Text(product, "productName") ?? Text(l, "productName", "description") ?? "",
-                    Text(l, "hsnCode") ?? Text(code, "hsnSacCode") ?? "", Text(code, "description"), Text(product, "uomName"), Id(l["warehouseId"] ?? d["warehouseId"]),
-                    qty, Amount(l["rate"]), taxable,
+                    Text(l, "hsnCode") ?? Text(code, "hsnSacCode") ?? "", Text(code, "description"), Text(product, "uomName"), qty, Amount(l["rate"]), taxable,
                     l["taxPercentage"] is { } pct ? Amount(pct) : taxable == 0 ? 0 : Math.Round((c + s + i) / taxable * 100, 2),
                     c, s, i, cess, l["netAmount"] is { } net ? Amount(net) : taxable + c + s + i + cess);
             }).ToList();
