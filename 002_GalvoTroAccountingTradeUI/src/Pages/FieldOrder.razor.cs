@@ -280,7 +280,7 @@ public class FieldOrder : TradeScreen
         // If the check fails, credit stays null and the stats row is not shown.
         if (r.Success) { credit = r.Data; }
         // Re-fetch the rate of each line for the new customer.
-        foreach (var l in lines) { await RateAsync(l); }
+        foreach (var l in lines.ToList()) { await RateAsync(l); }
     }
 
     private async Task RateAsync(Line line)
