@@ -27,6 +27,7 @@ public class Dashboard : ComponentBase
     private List<JsonElement> _charts = new();
     private List<JsonElement>? _recent;
     private int _refresh;
+    private int _loadSeq;
 
     /// <summary>
     /// Hours 0–11 give morning, 12–16 afternoon and 17 onward evening, all in device local time.
@@ -339,11 +340,13 @@ public class Dashboard : ComponentBase
         // The skeleton only appears at the first await below. Until then the page keeps its old
         // figures.
         _loading = true; _error = null;
+        var seq = ++_loadSeq;
         var (from, to) = Range(_period);
         var res = await Dash.GetAsync("home", from, to);
         // Sales charts are always fetched for an open range, whatever period is picked. Their
         // failure is not reported. It only drops the two sales charts.
         var sales = await Dash.GetAsync("sales", null, null);
+        if (seq != _loadSeq) return;
 
         _loading = false;
         // Only the home response decides between the error state and the figures.
