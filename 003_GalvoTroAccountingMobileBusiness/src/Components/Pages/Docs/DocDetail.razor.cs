@@ -376,6 +376,7 @@ public class DocDetail : ComponentBase
         if (_def is null) { _loading = false; _error = "Unknown screen."; return; }
         _loading = true;
         _error = null;
+        _doc = null;
         var r = await _def.Get(Id);
         // Loading is cleared before the success check, so the failure path renders the error
         // instead of the skeleton.
@@ -394,7 +395,8 @@ public class DocDetail : ComponentBase
 
     private async Task RunAsync(DocAction a)
     {
-        if (_doc is not { } d) return;
+        // A second tap that arrives before the buttons render disabled is turned away.
+        if (_doc is not { } d || _busy) return;
 
         // Navigation actions skip the confirmation and the busy flag entirely.
         if (a.NavigateTo is not null) { Nav.NavigateTo(a.NavigateTo(d)); return; }
@@ -407,9 +409,10 @@ public class DocDetail : ComponentBase
                 danger: a.Style == "danger"))
             return;
 
-        // Buttons bind disabled to this flag. Blazor renders at the first await of the handler, so
-        // they are disabled while the action runs.
+        // Buttons bind disabled to this flag. The render at the confirmation await came before it
+        // was set, so render again to disable them while the action runs.
         _busy = true;
+        StateHasChanged();
         var r = await a.Run(Id);
         _busy = false;
 
