@@ -40,6 +40,24 @@ public class DocFormPageTests : PageTest
             && c.Body.Contains("\"grandTotal\":118") && c.Body.Contains("\"customerId\":40")), Wait);
     }
 
+    [Fact]
+    public async Task An_invoice_edited_and_saved_from_its_first_step_sends_totals_of_its_lines()
+    {
+        await SignInAsync();
+        Api.On("GET /api/sales/invoices/9", 200, Api.Ok(new
+        {
+            id = 9, documentNo = "INV-0009", customerId = 40, customerName = "Asha Traders", isIntraState = true,
+            lines = new[] { new { productId = 3, productName = "Bolt", warehouseId = 2, quantity = 2, rate = 50, taxPercentage = 18 } },
+        }));
+        Api.On("PUT /api/sales/invoices/9", 200, Api.Ok(new { id = 9 }));
+
+        var cut = Render<DocForm>(p => p.Add(x => x.Key, "sales-invoice").Add(x => x.Id, 9));
+        cut.WaitForElement(".switch input", Wait).Change(false);
+        Click(cut, "Save changes");
+        cut.WaitForAssertion(() => Assert.Contains(Api.Calls, c => c.Method == "PUT" && c.Path == "/api/sales/invoices/9"
+            && c.Body.Contains("\"totalIgst\":18") && c.Body.Contains("\"totalCgst\":0") && c.Body.Contains("\"grandTotal\":118")), Wait);
+    }
+
     /// <summary>Opens the n-th lookup (from the end when negative) and picks the row naming the text.</summary>
     static void Pick(IRenderedComponent<DocForm> cut, int n, string text)
     {

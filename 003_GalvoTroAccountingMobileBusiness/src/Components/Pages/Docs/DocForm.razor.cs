@@ -240,6 +240,7 @@ public class DocForm : ComponentBase
         // Any earlier zero-rate row of the same product is dropped first, so choosing a free
         // quantity again replaces that row instead of stacking a second one. The line being edited
         // is spared even if its own rate is 0.
+        if (_editIdx > 0) _editIdx -= _lines.Take(_editIdx).Count(l => !ReferenceEquals(l, _edit) && l.ProductId == _edit.ProductId && l.Rate == 0);
         _lines.RemoveAll(l => !ReferenceEquals(l, _edit) && l.ProductId == _edit.ProductId && l.Rate == 0);
         // Appended straight to the document, whether or not the paid line has been committed yet.
         // Discount is not copied from the paid line.
@@ -493,7 +494,7 @@ public class DocForm : ComponentBase
         }
 
         // Every line needs a warehouse on stock documents; fall back to the header default.
-        foreach (var l in _lines) l.WarehouseId ??= _warehouseId;
+        foreach (var l in _lines) { l.WarehouseId ??= _warehouseId; l.Recalc(_intra); }
 
         // TOTALS ARE SENT, AND THEY ARE COMPUTED — the sum of the settled lines, so the
         // server's amount-based rules reason about the real document and not a zero one.
