@@ -26,6 +26,7 @@ namespace GalvoTro.Accounting.Mobile.BusinessApp.Components.Pages.Docs
         private int     _total;
         private string? _loadedKey;
         private CancellationTokenSource? _cts;
+        private int _loadSeq;
 
         private string[] Filters => _def?.Kind == DocKind.Invoice
             ? new[] { "All", "To be paid", "Paid", "Draft", "Cancelled" }
@@ -380,6 +381,7 @@ namespace GalvoTro.Accounting.Mobile.BusinessApp.Components.Pages.Docs
                 _page = 1;
                 _items.Clear();
             }
+            var seq = ++_loadSeq;
             _loading = true;
             _error = null;
             // This renders the loading state before the await, since the component would otherwise
@@ -389,6 +391,8 @@ namespace GalvoTro.Accounting.Mobile.BusinessApp.Components.Pages.Docs
             // A blank or whitespace-only search is sent as null, and other text is trimmed. Pages
             // hold 20 rows.
             var result = await _def.List(string.IsNullOrWhiteSpace(_search) ? null : _search.Trim(), _page, 20);
+            // A response from a load that a newer one has replaced is dropped.
+            if (seq != _loadSeq) return;
             _loading = false;
             if (!result.Success)
             {
