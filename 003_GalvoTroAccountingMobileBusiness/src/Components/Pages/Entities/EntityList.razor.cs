@@ -23,7 +23,7 @@ public class EntityList : ComponentBase
     /// </summary>
     private readonly List<JsonElement> _items = new();
     private string? _search, _error;
-    private int _page = 1, _total;
+    private int _page = 1, _total, _loadSeq;
     /// <summary>
     /// OnParametersSetAsync runs on every parent render. Loading only when Key changes keeps the
     /// loaded pages and the search.
@@ -271,6 +271,7 @@ public class EntityList : ComponentBase
     {
         if (_def is null) return;
         if (reset) { _page = 1; _items.Clear(); }
+        var seq = ++_loadSeq;
         _loading = true;
         _error = null;
         // Render now so the spinner appears before the request is awaited.
@@ -279,8 +280,9 @@ public class EntityList : ComponentBase
         // A blank search is sent as null and any other search is trimmed. The page size is always
         // 20.
         var res = await _def.List(string.IsNullOrWhiteSpace(_search) ? null : _search.Trim(), _page, 20);
+        if (seq != _loadSeq) return;
         _loading = false;
-        if (!res.Success) { _error = string.IsNullOrWhiteSpace(res.Message) ? "Could not load data." : res.Message; return; }
+        if (!res.Success) { if (!reset) _page--; _error = string.IsNullOrWhiteSpace(res.Message) ? "Could not load data." : res.Message; return; }
 
         _items.AddRange(res.Items);
         _total = res.Total;
