@@ -41,6 +41,7 @@ public class LogisticsList : ComponentBase
     private string? _error;
     private string? _search;
     private CancellationTokenSource? _cts;
+    private int _loadVersion;
 
     private JsonElement? _order;
     private List<JsonElement> _orders = new();
@@ -380,7 +381,9 @@ public class LogisticsList : ComponentBase
             // A reset returns to page 1 and empties the list, which brings back the full-page
             // loading state.
             _items.Clear();
+            _loadVersion++;
         }
+        var version = _loadVersion;
 
         _loading = true;
         _error = null;
@@ -392,6 +395,10 @@ public class LogisticsList : ComponentBase
         var page = IsReceipt
             ? J.Page<PurchaseReceiptResponse>(await Purchase.GetReceiptsAsync(term, _page, 20))
             : J.Page<SalesDispatchResponse>(await Sales.GetDispatchesAsync(term, _page, 20));
+
+        // A reset started while this request was out makes its result stale.
+        if (version != _loadVersion)
+            return;
 
         _loading = false;
 
