@@ -40,11 +40,14 @@ public partial class PaymentDetail
 
     private async Task LoadAsync()
     {
+        var id = Id;
         _loading = true; _error = null;
-        var r = await Payments.GetPaymentAsync(Id);
+        var r = await Payments.GetPaymentAsync(id);
+        if (id != Id) return;
         if (!r.Success || r.Data is null) { _loading = false; _error = J.Error(r, "Could not load this payment."); return; }
         _p = J.ToEl(r.Data);
-        var allocResult = await Payments.GetAllocationsAsync(Id);
+        var allocResult = await Payments.GetAllocationsAsync(id);
+        if (id != Id) return;
         // A failed allocations call doesn't fail the page. The list stays empty and the section is
         // hidden.
         _allocs = allocResult.Success && allocResult.Data is not null ? J.ToEls(allocResult.Data) : new();
