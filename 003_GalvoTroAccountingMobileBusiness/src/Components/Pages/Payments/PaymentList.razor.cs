@@ -83,7 +83,7 @@ __builder.AddComponentParameter(49, "Message", (string)(Microsoft.AspNetCore.Com
 __builder.AddComponentParameter(50, "OnRetry", (Microsoft.AspNetCore.Components.EventCallback)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () => LoadAsync(true)))));
 __builder.CloseComponent();
 }
-else if (Filtered.Count == 0)
+else if (Filtered.Count == 0 && !_hasMore)
 {
 __builder.OpenElement(51, "div");
 __builder.AddAttribute(52, "class", "card");
@@ -184,6 +184,7 @@ __builder.CloseElement(); }
     private string? _error;
     private bool _loading, _hasMore;
     private int _page = 1, _total;
+    private int _gen;
     private string _tab = "";          // "" = All
     private CancellationTokenSource? _cts;
 
@@ -227,8 +228,9 @@ __builder.CloseElement(); }
         // twice.
         if (_loading) return;
         _page++;
+        var gen = _gen + 1;
         await LoadAsync(false);
-        if (_error != null) _page--;
+        if (_error != null && gen == _gen) _page--;
     }
 
     /// <summary>
@@ -238,6 +240,7 @@ __builder.CloseElement(); }
     /// </summary>
     private async Task LoadAsync(bool reset)
     {
+        var gen = ++_gen;
         if (reset) { _page = 1; _items.Clear(); }
         // Renders before the await so the loading state shows while the request runs. Clearing
         // _error here also hides any earlier failure.
@@ -245,6 +248,7 @@ __builder.CloseElement(); }
         // A blank or whitespace-only search is sent as null rather than as text, and other
         // searches are trimmed. The page size is fixed at 20.
         var r = await Payments.GetPaymentsAsync(string.IsNullOrWhiteSpace(_search) ? null : _search.Trim(), _page, 20);
+        if (gen != _gen) return;
         _loading = false;
         if (!r.Success)
         {
