@@ -230,6 +230,7 @@ public partial class PosScreen : ComponentBase, IAsyncDisposable
 
     public async ValueTask DisposeAsync()
     {
+        Catalog.Changed -= OnCatalogChanged;
         try { await JS.InvokeVoidAsync("dpPos.dispose"); } catch { /* circuit already gone */ }
         _ref?.Dispose();
         // TickAsync loops while _ref is set. Clearing it ends the heartbeat after its current
