@@ -28,6 +28,7 @@ public partial class UpiPayBox : ComponentBase, IAsyncDisposable
     private bool taken;
     private bool announced;
     private bool makeFailed;
+    private bool disposed;
     private string? error;
     private string? qrFor;
     private string? qrData;
@@ -94,7 +95,7 @@ public partial class UpiPayBox : ComponentBase, IAsyncDisposable
         // Short pause so fast typing creates one collection for the settled amount; the recheck
         // skips it if Amount changed or the collection was taken or made meanwhile.
         await Task.Delay(700);
-        if (amount != Amount || taken || current is not null) return;
+        if (amount != Amount || taken || current is not null || disposed) return;
         await InvokeAsync(async () =>
         {
             await EnsureAsync();
@@ -212,6 +213,7 @@ public partial class UpiPayBox : ComponentBase, IAsyncDisposable
     public async ValueTask DisposeAsync()
     {
         // Disposal must not throw when the connection or services are already gone.
+        disposed = true;
         try { await DropAsync(); }
         catch (Exception ex) when (ex is JSDisconnectedException or OperationCanceledException or ObjectDisposedException or InvalidOperationException) { }
         watch?.Dispose();
