@@ -39,6 +39,8 @@ public class ReportView : ComponentBase
     /// Starts true so the loading state shows before the first load finishes.
     /// </summary>
     private bool _loading = true;
+    // Counts load requests; only the newest one may apply its result.
+    private int _loadVersion;
     private JsonElement? _data;
     private string? _error;
     private ShareSheet _share = default!;
@@ -297,6 +299,7 @@ public class ReportView : ComponentBase
 
     private async Task LoadAsync()
     {
+        var version = ++_loadVersion;
         if (_def == null)
         {
             return;
@@ -319,6 +322,7 @@ public class ReportView : ComponentBase
         var result = _def.LoadFor != null
             ? await _def.LoadFor(_range, _pickId!.Value)
             : await _def.Load(_range);
+        if (version != _loadVersion) return;
         _loading = false;
         // Clearing _data on failure also hides the share button, so a failed refresh can't share
         // stale figures.
