@@ -767,7 +767,7 @@ namespace GalvoTro.Accounting.Mobile.BusinessApp.Components.Pages.Setup
             // callers must only pass names from a non-empty _sheets.
             _sheet = _sheets.FirstOrDefault(s => s.Name == name) ?? _sheets.First();
             // Null header cells become "", and blank headers then render as "Column N".
-            _headers = _sheet.Rows[0].Select(h => (h ?? "").Trim()).ToArray();
+            _headers = _sheet.Rows.Count > 0 ? _sheet.Rows[0].Select(h => (h ?? "").Trim()).ToArray() : Array.Empty<string>();
 
             // The mapping is rebuilt from scratch for every sheet.
             _map.Clear();
