@@ -17,6 +17,7 @@ public class VoucherList : ComponentBase
     private int _page = 1;
     private int _total;
     private CancellationTokenSource? _cts;
+    private int _gen;
 
     [Inject] private NavigationManager Nav { get; set; } = default!;
     [Inject] private IVoucherHttpService Vouchers { get; set; } = default!;
@@ -177,15 +178,17 @@ public class VoucherList : ComponentBase
         // A load already in progress blocks another page request; without this, _page could
         // advance twice for one visible page.
         if (_loading) return;
+        var gen = _gen;
         _page++; await LoadAsync(reset: false);
-        if (_error != null) _page--; // roll back so a retry refetches the page that failed
+        if (_error != null && gen == _gen) _page--; // roll back so a retry refetches the page that failed
     }
 
     private async Task LoadAsync(bool reset)
     {
         // A reset always restarts at page 1 with an empty list, so a new search never appends to
         // results from the previous query.
-        if (reset) { _page = 1; _items.Clear(); }
+        if (reset) { _page = 1; _items.Clear(); _gen++; }
+        var gen = _gen;
         // StateHasChanged runs before the await so the loading state renders while the request is
         // in flight.
         _loading = true; _error = null; StateHasChanged();
@@ -194,6 +197,8 @@ public class VoucherList : ComponentBase
         // are fixed at 20 items.
         var r = await Vouchers.GetVouchersAsync(
             string.IsNullOrWhiteSpace(_search) ? null : _search.Trim(), _page, 20);
+        // A response from a request superseded by a newer reset is dropped.
+        if (gen != _gen) return;
         _loading = false;
 
         // On failure the loaded items, _total and _hasMore are left as they were, so a failed next
