@@ -271,7 +271,8 @@ public class DynamicForm : ComponentBase
         // parse clears the field rather than keeping the bad input.
         if (!decimal.TryParse(v.Replace(",", "").Trim(), NumberStyles.Any, CultureInfo.InvariantCulture, out var d)) { Model[f.Name] = null; return; }
         // Int fields round with the default banker's rounding, so 2.5 becomes 2 and 3.5 becomes 4.
-        // A value outside the int range makes the cast throw OverflowException.
+        // A value outside the int range clears the field, like text that fails to parse.
+        if (f.Type == FieldType.Int && (decimal.Round(d) > int.MaxValue || decimal.Round(d) < int.MinValue)) { Model[f.Name] = null; return; }
         Model[f.Name] = f.Type == FieldType.Int ? JsonValue.Create((int)decimal.Round(d)) : JsonValue.Create(d);
     }
 }
