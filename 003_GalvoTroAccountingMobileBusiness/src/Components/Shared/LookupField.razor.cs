@@ -40,6 +40,7 @@ public class LookupField : ComponentBase
     private LookupItem? _selected;
     private int? _lastValue;
     private CancellationTokenSource? _cts;
+    private int _loadVersion;
 
     protected override async Task OnParametersSetAsync()
     {
@@ -84,8 +85,14 @@ public class LookupField : ComponentBase
         _loading = true;
         // Render before the await so the spinner shows while the search runs.
         StateHasChanged();
-        try { _items = await Lookups.SearchAsync(Kind, _term); }
-        catch { _items = new(); }
+        // Only the load started last may fill the list; an older one that finishes later is
+        // dropped.
+        var version = ++_loadVersion;
+        List<LookupItem> items;
+        try { items = await Lookups.SearchAsync(Kind, _term); }
+        catch { items = new(); }
+        if (version != _loadVersion) return;
+        _items = items;
         _loading = false;
     }
 
