@@ -333,7 +333,7 @@ public class ReportBody : ComponentBase
         var sb = new StringBuilder();
         sb.AppendLine(string.Join(",", cols.Select(c => Esc(Fmt.Humanize(c)))));
         foreach (var r in arr.EnumerateArray())
-            sb.AppendLine(string.Join(",", cols.Select(c => Esc(J.TryProp(r, c, out var v) ? (v.ValueKind == JsonValueKind.Number ? v.GetRawText() : v.ValueKind == JsonValueKind.String ? v.GetString() ?? "" : "") : ""))));
+            sb.AppendLine(string.Join(",", cols.Select(c => Esc(J.TryProp(r, c, out var v) ? (v.ValueKind == JsonValueKind.Number ? v.GetRawText() : v.ValueKind == JsonValueKind.String ? v.GetString() ?? "" : v.ValueKind == JsonValueKind.True ? "Yes" : v.ValueKind == JsonValueKind.False ? "No" : "") : ""))));
         // Every table is shared under the same file name, whichever table it came from.
         return ("report.csv", sb.ToString());
     }
