@@ -183,7 +183,10 @@ namespace GalvoTro.Accounting.Mobile.BusinessApp.Components.Shared
             // Clears the previous failure, so a reload after a save or delete can remove the
             // banner. The old rows stay visible until the new ones replace them.
             _errors.Remove(sec.Key);
-            var r = await sec.List(ParentId);
+            var parent = ParentId;
+            var r = await sec.List(parent);
+            // A response for a parent that is no longer shown is discarded.
+            if (parent != ParentId) return;
             if (!r.Success)
                 _errors[sec.Key] = string.IsNullOrWhiteSpace(r.Message) || r.Message == "Success"
                     ? "Could not load this section." : r.Message;
