@@ -302,7 +302,7 @@ public sealed class AuthService
                 {
                     refreshToken = session.RefreshToken,
                     appCode = AppConfig.AppCode,
-                    deviceId = $"GalvoTroMobile/{DeviceInfo.Current.Platform}"
+                    deviceId = AppConfig.DeviceId
                 };
                 using var req = new HttpRequestMessage(HttpMethod.Post, AppConfig.AuthApiBaseUrl + "api/auth/refresh")
                 {
