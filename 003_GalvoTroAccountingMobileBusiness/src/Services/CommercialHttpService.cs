@@ -123,7 +123,7 @@ public sealed class CommercialHttpService : ICommercialHttpService
     public Task<Models.ApiResult<DiscountResolutionResult>> ResolveDiscountAsync(
         string documentType, int productId, int? partyId, decimal quantity, decimal rate, DateOnly? date, CancellationToken ct) =>
         _api.GetAsync<DiscountResolutionResult>(
-            $"{Base}/discounts/resolve?documentType={Uri.EscapeDataString(documentType)}&productId={productId}&partyId={partyId}&quantity={quantity.ToString(System.Globalization.CultureInfo.InvariantCulture)}&rate={rate.ToString(System.Globalization.CultureInfo.InvariantCulture)}&date={date?.ToString("yyyy-MM-dd")}",
+            $"{Base}/discounts/resolve?documentType={Uri.EscapeDataString(documentType)}&productId={productId}&partyId={partyId}&quantity={quantity.ToString(System.Globalization.CultureInfo.InvariantCulture)}&rate={rate.ToString(System.Globalization.CultureInfo.InvariantCulture)}&date={date?.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture)}",
             ct);
 
     public Task<Models.PagedResult<CategoryListItem>> GetCategoriesAsync(string? search, int page, int pageSize, CancellationToken ct) =>
