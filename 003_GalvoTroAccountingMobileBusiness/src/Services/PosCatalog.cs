@@ -101,6 +101,7 @@ public sealed class PosCatalog
         // A zero timeout never waits: if a refresh is already running, this call returns at once
         // instead of queueing a second download behind it.
         if (!await _gate.WaitAsync(0)) return;
+        var company = _companyId;
 
         try
         {
@@ -118,6 +119,9 @@ public sealed class PosCatalog
                 all.AddRange(result!.Data);
                 if (!result.HasNext) break;
             }
+
+            // Pages fetched for a store that is no longer signed in are dropped.
+            if (company != _companyId) return;
 
             // Index must follow every assignment of _items, because Search reads _haystack[i]
             // alongside _items[i] and relies on both lists having the same order and length.
@@ -139,6 +143,7 @@ public sealed class PosCatalog
             Refreshing = false;
             _gate.Release();
             Changed?.Invoke();
+            if (company != _companyId) _ = RefreshAsync();
         }
     }
 
