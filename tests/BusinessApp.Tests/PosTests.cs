@@ -68,5 +68,11 @@ public class PosTests
         Assert.Equal(2, again.PendingCount);
         Assert.Equal(42, again.Bills[0].Request.SessionId);
         Assert.Equal("OFF-C1-004", again.NextTempNo("C1"));
+
+        // A file that no longer reads is set aside whole, not overwritten by the next save.
+        string folder = Microsoft.Maui.Storage.FileSystem.AppDataDirectory;
+        File.WriteAllText(Path.Combine(folder, "pos-offline-7.json"), "{\"bills\":[");
+        new PosOfflineQueue(new PosHttpService(api), auth).Load();
+        Assert.Equal("{\"bills\":[", File.ReadAllText(Assert.Single(Directory.GetFiles(folder, "pos-offline-7.json.*.bad"))));
     }
 }

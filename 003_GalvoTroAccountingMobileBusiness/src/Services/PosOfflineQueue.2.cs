@@ -60,13 +60,16 @@ public sealed class PosOfflineQueue
         _companyId = c;
         try
         {
-            // Any read or parse failure starts an empty store, and the next Save overwrites the
-            // file with it.
+            // Any read or parse failure moves the unreadable file aside and starts an empty store.
             _store = File.Exists(PathFor(c))
                 ? JsonSerializer.Deserialize<Store>(File.ReadAllText(PathFor(c))) ?? new Store()
                 : new Store();
         }
-        catch { _store = new Store(); }
+        catch
+        {
+            try { File.Move(PathFor(c), $"{PathFor(c)}.{DateTime.Now:yyyyMMddHHmmss}.bad"); } catch { }
+            _store = new Store();
+        }
         Changed?.Invoke();
     }
 
