@@ -30,8 +30,10 @@ public sealed class ProductMediaHttpService : IProductMediaHttpService
         // OpenReadStream throws once the file exceeds maxAllowedSize. The cap is enforced while
         // the body is streamed, not by checking the size beforehand.
         var streamContent = new StreamContent(file.OpenReadStream(maxAllowedSize, ct));
-        // The part carries the content type the browser reported for the file.
-        streamContent.Headers.ContentType = new MediaTypeHeaderValue(file.ContentType);
+        // The part carries the content type the browser reported for the file, or a generic
+        // binary type when the browser reported none.
+        streamContent.Headers.ContentType = new MediaTypeHeaderValue(
+            string.IsNullOrEmpty(file.ContentType) ? "application/octet-stream" : file.ContentType);
         // The part goes under form field "file", with the browser's file name.
         content.Add(streamContent, "file", file.Name);
         
