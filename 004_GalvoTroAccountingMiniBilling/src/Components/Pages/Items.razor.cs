@@ -96,7 +96,7 @@ public class Items : ComponentBase
         this._confirmRemove = false;
     }
 
-    private void Close() => this._edit = null;
+    private async Task Close() { this._edit = null; await this.Load(); }
 
     private async Task Save()
     {
