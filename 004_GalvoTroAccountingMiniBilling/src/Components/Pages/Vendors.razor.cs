@@ -25,7 +25,7 @@ namespace GalvoTro.Accounting.MiniBilling.Components.Pages
         /// The form binds to this same list item, so its row changes while typing.
         /// </summary>
         private void Edit(Vendor v) { _edit = v; _confirm = false; }
-        private void Close() => _edit = null;
+        private async Task Close() { _edit = null; await Load(); }
 
         private async Task Save()
         {
