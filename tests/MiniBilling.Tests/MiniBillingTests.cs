@@ -223,6 +223,10 @@ public sealed class MiniBillingTests : IDisposable
         await RemoveSugarAsync();
         await backup.RestoreSafetyCopyAsync(copy);
         Assert.Equal(2, await CountProductsAsync());
+        // The restore first took a safety copy of the data it replaced, the newest one listed.
+        await Task.Delay(1100);
+        await backup.RestoreSafetyCopyAsync(backup.SafetyCopies()[0].Path);
+        Assert.Equal(1, await CountProductsAsync());
 
         await RemoveSugarAsync();
         // The replaced database is kept under a name stamped to the second: the next restore waits for a new one.

@@ -282,7 +282,20 @@ public sealed class BackupService(MiniDatabase database, SettingsService setting
         {
             throw new InvalidOperationException("That is not one of the safety copies.");
         }
-        await _database.ReplaceAsync(fullPath, null, ct);
+        // The chosen copy is taken aside first, so pruning after the new safety copy cannot remove
+        // it.
+        string temp = Path.Combine(_database.Folder, "restore.tmp");
+        File.Copy(fullPath, temp, true);
+        try
+        {
+            // A failed safety copy is only logged, so the restore still goes ahead.
+            await SafetyCopyIfPossibleAsync(ct);
+            await _database.ReplaceAsync(temp, null, ct);
+        }
+        finally
+        {
+            File.Delete(temp);
+        }
         _log.Write("Fixed", "Backup", "Data restored from " + Path.GetFileName(fullPath) + ".");
     }
 
