@@ -240,6 +240,7 @@ public sealed class MiniDatabase
 
         // Scripts.NNN_<anything>.sql embedded in the assembly, run in ordinal order.
         var assembly = Assembly.GetExecutingAssembly();
+        bool snapshotTaken = false;
         foreach (string name in assembly.GetManifestResourceNames()
             .Where(n => n.StartsWith("Scripts.") && n.EndsWith(".sql")).Order(StringComparer.Ordinal))
         {
@@ -247,11 +248,14 @@ public sealed class MiniDatabase
             // numbers have the same digit count.
             var migration = int.Parse(name.Split('.')[1].Split('_')[0]);
             if (migration <= version) continue;
-            // Only an existing database is snapshotted, before each script, named after the
-            // version it was at, such as before-upgrade-v3.db.
-            if (version > 0)
+            // Only an existing database is snapshotted, once, before the first script that runs,
+            // named after the version it was at, such as before-upgrade-v3.db.
+            if (version > 0 && !snapshotTaken)
+            {
                 await CopyAsync(connectionString, Path.Combine(SnapshotFolder,
                     $"before-upgrade-v{version}.db"), key, ct);
+                snapshotTaken = true;
+            }
             using var reader = new StreamReader(assembly.GetManifestResourceStream(name)!);
             var script = await reader.ReadToEndAsync(ct);
             await using var transaction = (SqliteTransaction)await connection.BeginTransactionAsync(ct);
