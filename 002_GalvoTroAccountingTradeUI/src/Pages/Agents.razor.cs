@@ -63,7 +63,7 @@ public partial class Agents : TradeScreen
 
     private async Task OpenAsync(int id)
     {
-        statement = await Run(() => Api.GetAsync<CommissionStatementDto>($"api/trade/agents/{id}/statement?from={from:yyyy-MM-dd}&to={to:yyyy-MM-dd}"));
+        statement = await Run(() => Api.GetAsync<CommissionStatementDto>(FormattableString.Invariant($"api/trade/agents/{id}/statement?from={from:yyyy-MM-dd}&to={to:yyyy-MM-dd}")));
     }
 
     private Task ReloadAsync() => statement is null ? Task.CompletedTask : OpenAsync(statement.Agent.Id);

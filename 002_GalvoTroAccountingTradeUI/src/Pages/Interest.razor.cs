@@ -218,7 +218,7 @@ public class Interest : TradeScreen
     /// </summary>
     async Task LoadAsync()
     {
-        string url = $"api/Credit/interest?from={this.from:yyyy-MM-dd}&to={this.to:yyyy-MM-dd}";
+        string url = FormattableString.Invariant($"api/Credit/interest?from={this.from:yyyy-MM-dd}&to={this.to:yyyy-MM-dd}");
         if (this.customerId is int c)
         {
             url += $"&customerId={c}";

@@ -13,5 +13,5 @@ public sealed class DashboardChartsHttpService : IDashboardChartsHttpService
     /// yyyy-MM-dd only when it has a value, so an unset bound leaves its parameter out.
     /// </summary>
     public Task<ApiResult<DashboardChartsResponse>> GetAsync(string area, DateOnly? from = null, DateOnly? to = null, CancellationToken ct = default)
-        => _api.GetAsync<DashboardChartsResponse>($"api/dashboard/charts?area={Uri.EscapeDataString(area)}{(from.HasValue ? $"&from={from:yyyy-MM-dd}" : "")}{(to.HasValue ? $"&to={to:yyyy-MM-dd}" : "")}", ct);
+        => _api.GetAsync<DashboardChartsResponse>($"api/dashboard/charts?area={Uri.EscapeDataString(area)}{(from.HasValue ? FormattableString.Invariant($"&from={from:yyyy-MM-dd}") : "")}{(to.HasValue ? FormattableString.Invariant($"&to={to:yyyy-MM-dd}") : "")}", ct);
 }

@@ -99,7 +99,7 @@ public sealed class ReportCatalog
                 // The route doubles as the report key, so a new raw route must not repeat an
                 // existing key, or Find returns whichever was registered first. Only page 1 of up
                 // to 200 rows is fetched.
-                var r = await api.GetAsync<JsonElement>($"api/report-center/{route}?from={d.From:yyyy-MM-dd}&to={d.To:yyyy-MM-dd}&page=1&pageSize=200");
+                var r = await api.GetAsync<JsonElement>(FormattableString.Invariant($"api/report-center/{route}?from={d.From:yyyy-MM-dd}&to={d.To:yyyy-MM-dd}&page=1&pageSize=200"));
                 // Only a JSON object counts as data. A success carrying an array, null or a scalar
                 // is reported as a failure.
                 return r.Success && r.Data.ValueKind == JsonValueKind.Object ? Ok(r.Data) : Fail(J.Error(r));

@@ -1,3 +1,4 @@
+using System.Globalization;
 using GalvoTro.Accounting.Model.DTOs.Reports;
 using GalvoTro.Accounting.Mobile.BusinessApp.Models;
 
@@ -24,8 +25,8 @@ public sealed class ReportsHttpService : IReportsHttpService
     private string Q(string ep, ReportFilter f) =>
         _api.BuildQuery($"{Base}/{ep}", new Dictionary<string, string?>
         {
-            ["fromDate"] = f.FromDate?.ToString("yyyy-MM-dd"),
-            ["toDate"] = f.ToDate?.ToString("yyyy-MM-dd"),
+            ["fromDate"] = f.FromDate?.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
+            ["toDate"] = f.ToDate?.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
             ["search"] = f.Search,
             ["page"] = f.Page.ToString(),
             ["pageSize"] = f.PageSize.ToString()
@@ -48,8 +49,8 @@ public sealed class ReportsHttpService : IReportsHttpService
         _api.GetAsync<LedgerStatementResponse>(_api.BuildQuery($"{Base}/ledger-statement", new Dictionary<string, string?>
         {
             ["ledgerAccountId"] = f.LedgerAccountId?.ToString(),
-            ["fromDate"] = f.FromDate?.ToString("yyyy-MM-dd"),
-            ["toDate"] = f.ToDate?.ToString("yyyy-MM-dd"),
+            ["fromDate"] = f.FromDate?.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
+            ["toDate"] = f.ToDate?.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
             ["page"] = f.Page.ToString(),
             ["pageSize"] = f.PageSize.ToString()
         }), ct);
@@ -60,15 +61,15 @@ public sealed class ReportsHttpService : IReportsHttpService
     public Task<ApiResult<TrialBalanceResponse>> GetTrialBalanceAsync(DateOnly? fromDate, DateOnly? toDate, CancellationToken ct = default) =>
         _api.GetAsync<TrialBalanceResponse>(_api.BuildQuery($"{Base}/trial-balance", new Dictionary<string, string?>
         {
-            ["fromDate"] = fromDate?.ToString("yyyy-MM-dd"),
-            ["toDate"] = toDate?.ToString("yyyy-MM-dd")
+            ["fromDate"] = fromDate?.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
+            ["toDate"] = toDate?.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)
         }), ct);
 
     public Task<ApiResult<ProfitAndLossResponse>> GetProfitAndLossAsync(DateOnly? fromDate, DateOnly? toDate, CancellationToken ct = default) =>
         _api.GetAsync<ProfitAndLossResponse>(_api.BuildQuery($"{Base}/profit-and-loss", new Dictionary<string, string?>
         {
-            ["fromDate"] = fromDate?.ToString("yyyy-MM-dd"),
-            ["toDate"] = toDate?.ToString("yyyy-MM-dd")
+            ["fromDate"] = fromDate?.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
+            ["toDate"] = toDate?.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)
         }), ct);
 
     /// <summary>
@@ -77,7 +78,7 @@ public sealed class ReportsHttpService : IReportsHttpService
     public Task<ApiResult<BalanceSheetResponse>> GetBalanceSheetAsync(DateOnly asOfDate, CancellationToken ct = default) =>
         _api.GetAsync<BalanceSheetResponse>(_api.BuildQuery($"{Base}/balance-sheet", new Dictionary<string, string?>
         {
-            ["asOfDate"] = asOfDate.ToString("yyyy-MM-dd")
+            ["asOfDate"] = asOfDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)
         }), ct);
 
     /// <summary>
@@ -89,8 +90,8 @@ public sealed class ReportsHttpService : IReportsHttpService
         {
             ["PartyType"] = f.PartyType,
             ["PartyId"] = f.PartyId?.ToString(),
-            ["FromDate"] = f.FromDate?.ToString("yyyy-MM-dd"),
-            ["ToDate"] = f.ToDate?.ToString("yyyy-MM-dd"),
+            ["FromDate"] = f.FromDate?.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
+            ["ToDate"] = f.ToDate?.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
             ["Page"] = f.Page.ToString(),
             ["PageSize"] = f.PageSize.ToString()
         }), ct);
@@ -125,8 +126,8 @@ public sealed class ReportsHttpService : IReportsHttpService
         _api.GetAsync<BankBookResponse>(_api.BuildQuery($"{Base}/bank-book", new Dictionary<string, string?>
         {
             ["bankAccountId"] = bankAccountId.ToString(),
-            ["fromDate"] = f.FromDate?.ToString("yyyy-MM-dd"),
-            ["toDate"] = f.ToDate?.ToString("yyyy-MM-dd"),
+            ["fromDate"] = f.FromDate?.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
+            ["toDate"] = f.ToDate?.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
             ["search"] = f.Search,
             ["page"] = f.Page.ToString(),
             ["pageSize"] = f.PageSize.ToString()
@@ -139,7 +140,7 @@ public sealed class ReportsHttpService : IReportsHttpService
         _api.GetAsync<BankReconciliationStatementResponse>(_api.BuildQuery($"{Base}/bank-reconciliation-statement", new Dictionary<string, string?>
         {
             ["bankAccountId"]    = bankAccountId.ToString(),
-            ["asOfDate"]         = asOfDate.ToString("yyyy-MM-dd")
+            ["asOfDate"]         = asOfDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)
         }), ct);
 
     public Task<PagedResult<FinancePositionReportItem>> GetFinancePositionAsync(ReportFilter f, CancellationToken ct = default) =>
@@ -168,8 +169,8 @@ public sealed class ReportsHttpService : IReportsHttpService
     public Task<ApiResult<Gstr1Response>> GetGstr1Async(DateOnly fromDate, DateOnly toDate, CancellationToken ct = default) =>
         _api.GetAsync<Gstr1Response>(_api.BuildQuery($"api/reports/gst/gstr1", new Dictionary<string, string?>
         {
-            ["fromDate"] = fromDate.ToString("yyyy-MM-dd"),
-            ["toDate"] = toDate.ToString("yyyy-MM-dd")
+            ["fromDate"] = fromDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
+            ["toDate"] = toDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)
         }), ct);
 
     /// <summary>
@@ -180,8 +181,8 @@ public sealed class ReportsHttpService : IReportsHttpService
     public Task<ApiResult<Gstr3bResponse>> GetGstr3bAsync(DateOnly fromDate, DateOnly toDate, CancellationToken ct = default) =>
         _api.GetAsync<Gstr3bResponse>(_api.BuildQuery($"api/reports/gst/gstr3b", new Dictionary<string, string?>
         {
-            ["fromDate"] = fromDate.ToString("yyyy-MM-dd"),
-            ["toDate"] = toDate.ToString("yyyy-MM-dd")
+            ["fromDate"] = fromDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
+            ["toDate"] = toDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)
         }), ct);
 
     public Task<PagedResult<RcmRegisterItem>> GetRcmRegisterAsync(ReportFilter f, CancellationToken ct = default) =>

@@ -372,7 +372,7 @@ public class DocForm : ComponentBase
         // Agreed rate for this customer and product on the document date. The first entry wins,
         // and a failed or empty response leaves the current rate.
         var appliedRate = await TradeApi.GetAsync<List<GalvoTro.Accounting.Model.DTOs.Trade.RateDto>>(
-            $"api/trade/rates?customerId={_partyId}&productId={line.ProductId}&on={_date:yyyy-MM-dd}");
+            FormattableString.Invariant($"api/trade/rates?customerId={_partyId}&productId={line.ProductId}&on={_date:yyyy-MM-dd}"));
         if (appliedRate.Success)
         {
             var rate = appliedRate.Data?.FirstOrDefault()?.Rate;
@@ -507,10 +507,10 @@ public class DocForm : ComponentBase
         var igst = _lines.Sum(l => l.Igst);
 
         body["documentNo"] = _docNo ?? "";
-        body["documentDate"] = _date.ToString("yyyy-MM-dd");
+        body["documentDate"] = _date.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
         body[_def.PartyField] = _partyId;
         // The due date is written only for types that have one; a cleared date is sent as null.
-        if (_def.HasDueDate) body["dueDate"] = _due?.ToString("yyyy-MM-dd");
+        if (_def.HasDueDate) body["dueDate"] = _due?.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
         if (!_def.IsNote) body[_def.Key == "purchase-invoice" ? "vendorInvoiceNo" : "referenceNo"] = string.IsNullOrWhiteSpace(_ref) ? null : _ref;
         if (_def.IsNote)
         {
@@ -733,7 +733,7 @@ public class DocForm : ComponentBase
         builder.OpenElement(55, "input");
         builder.AddAttribute(56, "type", "date");
         builder.AddAttribute(57, "class", "input");
-        builder.AddAttribute(58, "value", _date.ToString("yyyy-MM-dd"));
+        builder.AddAttribute(58, "value", _date.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture));
         builder.AddAttribute(59, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, e => _date = ParseDate(e.Value?.ToString(), _date)));
         builder.CloseElement();
         builder.CloseElement();
@@ -746,7 +746,7 @@ public class DocForm : ComponentBase
             builder.OpenElement(63, "input");
             builder.AddAttribute(64, "type", "date");
             builder.AddAttribute(65, "class", "input");
-            builder.AddAttribute(66, "value", _due?.ToString("yyyy-MM-dd"));
+            builder.AddAttribute(66, "value", _due?.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture));
             builder.AddAttribute(67, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, e => _due = ParseDateN(e.Value?.ToString())));
             builder.CloseElement();
             builder.CloseElement();

@@ -218,7 +218,7 @@ namespace GalvoTro.Accounting.Mobile.BusinessApp.Components.Pages.Payments
             b.OpenElement(8, "input");
             b.AddAttribute(9, "type", "date");
             b.AddAttribute(10, "class", "input");
-            b.AddAttribute(11, "value", _date.ToString("yyyy-MM-dd"));
+            b.AddAttribute(11, "value", _date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
             // An unparseable date keeps the previous value, because the date is required. The
             // cheque date below falls back to null instead, because it is optional.
             b.AddAttribute(12, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, e =>
@@ -283,7 +283,7 @@ namespace GalvoTro.Accounting.Mobile.BusinessApp.Components.Pages.Payments
                 b.OpenElement(20, "input");
                 b.AddAttribute(21, "type", "date");
                 b.AddAttribute(22, "class", "input");
-                b.AddAttribute(23, "value", _chequeDate?.ToString("yyyy-MM-dd"));
+                b.AddAttribute(23, "value", _chequeDate?.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
                 b.AddAttribute(24, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, e =>
                     _chequeDate = DateOnly.TryParse(e.Value?.ToString(), CultureInfo.InvariantCulture, DateTimeStyles.None, out var d) ? d : null));
                 b.CloseElement();
@@ -787,7 +787,7 @@ namespace GalvoTro.Accounting.Mobile.BusinessApp.Components.Pages.Payments
             // object.
             var o = _base ?? new JsonObject();
             o["documentNo"] = _docNo ?? "";
-            o["documentDate"] = _date.ToString("yyyy-MM-dd");
+            o["documentDate"] = _date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
             o["paymentType"] = _mode;
             o["paymentDirection"] = _inward ? "Inward" : "Outward";
             o["partyType"] = _inward ? "Customer" : "Vendor";
@@ -800,7 +800,7 @@ namespace GalvoTro.Accounting.Mobile.BusinessApp.Components.Pages.Payments
             o["amount"] = _amount;
             o["referenceNo"] = string.IsNullOrWhiteSpace(_ref) ? null : _ref;
             o["chequeNo"] = _mode == "Cheque" && !string.IsNullOrWhiteSpace(_chequeNo) ? _chequeNo : null;
-            o["chequeDate"] = _mode == "Cheque" ? _chequeDate?.ToString("yyyy-MM-dd") : null;
+            o["chequeDate"] = _mode == "Cheque" ? _chequeDate?.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) : null;
             o["transactionId"] = string.IsNullOrWhiteSpace(_txnId) ? null : _txnId;
             o["notes"] = string.IsNullOrWhiteSpace(_notes) ? null : _notes;
             // An edited payment keeps the exchange rate it was loaded with. A new payment gets 1.

@@ -160,7 +160,7 @@ public class ReportView : ComponentBase
                     builder.AddAttribute(53, "class", "input");
                     // Date inputs take and return values in yyyy-MM-dd, which is also what SetFrom
                     // and SetTo parse.
-                    builder.AddAttribute(54, "value", _range.From.ToString("yyyy-MM-dd"));
+                    builder.AddAttribute(54, "value", _range.From.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
                     builder.AddAttribute(55, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, e => SetFrom(e.Value?.ToString())));
                     builder.CloseElement();
                     builder.CloseElement();
@@ -175,7 +175,7 @@ public class ReportView : ComponentBase
                 builder.OpenElement(61, "input");
                 builder.AddAttribute(62, "type", "date");
                 builder.AddAttribute(63, "class", "input");
-                builder.AddAttribute(64, "value", _range.To.ToString("yyyy-MM-dd"));
+                builder.AddAttribute(64, "value", _range.To.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
                 builder.AddAttribute(65, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, e => SetTo(e.Value?.ToString())));
                 builder.CloseElement();
                 builder.CloseElement();

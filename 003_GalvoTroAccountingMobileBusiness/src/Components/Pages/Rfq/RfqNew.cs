@@ -75,7 +75,7 @@ public class RfqNew : Microsoft.AspNetCore.Components.ComponentBase
         __builder.AddAttribute(28, "value", 
 #nullable restore
 #line 17 "C:\Projects\GalvoTro.Accounting\BusinessApp\Components\Pages\Rfq\RfqNew.razor"
-               _needBy?.ToString("yyyy-MM-dd")
+               _needBy?.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture)
 
 #line default
 #line hidden

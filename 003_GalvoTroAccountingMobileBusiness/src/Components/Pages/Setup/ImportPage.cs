@@ -313,7 +313,7 @@ namespace GalvoTro.Accounting.Mobile.BusinessApp.Components.Pages.Setup
                 builder.OpenElement(60, "input");
                 builder.AddAttribute(61, "type", "date");
                 builder.AddAttribute(62, "class", "input");
-                builder.AddAttribute(63, "value", _openingDate?.ToString("yyyy-MM-dd"));
+                builder.AddAttribute(63, "value", _openingDate?.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
                 // An empty or unparsable value clears the date to null rather than keeping the
                 // previous one.
                 builder.AddAttribute(64, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, e =>
