@@ -191,8 +191,10 @@ public sealed class CommercialHttpService : ICommercialHttpService
         // The read limit is 5 * 1024 * 1024 = 5,242,880 bytes. A larger file makes OpenReadStream
         // throw instead of being cut short.
         var fileContent = new StreamContent(file.OpenReadStream(5 * 1024 * 1024, ct));
-        // The part's type is the content type reported by the browser.
-        fileContent.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue(file.ContentType);
+        // The part's type is the content type reported by the browser, or a generic binary type
+        // when it reported none.
+        fileContent.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue(
+            string.IsNullOrEmpty(file.ContentType) ? "application/octet-stream" : file.ContentType);
         // The part is named "file" and carries the original file name.
         content.Add(fileContent, "file", file.Name);
         // Awaited here rather than returned directly, so the using block keeps the form content

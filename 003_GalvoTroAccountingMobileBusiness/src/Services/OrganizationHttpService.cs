@@ -66,9 +66,10 @@ namespace GalvoTro.Accounting.Mobile.BusinessApp.Services
             // The read is capped at 2 * 1024 * 1024 = 2,097,152 bytes. A larger file fails with an
             // exception instead of being sent cut short.
             var stream = new StreamContent(file.OpenReadStream(maxAllowedSize: 2 * 1024 * 1024, ct));
-            // The type comes from the browser. An empty or malformed value makes this constructor
-            // throw before any request is sent.
-            stream.Headers.ContentType = new MediaTypeHeaderValue(file.ContentType);
+            // The type comes from the browser, or is a generic binary type when it reported none.
+            // A malformed value makes this constructor throw before any request is sent.
+            stream.Headers.ContentType = new MediaTypeHeaderValue(
+                string.IsNullOrEmpty(file.ContentType) ? "application/octet-stream" : file.ContentType);
             // "file" is the form field name the logo endpoint reads. file.Name becomes the part's
             // file name.
             content.Add(stream, "file", file.Name);
