@@ -65,14 +65,15 @@ public class Customers : ComponentBase
     private void Edit(Customer c)
     {
         // The form binds straight to the listed object, so typed changes show in the table at
-        // once. Close does not reload, so they stay on screen until the next Load.
+        // once. Close reloads, so changes left unsaved go from the table.
         _edit = c;            // the system CASH customer has no Edit button
         _confirmRemove = false;
     }
 
-    private void Close()
+    private async Task Close()
     {
         _edit = null;
+        await Load();
     }
 
     /// <summary>
