@@ -17,8 +17,8 @@ namespace GalvoTro.Accounting.Model.DTOs.Organization
         public IReadOnlyList<TemplateRef> Templates { get; init; } = Array.Empty<TemplateRef>();
         public IReadOnlyList<ApplyTemplateSectionResult> Sections { get; init; } =
             Array.Empty<ApplyTemplateSectionResult>();
-        public int TotalCreated => Sections.Sum((ApplyTemplateSectionResult s) => s.Created);
-        public int TotalSkipped => Sections.Sum((ApplyTemplateSectionResult s) => s.Skipped);
+        public int TotalCreated => Sections.Sum(s => s.Created);
+        public int TotalSkipped => Sections.Sum(s => s.Skipped);
     }
 
     public sealed record ApplyTemplateResponse

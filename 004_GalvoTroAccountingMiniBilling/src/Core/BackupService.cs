@@ -123,7 +123,7 @@ public sealed class BackupService(MiniDatabase database, SettingsService setting
         await _database.SnapshotAsync(path, ct);
         // Names embed yyyyMMdd-HHmmss, so sorting by name puts the newest first; Skip(7) keeps
         // seven.
-        foreach (FileInfo item in new DirectoryInfo(_database.SnapshotFolder).GetFiles("auto-*.db").OrderByDescending((FileInfo f) => f.Name).Skip(7))
+        foreach (FileInfo item in new DirectoryInfo(_database.SnapshotFolder).GetFiles("auto-*.db").OrderByDescending(f => f.Name).Skip(7))
         {
             item.Delete();
         }
@@ -203,7 +203,7 @@ public sealed class BackupService(MiniDatabase database, SettingsService setting
             await stream.WriteAsync(cipher, ct);
         }
         // Only this shop's backups are pruned, so other files in the folder are left alone.
-        foreach (FileInfo item in new DirectoryInfo(folder).GetFiles($"MiniBilling-{name}-*.dpmbak").OrderByDescending((FileInfo f) => f.Name).Skip(7))
+        foreach (FileInfo item in new DirectoryInfo(folder).GetFiles($"MiniBilling-{name}-*.dpmbak").OrderByDescending(f => f.Name).Skip(7))
         {
             item.Delete();
         }
@@ -274,11 +274,9 @@ public sealed class BackupService(MiniDatabase database, SettingsService setting
     public async Task RestoreSafetyCopyAsync(string file, CancellationToken ct = default)
     {
         string fullPath = Path.GetFullPath(file);
-        string snapshotFolder = _database.SnapshotFolder;
-        char directorySeparatorChar = Path.DirectorySeparatorChar;
         // Adding the separator stops a sibling such as "snapshots-old" from passing as a prefix
         // match.
-        if (!fullPath.StartsWith(Path.GetFullPath(snapshotFolder) + directorySeparatorChar, StringComparison.OrdinalIgnoreCase))
+        if (!fullPath.StartsWith(Path.GetFullPath(_database.SnapshotFolder) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
         {
             throw new InvalidOperationException("That is not one of the safety copies.");
         }
@@ -305,9 +303,9 @@ public sealed class BackupService(MiniDatabase database, SettingsService setting
         {
             await SafetyCopyAsync(ct);
         }
-        catch (Exception value)
+        catch (Exception ex)
         {
-            _log.Error("Backup", value);
+            _log.Error("Backup", ex);
         }
     }
 
@@ -319,7 +317,7 @@ public sealed class BackupService(MiniDatabase database, SettingsService setting
         if (Directory.Exists(_database.SnapshotFolder))
         {
             // Lists every .db file, not only auto- copies, and orders them by write time.
-            return new DirectoryInfo(_database.SnapshotFolder).GetFiles("*.db").OrderByDescending((FileInfo f) => f.LastWriteTime).Select((FileInfo f) => new BackupFile(f.FullName, f.LastWriteTime, f.Length, false))
+            return new DirectoryInfo(_database.SnapshotFolder).GetFiles("*.db").OrderByDescending(f => f.LastWriteTime).Select(f => new BackupFile(f.FullName, f.LastWriteTime, f.Length, false))
                 .ToList();
         }
         return new List<BackupFile>();

@@ -8,12 +8,9 @@ internal static class Codes
     {
         // Codes with a non-numeric suffix count as 0; with none, the result is prefix + "00001".
         // E.g. "INV00041" gives "INV00042".
-        int num = (await codes.Where((string c) => c.StartsWith(prefix)).ToListAsync(ct)).Select(delegate (string c)
-        {
-            int result;
-            return int.TryParse(c.AsSpan(prefix.Length), out result) ? result : 0;
-        }).DefaultIfEmpty(0).Max();
-        return $"{prefix}{num + 1:00000}";
+        int highest = (await codes.Where(c => c.StartsWith(prefix)).ToListAsync(ct))
+            .Select(c => int.TryParse(c.AsSpan(prefix.Length), out int number) ? number : 0).DefaultIfEmpty(0).Max();
+        return $"{prefix}{highest + 1:00000}";
     }
 
     public static string Clean(string text)

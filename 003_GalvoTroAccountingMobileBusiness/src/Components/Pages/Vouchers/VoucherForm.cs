@@ -213,7 +213,7 @@ public class VoucherForm : ComponentBase
         foreach (var account in _accounts)
         {
             builder.OpenElement(10, "option");
-            builder.AddAttribute(11, "value", (object)account.Id);
+            builder.AddAttribute(11, "value", account.Id);
             builder.AddContent(12, account.Name);
             builder.CloseElement();
         }
