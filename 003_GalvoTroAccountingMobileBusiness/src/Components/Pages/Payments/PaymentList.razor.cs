@@ -228,7 +228,7 @@ __builder.CloseElement(); }
         // twice.
         if (_loading) return;
         _page++;
-        var gen = _gen + 1;
+        var gen = _gen;
         await LoadAsync(false);
         if (_error != null && gen == _gen) _page--;
     }
@@ -240,8 +240,8 @@ __builder.CloseElement(); }
     /// </summary>
     private async Task LoadAsync(bool reset)
     {
-        var gen = ++_gen;
-        if (reset) { _page = 1; _items.Clear(); }
+        if (reset) { _page = 1; _items.Clear(); _gen++; }
+        var gen = _gen;
         // Renders before the await so the loading state shows while the request runs. Clearing
         // _error here also hides any earlier failure.
         _loading = true; _error = null; StateHasChanged();
