@@ -153,3 +153,24 @@ public class AuthServiceTests
         Assert.Equal("Shree Traders", auth.CompanyName);
     }
 }
+
+public class UpdateServiceTests
+{
+    [Fact]
+    public async Task An_android_update_is_handed_to_the_system_installer()
+    {
+        Device.Reset();
+        Device.Platform = Microsoft.Maui.Devices.DevicePlatform.Android;
+        string package = "new build";
+        string hash = Convert.ToHexString(System.Security.Cryptography.SHA256.HashData(System.Text.Encoding.UTF8.GetBytes(package)));
+        Api.On("GET /downloads/latest.json", 200, new { version = "9.9.9", mandatory = false, files = new { android = new { fileName = "app.apk", sha256 = hash } } });
+        Api.On("GET /downloads/app.apk", 200, package);
+        var updates = new UpdateService();
+        await updates.CheckAsync(force: true);
+
+        await updates.DownloadAndInstallAsync();
+
+        Assert.EndsWith("app.apk", Assert.Single(Device.Opened));
+        Assert.Equal((UpdateState.Available, null), (updates.State, updates.Message));
+    }
+}

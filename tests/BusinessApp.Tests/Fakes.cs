@@ -9,6 +9,7 @@ using System.Text;
 using System.Text.Json;
 using GalvoTro.Accounting.Mobile.BusinessApp.Services;
 using Microsoft.Extensions.Logging.Abstractions;
+using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Storage;
 
@@ -103,12 +104,19 @@ public static class Device
     static readonly MemorySecureStorage Secure = new();
     static readonly TestFileSystem Files = new();
 
+    /// <summary>The platform DeviceInfo reports; each test starts on a plain test device.</summary>
+    public static DevicePlatform Platform { get; set; } = DevicePlatform.Create("Test");
+
+    /// <summary>The files handed to the launcher, as the device would open them.</summary>
+    public static readonly List<string> Opened = new();
+
     static Device()
     {
         Set(typeof(Preferences), "SetDefault", Prefs);
         Set(typeof(SecureStorage), "SetDefault", Secure);
         Set(typeof(FileSystem), "SetCurrent", Files);
         Set(typeof(DeviceInfo), "SetCurrent", new TestDeviceInfo());
+        Set(typeof(Launcher), "SetDefault", new TestLauncher());
         AppConfig.Load();
     }
 
@@ -121,6 +129,8 @@ public static class Device
         Secure.RemoveAll();
         Files.Fresh();
         Api.Reset();
+        Platform = DevicePlatform.Create("Test");
+        Opened.Clear();
     }
 
     /// <summary>The services as MauiProgram joins them.</summary>
@@ -176,7 +186,7 @@ public static class Device
 
         // The app package holds appsettings.json pointing both servers at the fake one.
         public Task<Stream> OpenAppPackageFileAsync(string filename) => Task.FromResult<Stream>(new MemoryStream(
-            JsonSerializer.SerializeToUtf8Bytes(new { ApiBaseUrl = Api.BaseUrl, AuthApiBaseUrl = Api.BaseUrl })));
+            JsonSerializer.SerializeToUtf8Bytes(new { ApiBaseUrl = Api.BaseUrl, AuthApiBaseUrl = Api.BaseUrl, UpdateManifestUrl = Api.BaseUrl + "downloads/latest.json" })));
 
         public Task<bool> AppPackageFileExistsAsync(string filename) => Task.FromResult(filename == "appsettings.json");
     }
@@ -188,8 +198,16 @@ public static class Device
         public string Name => "Test";
         public string VersionString => "1.0";
         public Version Version => new(1, 0);
-        public DevicePlatform Platform => DevicePlatform.Create("Test");
+        public DevicePlatform Platform => Device.Platform;
         public DeviceIdiom Idiom => DeviceIdiom.Desktop;
         public DeviceType DeviceType => DeviceType.Virtual;
+    }
+
+    sealed class TestLauncher : ILauncher
+    {
+        public Task<bool> CanOpenAsync(Uri uri) => Task.FromResult(true);
+        public Task<bool> OpenAsync(Uri uri) => Task.FromResult(true);
+        public Task<bool> OpenAsync(OpenFileRequest request) { Opened.Add(request.File!.FullPath); return Task.FromResult(true); }
+        public Task<bool> TryOpenAsync(Uri uri) => Task.FromResult(true);
     }
 }

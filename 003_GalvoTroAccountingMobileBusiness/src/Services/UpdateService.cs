@@ -196,6 +196,15 @@ public sealed class UpdateService
             }
 
             Set(UpdateState.Installing, null);
+            if (PlatformKey == "android")
+            {
+                // Android installs a package through its own installer, which the user confirms. The
+                // offer stays, so an install the user backs out of can be started again.
+                bool opened = await Launcher.Default.OpenAsync(new OpenFileRequest("Update " + u.Version, new ReadOnlyFile(file)));
+                Set(opened ? UpdateState.Available : UpdateState.Failed, opened ? null : "The installer couldn't be opened. Please try again.");
+                return;
+            }
+
             // Install may set Failed itself and return without quitting.
             Install(file, folder);
         }
